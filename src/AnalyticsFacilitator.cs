@@ -1,0 +1,19 @@
+using WelbeVel;
+using BattleShip.Analytics;
+using BattleShip.IAP;
+
+public class AnalyticsFacilitator
+{
+    private static readonly string[] ignoreScenes = { "StartUpScene", "GUI", "Essentials", "VictoryAnimation" };
+
+    /// <summary>
+    /// Static, so every caller shares one value.
+    /// </summary>
+    public static string IAPLocation;
+
+
+    public static void LogPurchase(string ID)
+    {
+
+    }
+}

@@ -1,0 +1,21 @@
+using UnityEngine;
+using WelbeVel;
+using WelbeVel.Audio;
+using WelbeVel.Localization;
+using WelbeVel.IAP.Products;
+using WelbeVel.Utility;
+
+namespace BattleShip.IAP
+{
+    public class SoftCurrencyProduct : DefaultProduct
+    {
+        [Header("Money")]
+        public int Amount;
+
+        protected override void ProductPurchase()
+        {
+            // Only adds to the balance; nothing here saves the account.
+            Account.Instance.SoftCurrency += Amount;
+        }
+    }
+}

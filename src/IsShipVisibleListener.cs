@@ -1,0 +1,130 @@
+using UnityEngine;
+
+/// <summary>
+/// Holds either the real enemy ship or a placeholder under this transform, swapping them as the
+/// held object reports becoming visible or invisible.
+/// </summary>
+public class IsShipVisibleListener : MonoBehaviour {
+
+    private Transform Currentship;
+    private IsShipVisible curShip;
+	private GameObject shipPrefab;
+    private GameObject placeholderPrefab;
+	private bool isAlive = true;
+	protected Database.Ship shipData; 
+    private Transform destroyedShip;
+
+	[HideInInspector]
+    public bool VisibilityState;
+
+    System.Action<GameObject> setLayer;
+
+
+    void Start() {
+		// Once the root dies, visibility changes are ignored, so whatever is held at death stays.
+		transform.root.GetComponent<Health>().OnDeath += isShipDead;
+    }
+
+    void OnDisable() {
+        if (curShip != null) {
+            curShip.BecameInVisible -= IsInvisible;
+            curShip.BecameVisible -= IsVisible;
+        }
+    }
+
+	public void Recycle(){
+		ResetShip ();
+		EventManager.ShipRecycle (Currentship);
+	}
+
+    /// <summary>
+    /// Only one handler is ever attached at a time, chosen by VisibilityState, so only that one is
+    /// removed here.
+    /// </summary>
+    void ResetShip() {
+
+		if (curShip == null) {
+			return;
+		}
+        if (VisibilityState) {
+            curShip.BecameInVisible -= IsInvisible;
+        } else {
+            curShip.BecameVisible -= IsVisible;
+        }
+	}
+
+    void ToggleVisibility () {
+		// Unity's overloaded equality makes this true for a destroyed component, so handlers are
+		// detached and no new ship is spawned.
+		if (this == null) {
+			curShip.BecameInVisible -= IsInvisible;
+			curShip.BecameVisible -= IsVisible;
+			return;
+		}
+        // The previous object goes back to the pool before its replacement is requested.
+        if (Currentship != null) {
+            ResetShip ();    
+            EventManager.ShipRecycle (Currentship);
+        }
+
+		GameObject ship = null;
+        if (VisibilityState) {
+			ship = EventManager.RequestEnemy(shipPrefab);
+        } else {
+            ship = EventManager.RequestEnemy(placeholderPrefab);
+        }
+
+        if (ship != null) {
+            ship.transform.SetParent (transform);
+            ship.transform.localPosition = Vector3.zero;
+
+            ship.transform.localEulerAngles = Vector3.zero;
+            Currentship = ship.transform;
+
+            curShip = ship.GetComponentInChildren<IsShipVisible>();
+            // Without an IsShipVisible child nothing is subscribed, so this slot stops swapping.
+            if (curShip == null) {
+                return;
+            }
+
+            if (setLayer != null) {
+                setLayer(gameObject);
+            }
+
+            // A visible ship waits to become invisible and a placeholder waits to become visible.
+            if (VisibilityState) {
+                curShip.BecameInVisible += IsInvisible;
+            } else {
+                curShip.BecameVisible += IsVisible;
+            }
+        }
+    }
+
+
+    public void IsVisible() {
+        SetVisibility(true);
+    }
+
+    public void IsInvisible() {
+        SetVisibility(false);
+    }
+
+    public void SetVisibility(bool state) {
+        // Repeated reports of the same state are ignored so the same prefab is not respawned.
+        if (isAlive && VisibilityState != state) {
+            VisibilityState = state;
+            ToggleVisibility();
+        }
+    }
+    
+    public void SetShipPrefabs(GameObject ship, GameObject placeholder, System.Action<GameObject> action) {
+        shipPrefab = ship;
+        placeholderPrefab = placeholder;
+        setLayer = action;
+        ToggleVisibility();
+    }
+
+    private void isShipDead() {
+        isAlive = false;
+    }
+}

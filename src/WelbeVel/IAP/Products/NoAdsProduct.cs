@@ -1,0 +1,9 @@
+namespace WelbeVel.IAP.Products
+{
+    public class NoAdsProduct : DefaultProduct
+    {
+        protected override void ProductPurchase()
+        {
+        }
+    }
+}
