@@ -1,0 +1,56 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class BootTests : TestHost
+{
+    [Fact]
+    public void BootFillsTheSliderThenActivatesSceneOne()
+    {
+        var init = BootScene.Build(logoTime: 1f, startGooglePlayGames: true);
+        var slider = init.slider;
+        int authenticated = 0;
+        init.onAuthenticate.AddListener(() => authenticated++);
+
+        float logoEnd = -1f;
+        for (int i = 0; i < 40 && SceneManager.GetActiveScene().buildIndex != 1; i++)
+        {
+            float before = slider.value;
+            EngineLoop.Step(0.1f);
+            if (logoEnd < 0f && authenticated > 0) logoEnd = slider.value;
+            Assert.True(slider.value >= before);
+        }
+
+        Assert.Equal(0.6f, logoEnd, 2);
+        Assert.Equal(1, SceneManager.GetActiveScene().buildIndex);
+        Assert.Equal(1f, slider.value);
+        Assert.Equal(1, authenticated);
+        Assert.True(init == null);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void RefusedSignInDoesNotFireOnAuthenticate()
+    {
+        var init = BootScene.Build(logoTime: 0.2f, startGooglePlayGames: true);
+        Social.refuseSignIn = true;
+        int authenticated = 0;
+        init.onAuthenticate.AddListener(() => authenticated++);
+        EngineLoop.Run(20, 0.1f);
+        Assert.Equal(0, authenticated);
+        Assert.Equal(1, SceneManager.GetActiveScene().buildIndex);
+    }
+
+    [Fact]
+    public void SecureReadFallsBackToPlainPrefsAndCopiesTheValue()
+    {
+        ZPlayerPrefs.Initialize("YOUR_PREFS_PASSWORD", "YOUR_PREFS_SALT");
+        PlayerPrefs.SetInt("Legacy", 42);
+        Assert.False(ZPlayerPrefs.HasKey("Legacy"));
+
+        Assert.Equal(42, SecurePlayerPrefs.GetInt("Legacy", 7));
+        Assert.True(ZPlayerPrefs.HasKey("Legacy"));
+        PlayerPrefs.DeleteKey("Legacy");
+        Assert.Equal(42, SecurePlayerPrefs.GetInt("Legacy", 7));
+    }
+}
