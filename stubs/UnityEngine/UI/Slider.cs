@@ -21,7 +21,16 @@ namespace UnityEngine.UI
     public class Selectable : UIBehaviour
     {
         public bool interactable { get; set; } = true;
-        public virtual bool IsInteractable() { return interactable && isActiveAndEnabled; }
+        /// <summary>Also false under an enabled CanvasGroup that is not interactable.</summary>
+        public virtual bool IsInteractable() { return interactable && isActiveAndEnabled && GroupsAllowInteraction(); }
+
+        bool GroupsAllowInteraction()
+        {
+            for (Transform t = transform; t != null; t = t.parent)
+                foreach (var group in t.GetComponents<CanvasGroup>())
+                    if (group.enabled && !group.interactable) return false;
+            return true;
+        }
         public virtual void Select() { }
     }
 
