@@ -110,7 +110,7 @@ namespace UnityEngine
             }
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (var needed in req.Types)
-                    if (needed != null && GetComponent(needed) == null && typeof(Component).IsAssignableFrom(needed)) AddComponent(needed);
+                    if (needed != null && !needed.IsAbstract && GetComponent(needed) == null && typeof(Component).IsAssignableFrom(needed)) AddComponent(needed);
             var c = (Component)CreateInstance(type);
             c.gameObject = this;
             components.Add(c);

@@ -44,7 +44,7 @@ namespace UnityEngine
 
     public class Behaviour : Component
     {
-        bool isEnabled = true;
+        [SerializeField] bool isEnabled = true;
         internal bool enableCalled;
 
         public bool enabled
