@@ -34,7 +34,8 @@ namespace UnityEngine.UI
         public virtual void Select() { }
     }
 
-    public class Slider : Selectable
+    [RequireComponent(typeof(RectTransform))]
+    public class Slider : Selectable, IDragHandler, IPointerDownHandler
     {
         [Serializable] public class SliderEvent : UnityEvent<float> { }
 
@@ -66,7 +67,29 @@ namespace UnityEngine.UI
             if (sendCallback) m_OnValueChanged.Invoke(v);
         }
 
-        public virtual void OnDrag(PointerEventData eventData) { }
-        public virtual void OnPointerDown(PointerEventData eventData) { }
+        /// <summary>A left-button drag on an active, interactable slider moves the value to the pointer's place along its rect, left to right.</summary>
+        public virtual void OnDrag(PointerEventData eventData)
+        {
+            if (MayDrag(eventData)) UpdateDrag(eventData);
+        }
+
+        public virtual void OnPointerDown(PointerEventData eventData)
+        {
+            if (MayDrag(eventData)) UpdateDrag(eventData);
+        }
+
+        bool MayDrag(PointerEventData eventData)
+        {
+            return IsActive() && IsInteractable() && eventData.button == PointerEventData.InputButton.Left;
+        }
+
+        void UpdateDrag(PointerEventData eventData)
+        {
+            var area = transform as RectTransform;
+            if (area == null || area.rect.width <= 0f) return;
+            Vector2 local;
+            if (!RectTransformUtility.ScreenPointToLocalPointInRectangle(area, eventData.position, null, out local)) return;
+            normalizedValue = Mathf.Clamp01((local.x - area.rect.x) / area.rect.width);
+        }
     }
 }
