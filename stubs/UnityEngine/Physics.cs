@@ -287,13 +287,23 @@ namespace UnityEngine
             if (withContact)
             {
                 Shape s = self.WorldShape(), o = other.WorldShape();
-                Vector3 onOther = o.ClosestPoint(s.center);
-                Vector3 point = (onOther + s.ClosestPoint(onOther)) * 0.5f;
+                Vector3 point = ContactPosition(s, o);
                 Vector3 normal = (s.center - point).normalized;
                 if (normal == Vector3.zero) normal = (s.center - o.center).normalized;
                 collision.m_Contacts = new[] { new ContactPoint { m_Point = point, m_Normal = normal, m_This = self, m_Other = other } };
             }
             return collision;
+        }
+
+        // One point for both sides: on a box, the point nearest a sphere's centre; otherwise midway
+        // between the two shapes' nearest points.
+        static Vector3 ContactPosition(Shape a, Shape b)
+        {
+            if (b.sphere && !a.sphere) { Shape t = a; a = b; b = t; }
+            else if (a.sphere == b.sphere && (a.center.x > b.center.x || (a.center.x == b.center.x && (a.center.y > b.center.y || (a.center.y == b.center.y && a.center.z > b.center.z)))))
+            { Shape t = a; a = b; b = t; }
+            Vector3 onB = b.ClosestPoint(a.center);
+            return (onB + a.ClosestPoint(onB)) * 0.5f;
         }
 
         // Unity sends contact messages to every script of the collider's GameObject, enabled or not,
@@ -308,7 +318,7 @@ namespace UnityEngine
 
         internal static void Deliver(GameObject go, string message, object arg)
         {
-            if (go == null) return;
+            if (go == null || !go.activeInHierarchy) return;
             foreach (var c in go.ComponentsSnapshot())
                 if (c is MonoBehaviour mb && mb.awoken && !mb.destroyed) mb.CallMessage(message, arg);
         }

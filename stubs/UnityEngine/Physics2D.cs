@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Collider2D, BoxCollider2D, Rigidbody2D and their enums: boxes in world x/y
 // that send OnTriggerEnter2D/OnTriggerStay2D/OnTriggerExit2D(Collider2D) when they start, keep and stop
-// overlapping, one of them being a trigger and one having a Rigidbody2D. No 2D motion or solver.
+// overlapping, one of them being a trigger and one having a Rigidbody2D; a collider switched off while
+// touching sends OnTriggerExit2D at the next step, as 2D physics does by default. No 2D motion or solver.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -59,11 +60,12 @@ namespace UnityEngine
     {
         static readonly List<Collider2D> colliders = new List<Collider2D>();
         static HashSet<(Collider2D, Collider2D)> contacts = new HashSet<(Collider2D, Collider2D)>();
+        static readonly List<(Collider2D, Collider2D)> exitsOnDisable = new List<(Collider2D, Collider2D)>();
 
         static Physics2DStep()
         {
             EngineLoop.physicsSteps.Add(Simulate);
-            EngineLoop.OnReset(() => { colliders.Clear(); contacts.Clear(); });
+            EngineLoop.OnReset(() => { colliders.Clear(); contacts.Clear(); exitsOnDisable.Clear(); });
         }
 
         internal static void Register(Collider2D c)
@@ -78,6 +80,8 @@ namespace UnityEngine
             if (!c.registered) return;
             c.registered = false;
             colliders.Remove(c);
+            foreach (var pair in contacts)
+                if (pair.Item1 == (object)c || pair.Item2 == (object)c) exitsOnDisable.Add(pair);
             contacts.RemoveWhere(k => k.Item1 == (object)c || k.Item2 == (object)c);
         }
 
@@ -104,6 +108,8 @@ namespace UnityEngine
                 }
 
             var messages = new List<(Collider2D, Collider2D, string)>();
+            foreach (var pair in exitsOnDisable) messages.Add((pair.Item1, pair.Item2, "OnTriggerExit2D"));
+            exitsOnDisable.Clear();
             foreach (var pair in now) messages.Add((pair.Item1, pair.Item2, contacts.Contains(pair) ? "OnTriggerStay2D" : "OnTriggerEnter2D"));
             foreach (var pair in contacts) if (!now.Contains(pair)) messages.Add((pair.Item1, pair.Item2, "OnTriggerExit2D"));
             contacts = now;
@@ -111,7 +117,6 @@ namespace UnityEngine
             foreach (var (a, b, message) in messages)
             {
                 if (message != "OnTriggerExit2D" && (!a.registered || !b.registered)) continue;
-                if (a == null || b == null) continue;
                 Send(a, message, b);
                 Send(b, message, a);
             }
@@ -119,6 +124,7 @@ namespace UnityEngine
 
         static void Send(Collider2D self, string message, Collider2D other)
         {
+            if (self == null) return;
             GameObject go = self.gameObject;
             Physics.Deliver(go, message, other);
             Rigidbody2D body = self.GetComponentInParent<Rigidbody2D>();
