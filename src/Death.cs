@@ -10,9 +10,9 @@ using UnityEngine.AI;
 /// </summary>
 public class Death : MonoBehaviour
 {
-    private Action callback;
+    private System.Action callback;
 
-    public void DoDeath(Action cb)
+    public void DoDeath(System.Action cb)
     {
         callback = cb;
         DoDeath();

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using RSG;
 
 /// <summary>
 /// Runs a mission's objectives one after another while a global objective, built from
