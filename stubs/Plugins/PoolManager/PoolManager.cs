@@ -91,6 +91,8 @@ namespace PathologicalGames
         readonly Dictionary<Transform, List<Transform>> spawnedByPrefab = new Dictionary<Transform, List<Transform>>();
         readonly Dictionary<Transform, List<Transform>> despawnedByPrefab = new Dictionary<Transform, List<Transform>>();
         readonly Dictionary<Transform, Transform> prefabOf = new Dictionary<Transform, Transform>();
+        // How many times each instance was spawned, so a delayed despawn skips a later spawn of it.
+        readonly Dictionary<Transform, int> spawnCount = new Dictionary<Transform, int>();
 
         void Awake()
         {
@@ -145,8 +147,48 @@ namespace PathologicalGames
             }
             if (!spawnedByPrefab.TryGetValue(prefab, out var spawned)) spawnedByPrefab[prefab] = spawned = new List<Transform>();
             spawned.Add(inst);
+            spawnCount.TryGetValue(inst, out int count);
+            spawnCount[inst] = count + 1;
             inst.gameObject.SendMessage("OnSpawned", this, SendMessageOptions.DontRequireReceiver);
             return inst;
+        }
+
+        public AudioSource Spawn(AudioSource prefab)
+        {
+            return Spawn(prefab, prefab.transform.position, prefab.transform.rotation);
+        }
+
+        /// <summary>Spawns the source's object, plays it and despawns it once it has stopped playing.</summary>
+        public AudioSource Spawn(AudioSource prefab, Vector3 pos, Quaternion rot)
+        {
+            Transform inst = Spawn(prefab.transform, pos, rot);
+            var source = inst.GetComponent<AudioSource>();
+            source.Play();
+            StartCoroutine(DespawnWhenDone(inst, spawnCount[inst], () => source == null || !source.isPlaying));
+            return source;
+        }
+
+        /// <summary>Spawns the particle system's object, plays it and despawns it once no particle is left alive.</summary>
+        public ParticleSystem Spawn(ParticleSystem prefab, Vector3 pos, Quaternion rot)
+        {
+            Transform inst = Spawn(prefab.transform, pos, rot);
+            var system = inst.GetComponent<ParticleSystem>();
+            system.Play(true);
+            StartCoroutine(DespawnWhenDone(inst, spawnCount[inst], () => system == null || !system.IsAlive(true)));
+            return system;
+        }
+
+        // Checks each frame from the next one; stops watching when the instance is despawned meanwhile.
+        IEnumerator DespawnWhenDone(Transform instance, int spawn, Func<bool> done)
+        {
+            yield return null;
+            while (StillSpawned(instance, spawn) && !done()) yield return null;
+            if (StillSpawned(instance, spawn)) Despawn(instance);
+        }
+
+        bool StillSpawned(Transform instance, int spawn)
+        {
+            return IsSpawned(instance) && spawnCount[instance] == spawn;
         }
 
         /// <summary>True while instance is out of this pool (spawned and not yet despawned).</summary>
@@ -176,13 +218,18 @@ namespace PathologicalGames
         /// <summary>Despawns the instance after seconds (of scaled time), if it is still spawned then.</summary>
         public void Despawn(Transform instance, float seconds)
         {
-            StartCoroutine(DespawnLater(instance, seconds));
+            if (!IsSpawned(instance))
+            {
+                Despawn(instance);
+                return;
+            }
+            StartCoroutine(DespawnLater(instance, spawnCount[instance], seconds));
         }
 
-        IEnumerator DespawnLater(Transform instance, float seconds)
+        IEnumerator DespawnLater(Transform instance, int spawn, float seconds)
         {
             yield return new WaitForSeconds(seconds);
-            if (IsSpawned(instance)) Despawn(instance);
+            if (StillSpawned(instance, spawn)) Despawn(instance);
         }
     }
 }
