@@ -24,7 +24,7 @@ namespace BehaviorDesigner.Runtime
         /// <summary>A GameObject given where a variable is expected becomes a SharedGameObject.</summary>
         public static implicit operator SharedVariable(GameObject value) { return new SharedGameObject { Value = value }; }
 
-        /// <summary>A new variable of the Shared type that holds values of valueType; null when there is none.</summary>
+        /// <summary>A new variable of the Shared type that holds the value's type, set to it; null when there is none.</summary>
         internal static SharedVariable ForValue(object value)
         {
             switch (value)
