@@ -112,6 +112,7 @@ namespace UnityEngine
                 foreach (var needed in req.Types)
                     if (needed != null && !needed.IsAbstract && GetComponent(needed) == null && typeof(Component).IsAssignableFrom(needed)) AddComponent(needed);
             var c = (Component)CreateInstance(type);
+            InitSerializedDefaults(c);
             c.gameObject = this;
             components.Add(c);
             if (activeInHierarchy) c.Activate();

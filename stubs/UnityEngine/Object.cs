@@ -140,6 +140,28 @@ namespace UnityEngine
             return value;
         }
 
+        // What Unity's serializer does for a new component or asset: serialized fields of serializable
+        // class types, strings, arrays and lists are never null.
+        internal static void InitSerializedDefaults(object obj, int depth = 0)
+        {
+            if (depth > 7) return;
+            foreach (var f in AllFields(obj.GetType()))
+            {
+                if (!IsSerializedField(f) || f.GetValue(obj) != null) continue;
+                Type t = f.FieldType;
+                if (t == typeof(string)) f.SetValue(obj, "");
+                else if (t.IsArray && t.GetArrayRank() == 1) f.SetValue(obj, Array.CreateInstance(t.GetElementType(), 0));
+                else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(obj, Activator.CreateInstance(t));
+                else if (t.IsClass && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t) && t.IsDefined(typeof(SerializableAttribute), false)
+                         && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+                {
+                    object value = CreateInstance(t);
+                    InitSerializedDefaults(value, depth + 1);
+                    f.SetValue(obj, value);
+                }
+            }
+        }
+
         // ---- destruction ----
         public static void Destroy(Object obj) { Destroy(obj, 0f); }
         public static void Destroy(Object obj, float t)

@@ -10,6 +10,7 @@ namespace UnityEngine
         public static ScriptableObject CreateInstance(Type type)
         {
             var so = (ScriptableObject)Object.CreateInstance(type);
+            InitSerializedDefaults(so);
             MonoBehaviour.FindMethod(type, "Awake")?.Invoke(so, null);
             MonoBehaviour.FindMethod(type, "OnEnable")?.Invoke(so, null);
             return so;

@@ -69,13 +69,13 @@ namespace I2.Loc
         internal static string GetText(string term)
         {
             if (term != null && terms.TryGetValue(currentLanguage, out var table) && table.TryGetValue(term, out var text)) return text;
-            return null;
+            return "";
         }
     }
 
     public static class ScriptLocalization
     {
-        /// <summary>The current language's text for term; null when the table has none.</summary>
+        /// <summary>The current language's text for term; "" when the table has none.</summary>
         public static string Get(string term)
         {
             return LocalizationManager.GetText(term);
