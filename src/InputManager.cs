@@ -179,7 +179,8 @@ public class InputManager : MonoBehaviour
 public enum ControlType
 {
     Gyroscope,
-    Touch
+    Touch,
+    Tilt = Gyroscope
 }
 
 public enum CameraType
@@ -191,5 +192,6 @@ public enum CameraType
 public enum ThrottleType
 {
     Touch,
-    Neutral
+    Neutral,
+    Joystick = Touch
 }

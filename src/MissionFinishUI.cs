@@ -10,7 +10,9 @@ public class MissionFinishUI : MonoBehaviour
 	public enum eFailType
 	{
 		Failed,
-		Complete
+		Complete,
+		Fail = Failed,
+		FailRepair
 	}
 
 	[Serializable]

@@ -28,7 +28,7 @@ public class PlayerHealth : DestroyFxHealth
 	
 	void EventManager_OnSpecialUsed(SpecialType special, int amount)
 	{
-		if(special == SpecialType.RepairKit)
+		if(special == SpecialType.Repair)
 		{
 			PlayRecoverHealthFx();
 			RecoverHealth(StartHealth);

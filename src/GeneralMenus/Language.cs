@@ -1,0 +1,8 @@
+namespace GeneralMenus
+{
+    public enum Language
+    {
+        Chinese,
+        English
+    }
+}
