@@ -1,6 +1,5 @@
 using UnityEngine;
 using WelbeVel;
-using WelbeVel.ArenaSystem;
 using WelbeVel.UI;
 
 /// <summary>

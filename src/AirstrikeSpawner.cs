@@ -3,7 +3,6 @@ using UnityEngine;
 using DG.Tweening;
 using WelbeVel;
 using WelbeVel.Utility;
-using WelbeVel.InputControls;
 using BehaviorDesigner.Runtime;
 
 

@@ -1,5 +1,4 @@
 using WelbeVel;
-using BattleShip.Analytics;
 using BattleShip.IAP;
 
 public class AnalyticsFacilitator

@@ -97,7 +97,7 @@ public class Database : WelbeVel.Singleton<Database>
     public PlayerShipData GetTankData(int index)
     {
         // Requires the tank prefab to carry a ShipObject component.
-        return GetTank(index).Prefab.GetComponent<ShipObject>().ShipData;
+        return (PlayerShipData)GetTank(index).Prefab.GetComponent<ShipObject>().ShipData;
     }
 
     public Database.Enemy GetEnemy(TankType type)

@@ -1,6 +1,5 @@
 using UnityEngine;
 using WelbeVel;
-using WelbeVel.Save;
 
 public class PlayerSpawner : MonoBehaviour
 {

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using WelbeVel.Monetization.Ads;
 using WelbeVel.UI;
 using WelbeVel;
 #if UNITY_EDITOR

@@ -1,7 +1,6 @@
 using UnityEngine;
 using WelbeVel;
 using WelbeVel.Audio;
-using WelbeVel.Localization;
 using WelbeVel.IAP.Products;
 using WelbeVel.Utility;
 

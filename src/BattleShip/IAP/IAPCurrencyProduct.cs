@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using WelbeVel;
 using WelbeVel.Audio;
-using WelbeVel.Localization;
 using WelbeVel.IAP.Products;
 using WelbeVel.Utility;
 using WelbeVel.MiniGames.Treasury;

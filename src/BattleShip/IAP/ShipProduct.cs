@@ -2,7 +2,6 @@ using UnityEngine;
 using WelbeVel;
 using WelbeVel.IAP.Products;
 using WelbeVel.IAP.SpecialOffers;
-using WelbeVel.Localization;
 using WelbeVel.Garage;
 using WelbeVel.Serialize;
 using DG.Tweening;

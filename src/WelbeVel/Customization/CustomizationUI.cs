@@ -6,7 +6,6 @@ using UnityEngine.UI;
 using WelbeVel.Garage;
 using WelbeVel.Serialize;
 using WelbeVel.UI;
-using WelbeVel.UIAnimation;
 using WelbeVel.Utility;
 
 namespace WelbeVel.Customization

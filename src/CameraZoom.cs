@@ -1,0 +1,8 @@
+public class CameraZoom
+{
+    public enum ZoomType
+    {
+        NonZoom,
+        Zoom
+    }
+}

@@ -1,0 +1,23 @@
+using System;
+
+namespace WelbeVel.TimeTools
+{
+    /// <summary>
+    /// The time daily content is timed by. It never goes back during a session, so turning the
+    /// device clock back does not repeat a day.
+    /// </summary>
+    public static class ProtectedTime
+    {
+        private static DateTime _lastTime = DateTime.MinValue;
+
+        public static DateTime GetUTCTime()
+        {
+            DateTime now = DateTime.UtcNow;
+            if (now < _lastTime)
+                return _lastTime;
+
+            _lastTime = now;
+            return now;
+        }
+    }
+}

@@ -1,0 +1,49 @@
+using UnityEngine;
+
+namespace WelbeVel
+{
+    /// <summary>
+    /// Shows one page at a time. The pages are the Pages list, or the children when it is empty;
+    /// the first page shows at Awake. Going past the last page hides them all.
+    /// </summary>
+    public class UIPageSequence : MonoBehaviour
+    {
+        [SerializeField]
+        protected GameObject[] Pages;
+
+        protected int _currentPage;
+
+        protected virtual void Awake()
+        {
+            if (Pages == null || Pages.Length == 0)
+            {
+                Pages = new GameObject[transform.childCount];
+                for (int i = 0; i < Pages.Length; i++)
+                {
+                    Pages[i] = transform.GetChild(i).gameObject;
+                }
+            }
+
+            SkipTo(0);
+        }
+
+        public virtual void Next()
+        {
+            SkipTo(_currentPage + 1);
+        }
+
+        /// <summary>
+        /// Shows only the page at the index; an index past the end hides all pages.
+        /// </summary>
+        public virtual void SkipTo(int index)
+        {
+            _currentPage = Mathf.Max(index, 0);
+
+            for (int i = 0; i < Pages.Length; i++)
+            {
+                if (Pages[i] != null)
+                    Pages[i].SetActive(i == _currentPage);
+            }
+        }
+    }
+}
