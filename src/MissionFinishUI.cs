@@ -11,8 +11,8 @@ public class MissionFinishUI : MonoBehaviour
 	{
 		Failed,
 		Complete,
-		Fail = Failed,
-		FailRepair
+		FailRepair,
+		Fail = Failed
 	}
 
 	[Serializable]
