@@ -92,6 +92,8 @@ public class LoadInScenes : Singleton<LoadInScenes>
         }
 
         DontDestroyOnLoad(gameObject);
+        // The scene it starts in also starts once its loading screen is done.
+        CanStartGame = true;
 
         EventManager.OnSetMission += EventManager_OnSetMission;
         EventManager.OnSetCampaign += EventManager_OnSetCampaign;
