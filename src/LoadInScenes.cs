@@ -14,13 +14,13 @@ using WelbeVel.LoadingScreen;
 /// </summary>
 public class LoadInScenes : Singleton<LoadInScenes>
 {
-    public const string MENU_SCENE = "GUI";
-    public const string ESSENTIALS_SCENE = "Essentials";
-    public const string VICTORY_SCENE = "VictoryAnimation";
-    public const string DEFEAT_SCENE = "DefeatAnimation";
-    public const string ENDLESS_SCENE = "Endless";
-    public const string MISSION_SCENE = "Mission";
-    public const string SPECIAL_MISSION_SCENE = "SpecialMission";
+    private const string MENU_SCENE = "GUI";
+    private const string ESSENTIALS_SCENE = "Essentials";
+    private const string VICTORY_SCENE = "VictoryAnimation";
+    private const string DEFEAT_SCENE = "DefeatAnimation";
+    private const string ENDLESS_SCENE = "Endless";
+    private const string MISSION_SCENE = "Mission";
+    private const string SPECIAL_MISSION_SCENE = "SpecialMission";
 
     /// <summary>
     /// Raised when the loaded scenes start.
