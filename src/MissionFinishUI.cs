@@ -10,7 +10,9 @@ public class MissionFinishUI : MonoBehaviour
 	public enum eFailType
 	{
 		Failed,
-		Complete
+		Complete,
+		FailRepair,
+		Fail = Failed
 	}
 
 	[Serializable]
