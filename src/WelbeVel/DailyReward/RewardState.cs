@@ -1,0 +1,10 @@
+namespace WelbeVel.DailyReward
+{
+    public enum RewardState
+    {
+        None,
+        Locked,
+        UnLocked,
+        Collected
+    }
+}

@@ -1,0 +1,8 @@
+namespace WelbeVel.IAP
+{
+    public enum Platform
+    {
+        Android,
+        IOS
+    }
+}

@@ -1,0 +1,10 @@
+namespace WelbeVel.IAP.SpecialOffers
+{
+    /// <summary>
+    /// A product shown as an offer, with its discount text.
+    /// </summary>
+    public interface ISpecialOffer
+    {
+        string Discount { get; }
+    }
+}

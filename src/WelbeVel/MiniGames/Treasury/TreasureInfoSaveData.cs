@@ -1,0 +1,7 @@
+namespace WelbeVel.MiniGames.Treasury
+{
+    [System.Serializable]
+    public class TreasureInfoSaveData
+    {
+    }
+}

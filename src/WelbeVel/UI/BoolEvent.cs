@@ -1,0 +1,7 @@
+using UnityEngine.Events;
+
+namespace WelbeVel.UI
+{
+    [System.Serializable]
+    public class BoolEvent : UnityEvent<bool> { }
+}

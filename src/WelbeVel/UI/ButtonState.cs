@@ -1,0 +1,12 @@
+namespace WelbeVel.UI
+{
+    /// <summary>
+    /// What UIButton.SetButtonState changes: interactable, selected or active.
+    /// </summary>
+    public enum ButtonState
+    {
+        DisableButton,
+        SelectButton,
+        HideButton
+    }
+}
