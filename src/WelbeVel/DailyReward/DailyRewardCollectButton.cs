@@ -4,7 +4,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using WelbeVel.UI;
-using WelbeVel.UIAnimation;
 
 namespace WelbeVel.DailyReward
 {
