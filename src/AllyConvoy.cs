@@ -1,5 +1,6 @@
 using UnityEngine;
 using BehaviorDesigner.Runtime;
+using WelbeVel.Utility;
 
 /// <summary>
 /// An escort ship that runs on the enemy AI but is registered as an ally and placed on the Ally

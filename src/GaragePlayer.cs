@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using WelbeVel;
 
 /// <summary>
 /// Garage display ship. It highlights one upgrade area (weapon, armour or speed) with a pulsing

@@ -1,4 +1,5 @@
 using UnityEngine;
+using WelbeVel;
 using WelbeVel.Utility;
 
 /// <summary>
