@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq.Expressions;
 using UnityEngine;
-using UnityEngine.XR.WSA;
 
 /// <summary>
 /// Holds the ship's data assets and the gun slots it exposes.
