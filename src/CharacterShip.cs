@@ -150,7 +150,7 @@ public class CharacterShip : Ship
         if (prefab != null)
         {
             string mountName = slot.SlotType.ToString();
-            Transform[] children = ShipObject.GetComponentsInChildren<Transform>();
+            Transform[] children = ShipObject.GetComponentsInChildren<Transform>(true);
             for (int i = 0; i < children.Length; i++)
             {
                 if (children[i].name == mountName)

@@ -63,7 +63,10 @@ public class DestroyFxHealth : Health
 
         foreach (Renderer renderer in GetComponentsInChildren<Renderer>())
         {
-            renderer.material.SetTexture("_MainTex", DamagedTexture);
+            if (renderer.material != null)
+            {
+                renderer.material.SetTexture("_MainTex", DamagedTexture);
+            }
         }
     }
 
@@ -91,9 +94,12 @@ public class DestroyFxHealth : Health
         foreach (MeshRenderer meshRenderer in GetComponentsInChildren<MeshRenderer>())
         {
             Material material = meshRenderer.material;
-            material.SetColor("_Color", DeathShaderColor);
-            material.SetFloat("_time", startTime);
-            material.DOFloat(0, "_time", duration);
+            if (material != null)
+            {
+                material.SetColor("_Color", DeathShaderColor);
+                material.SetFloat("_time", startTime);
+                material.DOFloat(0, "_time", duration);
+            }
         }
     }
 

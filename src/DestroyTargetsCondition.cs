@@ -74,14 +74,13 @@ public class DestroyTargetsCondition : ObjectiveCondition
         }
     }
 
+    /// <summary>
+    /// A group without its own entry uses the shared requirement, limited to its own targets.
+    /// </summary>
     private uint GetRequiredTargets(int group)
     {
-        // A group without its own entry uses the shared requirement.
-        if (useSeperateRequiredTargets && group < groupRequiredTargets.Length)
-        {
-            return groupRequiredTargets[group];
-        }
-        return requiredTargets;
+        uint required = (group < groupRequiredTargets.Length) ? groupRequiredTargets[group] : requiredTargets;
+        return (uint)Mathf.Min(required, destructibles[group].DestructibleItems.Length);
     }
 
     private bool TargetsDestroyed()
