@@ -10,8 +10,14 @@ namespace WelbeVel.TimeTools
     {
         private static DateTime _lastTime = DateTime.MinValue;
 
+        /// <summary>When set, the UTC time served instead of the device clock (a trusted time source or a test's).</summary>
+        public static DateTime? CurrentUTCTime;
+
         public static DateTime GetUTCTime()
         {
+            if (CurrentUTCTime.HasValue)
+                return CurrentUTCTime.Value;
+
             DateTime now = DateTime.UtcNow;
             if (now < _lastTime)
                 return _lastTime;
