@@ -338,8 +338,7 @@ public class Account : Singleton<Account> {
 		_loaded = true;
         RotateControls = (ControlType)PlayerPrefs.GetInt("RotateControls", 1);
         AutoAim = PlayerPrefs.GetInt("AutoAim", 1) == 1 ? true : false;
-        // No default is given, so the first run reads 0 rather than the field's 0.5.
-        RotateSensitivity = PlayerPrefs.GetFloat("RotateSensitivity");
+        RotateSensitivity = PlayerPrefs.GetFloat("RotateSensitivity", 0.5f);
 		MovementControls = (ThrottleType)PlayerPrefs.GetInt("MovementControls", 1);
         _hardCurrency = SecurePlayerPrefs.GetInt("HardCurrency", 0);
         _softCurrency = SecurePlayerPrefs.GetInt("SoftCurrency", 0);

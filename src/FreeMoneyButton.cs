@@ -22,6 +22,7 @@ public class FreeMoneyButton : MonoBehaviour
 
 	protected void Onclick()
 	{
+		AddFreeMoney();
 	}
 
 	/// <summary>
