@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine's Android Java bridge (AndroidJavaObject, AndroidJavaClass): there is no Java
 // here; every Call/CallStatic is recorded in AndroidJavaObject.Calls and answers default values. A static
 // field read as an AndroidJavaObject (UnityPlayer.currentActivity) gives an object named "<class>.<field>".
+// Off Android (Application.platform set to another player) there is no bridge: creating one throws.
 using System;
 using System.Collections.Generic;
 
@@ -32,7 +33,12 @@ namespace UnityEngine
 
         internal readonly string javaName;
 
-        public AndroidJavaObject(string className, params object[] args) { javaName = className; }
+        public AndroidJavaObject(string className, params object[] args)
+        {
+            if (Application.platform != RuntimePlatform.Android)
+                throw new UnityException("AndroidJavaObject is only available on Android: " + className);
+            javaName = className;
+        }
 
         public void Call(string methodName, params object[] args) { Record(methodName, args); }
         public T Call<T>(string methodName, params object[] args) { Record(methodName, args); return Answer<T>(javaName + "." + methodName); }

@@ -1,5 +1,6 @@
 // Stand-in for the legacy UnityEngine.WWW and UnityEngine.UnityException. There is no network here:
-// file:// URLs are read from disk, every other request finishes at once with an error and empty text.
+// file:// URLs are read from disk, a URL the host registered a reply for (WWW.RegisterReply) gets
+// that reply, every other request finishes at once with an error and empty text.
 // Images are decoded from PNG data (non-interlaced); other data leaves a texture as it was.
 using System;
 using System.Collections.Generic;
@@ -18,13 +19,29 @@ namespace UnityEngine
 
     public class WWW : CustomYieldInstruction, IDisposable
     {
+        static readonly Dictionary<string, byte[]> replies = new Dictionary<string, byte[]>();
+
+        /// <summary>Stand-in (not Unity API): every URL requested, in order.</summary>
+        public static readonly List<string> Requests = new List<string>();
+
+        static WWW() { EngineLoop.OnReset(() => { replies.Clear(); Requests.Clear(); }); }
+
+        /// <summary>Stand-in (not Unity API): the host's server side; a request to exactly this URL gets data.</summary>
+        public static void RegisterReply(string url, byte[] data) { replies[url] = (byte[])data.Clone(); }
+
+        /// <summary>Stand-in (not Unity API): a text reply (UTF-8) for the URL.</summary>
+        public static void RegisterReply(string url, string text) { RegisterReply(url, Encoding.UTF8.GetBytes(text)); }
+
         readonly byte[] data = new byte[0];
 
         public WWW(string url)
         {
             this.url = url;
+            Requests.Add(url);
             Uri uri;
-            if (Uri.TryCreate(url, UriKind.Absolute, out uri) && uri.IsFile)
+            byte[] reply;
+            if (url != null && replies.TryGetValue(url, out reply)) data = (byte[])reply.Clone();
+            else if (Uri.TryCreate(url, UriKind.Absolute, out uri) && uri.IsFile)
             {
                 try { data = File.ReadAllBytes(uri.LocalPath); }
                 catch (Exception e) { error = "Couldn't open file " + uri.LocalPath + ": " + e.Message; }
