@@ -19,6 +19,7 @@ namespace I2.Loc
 			if (idx>=0)
 			{
 				idx = (idx + 1) % AllLanguages.Count;
+				LocalizationManager.CurrentLanguage = AllLanguages[idx];
 			}
 			
 			// Reschedules itself, so this runs every three seconds.
