@@ -64,14 +64,14 @@ public class Radar : MonoBehaviour
         if (target != null)
         {
             Blips.Remove(target);
-            Destroy(target.image);
+            Destroy(target.image.gameObject);
         }
     }
 
     private void RemoveEntity(Blip blip)
     {
         Blips.Remove(blip);
-        Destroy(blip.image);
+        Destroy(blip.image.gameObject);
     }
 
     public void ResetBlip(Blip blip)
