@@ -65,8 +65,8 @@ public class ShootingTutorial : UIPageSequence
         if (!player)
         {
             player = GameObject.FindGameObjectWithTag("Player").GetComponent<Player>();
-            playerHealth = player.GetComponent<Health>();
         }
+        playerHealth = player.GetComponent<Health>();
         GUIInputController.Instance.TurnOffByName("MissionObjectives");
         GUIInputController.Instance.TurnOffByName("Status");
         GUIInputController.Instance.TurnOffByName("NewControls/Power-Ups");
@@ -95,12 +95,7 @@ public class ShootingTutorial : UIPageSequence
         int currentHealthCount = Account.Instance.SpecialPowerAmounts[SpecialType.Repair];
         if (currentHealthCount <= 0)
         {
-            // Repair is lent only when the flamethrower was also empty, but it is flagged empty
-            // either way.
-            if (torpedoWasEmpty == true)
-            {
-                Account.Instance.SpecialPowerAmounts[SpecialType.Repair] = 1;
-            }
+            Account.Instance.SpecialPowerAmounts[SpecialType.Repair] = 1;
             repairWasEmtpy = true;
         }
         else

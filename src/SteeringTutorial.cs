@@ -77,6 +77,7 @@ public class SteeringTutorial : UIPageSequence {
 
     void Rotation()
     {
+        rotationDone = true;
         EventManager.OnYAccelerationChanged += OnTilt;
         EventManager.OnXAccelerationChanged += OnTilt;
 

@@ -3,8 +3,9 @@ using UnityEngine;
 namespace WelbeVel
 {
     /// <summary>
-    /// Shows one page at a time. The pages are the Pages list, or the children when it is empty;
-    /// the first page shows at Awake. Going past the last page hides them all.
+    /// Shows one page at a time. The pages are the Pages list, or the children when it is empty.
+    /// It has no Unity messages of its own, so subclasses are free to declare theirs; the scene
+    /// decides which page shows first. Going past the last page hides them all.
     /// </summary>
     public class UIPageSequence : MonoBehaviour
     {
@@ -12,20 +13,6 @@ namespace WelbeVel
         protected GameObject[] Pages;
 
         protected int _currentPage;
-
-        protected virtual void Awake()
-        {
-            if (Pages == null || Pages.Length == 0)
-            {
-                Pages = new GameObject[transform.childCount];
-                for (int i = 0; i < Pages.Length; i++)
-                {
-                    Pages[i] = transform.GetChild(i).gameObject;
-                }
-            }
-
-            SkipTo(0);
-        }
 
         public virtual void Next()
         {
@@ -38,6 +25,15 @@ namespace WelbeVel
         public virtual void SkipTo(int index)
         {
             _currentPage = Mathf.Max(index, 0);
+
+            if (Pages == null || Pages.Length == 0)
+            {
+                Pages = new GameObject[transform.childCount];
+                for (int i = 0; i < Pages.Length; i++)
+                {
+                    Pages[i] = transform.GetChild(i).gameObject;
+                }
+            }
 
             for (int i = 0; i < Pages.Length; i++)
             {
