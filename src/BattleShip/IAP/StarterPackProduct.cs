@@ -32,7 +32,7 @@ namespace BattleShip.IAP
 
             // Saves before raising OnChanged, so listeners see amounts that are already stored.
             Account.Instance.Save();
-            Account.Instance.OnChanged.Invoke();
+            Account.Instance.AccountChanged();
         }
     }
 }

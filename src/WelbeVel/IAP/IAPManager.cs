@@ -176,7 +176,7 @@ namespace WelbeVel.IAP
             int index = Array.FindIndex(IAPProductsData.IAPProducts, p => p.ID == productId);
             if (index < 0)
             {
-                FailPurchaseProduct("ProcessPurchase: FAIL. Unrecognized product name: " + index);
+                FailPurchaseProduct("ProcessPurchase: FAIL. Unrecognized product name: " + productId);
                 return;
             }
 

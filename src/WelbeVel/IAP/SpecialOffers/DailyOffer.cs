@@ -97,7 +97,7 @@ namespace WelbeVel.IAP.SpecialOffers
 				currentProductIndex = -1;
 				return;
 			}
-			if(currentProductIndex < 0 || currentProductIndex > Offers.Count)
+			if(currentProductIndex < 0 || currentProductIndex >= Offers.Count)
 			{
 				state.SetState(State.FindNextSuitableDaily);
 			}
