@@ -20,6 +20,9 @@ public class ShopTests : TestHost
 {
     Text boxTitle, boxText;
 
+    // The boot scene's Initialization opens the secure prefs before any menu runs.
+    public ShopTests() { ZPlayerPrefs.Initialize("YOUR_PREFS_PASSWORD", "YOUR_PREFS_SALT"); }
+
     internal static T Make<T>(string name, Action<T> setup = null) where T : Component
     {
         var go = new GameObject(name);
@@ -30,7 +33,7 @@ public class ShopTests : TestHost
         return c;
     }
 
-    static T Child<T>(GameObject parent, string name) where T : Component
+    internal static T Child<T>(GameObject parent, string name) where T : Component
     {
         var go = new GameObject(name);
         go.transform.SetParent(parent.transform);
