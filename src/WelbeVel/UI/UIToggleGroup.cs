@@ -100,6 +100,7 @@ namespace WelbeVel.UI
             {
                 if (UIButton == null)
                     continue;
+                UIButton.SetButtonState(buttonState, value);
             }
         }
 
@@ -115,6 +116,7 @@ namespace WelbeVel.UI
                 UIButton button = UIButtons[i];
                 if (button == null)
                     continue;
+                button.SetButtonState(ButtonActiveState, (i == index) != InvertButtonActiveState);
             }
 
             if (index >= 0 && index < UIButtons.Length)

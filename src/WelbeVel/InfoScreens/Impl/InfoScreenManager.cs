@@ -21,10 +21,10 @@ namespace WelbeVel.InfoScreens.Impl {
         protected bool _isShowing               = false;
 
         protected virtual void Awake() {
-            // A second manager destroys its object, yet the instance is still overwritten with it
-            // below.
+            // A second manager destroys its object and leaves the instance as it is.
             if( _instance != null ) {
                 Destroy( gameObject );
+                return;
             }
 
             _instance               = this;

@@ -1,0 +1,225 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using WelbeVel.InfoScreens.Impl;
+using WelbeVel.UI;
+using Xunit;
+
+public class MenusTests : TestHost
+{
+    static GameObject Inactive(string name)
+    {
+        var go = new GameObject(name, typeof(RectTransform));
+        go.SetActive(false);
+        return go;
+    }
+
+    static T Make<T>(string name) where T : Component
+    {
+        var go = Inactive(name);
+        var c = go.AddComponent<T>();
+        go.SetActive(true);
+        return c;
+    }
+
+    static void SetField(object target, string name, object value)
+    {
+        target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
+    }
+
+    static void Click(UIButton button)
+    {
+        button.OnPointerClick(new PointerEventData());
+    }
+
+    [Fact]
+    public void TabButtonsSwitchMenusPagesAndSelection()
+    {
+        var buttons = new[] { Make<UIButton>("bt0"), Make<UIButton>("bt1"), Make<UIButton>("bt2") };
+        var next = Make<UIButton>("next");
+        var prev = Make<UIButton>("prev");
+        var menus = new[] { "Armor", "Guns", "Speed" }.Select(n => new GameObject(n, typeof(RectTransform)).GetComponent<RectTransform>()).ToArray();
+        var page = Make<Text>("page");
+
+        var go = Inactive("switch");
+        var menu = go.AddComponent<UISwitchMenu>();
+        menu.UIButtons = buttons;
+        menu.NextButton = next;
+        menu.PreviousButton = prev;
+        menu.CanLoop = false;
+        menu.Menus = menus;
+        menu.PageExpressions = new[] { new PageExpressionInfo { PageText = page, PageExpression = "{Current}/{Total} {CurrentName}" } };
+        var indices = new List<int>();
+        menu.OnIndexChanged.AddListener(indices.Add);
+        go.SetActive(true);
+
+        Assert.Equal(new[] { true, false, false }, menus.Select(m => m.gameObject.activeSelf));
+        Assert.Equal("1/3 Armor", page.text);
+        Assert.False(prev.Interactable);
+        Assert.True(buttons[0].Selected);
+
+        Click(buttons[1]);
+        Assert.Equal(new[] { false, true, false }, menus.Select(m => m.gameObject.activeSelf));
+        Assert.Equal(new[] { 0, 1 }, indices);
+        Assert.Equal("2/3 Guns", page.text);
+        Assert.Equal(new[] { false, true, false }, buttons.Select(b => b.Selected));
+        Assert.True(prev.Interactable);
+
+        Click(next);
+        Assert.Equal("3/3 Speed", page.text);
+        Assert.False(next.Interactable);
+        Assert.True(buttons[2].Selected);
+
+        // GoldMineManager: two tabs over two buttons.
+        var btMine = Make<UIButton>("btMine");
+        var btReward = Make<UIButton>("btReward");
+        var tabMine = new GameObject("tabMine");
+        var tabReward = new GameObject("tabReward");
+        var mineGo = Inactive("mine");
+        var mine = mineGo.AddComponent<GoldMineManager>();
+        SetField(mine, "btMine", btMine);
+        SetField(mine, "btReward", btReward);
+        SetField(mine, "tabMine", tabMine);
+        SetField(mine, "tabReward", tabReward);
+        mineGo.SetActive(true);
+        Assert.True(tabMine.activeSelf && !tabReward.activeSelf);
+        Click(btReward);
+        Assert.True(!tabMine.activeSelf && tabReward.activeSelf);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void InverseActiveStateMarksEveryButtonButTheChosenOne()
+    {
+        var buttons = new[] { Make<UIButton>("bt0"), Make<UIButton>("bt1"), Make<UIButton>("bt2") };
+        var go = Inactive("group");
+        var group = go.AddComponent<UIToggleGroup>();
+        group.UIButtons = buttons;
+        group.ButtonActiveState = ButtonState.DisableButton;
+        group.InvertButtonActiveState = true;
+        go.SetActive(true);
+
+        Click(buttons[2]);
+        Assert.Equal(new[] { true, true, false }, buttons.Select(b => b.Interactable));
+
+        group.SetButtonStateToAll(ButtonState.HideButton, false);
+        Assert.All(buttons, b => Assert.False(b.gameObject.activeSelf));
+    }
+
+    [Fact]
+    public void ManagerTogglesTheRegisteredOverlayAndASecondManagerYields()
+    {
+        var manager = Make<InfoScreenManager>("manager");
+        var second = Make<InfoScreenManager>("manager2");
+        var screenGo = Inactive("screen");
+        var screen = screenGo.AddComponent<InfoScreen>();
+        var overlayGo = Inactive("overlay");
+        overlayGo.AddComponent<InfoOverlay>().Screen = screen;
+        overlayGo.SetActive(true);
+
+        Assert.Same(manager, InfoScreenManager.Instance);
+        EngineLoop.Step(0.02f);
+        Assert.True(second == null);
+        Assert.Same(manager, InfoScreenManager.Instance);
+        EngineLoop.Step(0.02f);
+
+        var seen = new List<bool>();
+        for (int i = 0; i < 3; i++)
+        {
+            InfoScreenManager.Instance.Toggle();
+            seen.Add(screenGo.activeSelf);
+        }
+        Assert.Equal(new[] { true, false, true }, seen);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void MultipleScreensStayInBoundsAndHideTogether()
+    {
+        var manager = Make<InfoScreenManager>("manager");
+        var overlay = Inactive("overlayScreen").AddComponent<InfoScreen>();
+        var screens = new[] { "s0", "s1", "s2" }.Select(n => Inactive(n).AddComponent<InfoScreen>()).ToArray();
+        var go = Inactive("multi");
+        var multi = go.AddComponent<InfoOverlayMultipleScreens>();
+        multi.OverlayScreen = overlay;
+        multi.Screens = screens;
+        go.SetActive(true);
+
+        EngineLoop.RunFor(0.4f, 0.1f);
+        manager.Show();
+        Assert.False(overlay.IsShowing);
+        EngineLoop.RunFor(0.2f, 0.1f);
+        manager.Show();
+        Assert.True(overlay.gameObject.activeSelf && screens[0].gameObject.activeSelf);
+
+        for (int i = 0; i < 3; i++) multi.Next();
+        Assert.Equal(new[] { false, false, true }, screens.Select(s => s.gameObject.activeSelf));
+        multi.Prev();
+        Assert.Equal(new[] { false, true, false }, screens.Select(s => s.gameObject.activeSelf));
+
+        manager.Hide();
+        Assert.False(screens[1].gameObject.activeSelf);
+        Assert.False(overlay.gameObject.activeSelf);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void SliderSnapsOnReleaseWithOneCallback()
+    {
+        var go = Inactive("slider");
+        var slider = go.AddComponent<UISlider>();
+        slider.maxValue = 5f;
+        var values = new List<float>();
+        slider.onValueChanged.AddListener(values.Add);
+        go.SetActive(true);
+
+        slider.OnDrag(new PointerEventData { position = new Vector2(2f, 0f) });
+        Assert.Equal(2.6f, slider.value, 3);
+        Assert.Empty(values);
+
+        slider.OnEndDrag(new PointerEventData());
+        Assert.Equal(3f, slider.value);
+        Assert.Equal(new[] { 3f }, values);
+    }
+
+    [Fact]
+    public void DraggableFollowsThePointerUntilReleasedAndLandsOnADroppable()
+    {
+        var drag = Make<UIDraggable>("drag");
+        drag.transform.position = new Vector3(80, 90, 0);
+        var pointer = new PointerEventData { position = new Vector2(100, 100) };
+        drag.OnPointerDown(pointer);
+
+        pointer.position = new Vector2(300, 200);
+        EngineLoop.Step(0.02f);
+        Assert.Equal(new Vector3(280, 190, 0), drag.transform.position);
+
+        drag.OnPointerUp(pointer);
+        EngineLoop.Step(0.02f);
+        pointer.position = new Vector2(500, 500);
+        EngineLoop.Step(0.02f);
+        Assert.Equal(new Vector3(280, 190, 0), drag.transform.position);
+
+        var drop = Make<UIDroppable>("drop");
+        drop.OnTriggerEnter2D(drag.myColl);
+        Assert.Same(drag, drop.curDragable);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void NonInteractableButtonRunsNoClickListener()
+    {
+        var button = Make<UIButton>("button");
+        int clicks = 0;
+        button.onClick.AddListener(() => clicks++);
+        button.Interactable = false;
+        Click(button);
+        Assert.Equal(0, clicks);
+        button.Interactable = true;
+        Click(button);
+        Assert.Equal(1, clicks);
+    }
+}
