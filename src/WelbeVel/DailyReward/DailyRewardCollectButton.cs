@@ -239,8 +239,7 @@ namespace WelbeVel.DailyReward
             {
                 if(image != null)
                 {
-                    // Reads icon.name, so a null icon throws here when any Icons entry is set.
-                    Debug.Log("logo name: " + icon.name);
+                    Debug.Log("logo name: " + (icon != null ? icon.name : "none"));
                     image.sprite = icon;
                 }
             }

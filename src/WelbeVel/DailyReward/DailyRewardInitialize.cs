@@ -43,12 +43,11 @@ namespace WelbeVel.DailyReward
             {
                 if(DailyRewardsUI.CheckRewardsState() == true)
                 {
-                    // The flag is set before the delay runs, so another Awake within that second
+                    // The flag is set before the delay runs, so another Awake during the delay
                     // cannot schedule a second open.
                     _showOnlyOnes = true;
-                    // The delay is hard coded to 1 second, so the DelayTime field has no effect on
-                    // it. It runs on unscaled time.
-                    _openMenuDelay = DOVirtual.DelayedCall(1, () =>
+                    // The delay runs DelayTime seconds of unscaled time.
+                    _openMenuDelay = DOVirtual.DelayedCall(DelayTime, () =>
                      {
                          if (MenuManager.Instance != null)
                          {

@@ -111,10 +111,7 @@ namespace WelbeVel.DailyReward
                     Reward reward = Rewards[i];
                     button.SetName(reward.Name);
                     button.SetItemAmountText(reward.Amount.ToString());
-                    if (reward.Icon != null)
-                    {
-                        button.SetIcon(reward.Icon);
-                    }
+                    button.SetIcon(reward.Icon);
                 }
 
                 button.OnClick = () => Collect(index);
