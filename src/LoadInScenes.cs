@@ -14,7 +14,10 @@ using WelbeVel.LoadingScreen;
 /// </summary>
 public class LoadInScenes : Singleton<LoadInScenes>
 {
-    private const string MENU_SCENE = "GUI";
+    /// <summary>
+    /// The menu is the build scene the start-up scene opens.
+    /// </summary>
+    private const int MENU_SCENE_INDEX = Initialization.DEFAULT_SCENE_INDEX;
     private const string ESSENTIALS_SCENE = "Essentials";
     private const string VICTORY_SCENE = "VictoryAnimation";
     private const string DEFEAT_SCENE = "DefeatAnimation";
@@ -191,7 +194,9 @@ public class LoadInScenes : Singleton<LoadInScenes>
     private void EventManager_OnLoadMenu()
     {
         isDailyMission = false;
-        LoadScenes(MENU_SCENE);
+        BeginLoading();
+        _loading.Add(SceneManager.LoadSceneAsync(MENU_SCENE_INDEX, LoadSceneMode.Single));
+        StartCoroutine(WaitForScenes());
     }
 
     private void EventManager_OnLoadNextMission()
@@ -287,6 +292,20 @@ public class LoadInScenes : Singleton<LoadInScenes>
     /// </summary>
     protected void LoadScenes(params string[] scenes)
     {
+        BeginLoading();
+        for (int i = 0; i < scenes.Length; i++)
+        {
+            _loading.Add(SceneManager.LoadSceneAsync(scenes[i], i == 0 ? LoadSceneMode.Single : LoadSceneMode.Additive));
+        }
+
+        StartCoroutine(WaitForScenes());
+    }
+
+    /// <summary>
+    /// Shows the loading screen (a fake load when an ad may show) and drops the running load.
+    /// </summary>
+    private void BeginLoading()
+    {
         // A paused result screen must not keep the next scenes paused.
         Time.timeScale = 1f;
         CanStartGame = false;
@@ -302,14 +321,8 @@ public class LoadInScenes : Singleton<LoadInScenes>
         }
         ShowAdvertisement = true;
 
-        _loading.Clear();
-        for (int i = 0; i < scenes.Length; i++)
-        {
-            _loading.Add(SceneManager.LoadSceneAsync(scenes[i], i == 0 ? LoadSceneMode.Single : LoadSceneMode.Additive));
-        }
-
         StopAllCoroutines();
-        StartCoroutine(WaitForScenes());
+        _loading.Clear();
     }
 
     private IEnumerator WaitForScenes()
