@@ -464,7 +464,7 @@ public class DailyMissionsHandler : MonoBehaviour
 
     /// <summary>
     /// Daily reset draws new indexes with one redraw on a clash and hides all hints. It stores and
-    /// reloads the next midnight, restores 3 rerolls and hides the reroll buttons.
+    /// reloads the next midnight, restores 3 rerolls and shows the reroll buttons.
     /// </summary>
     public void RefreshDay()
     {
@@ -495,7 +495,7 @@ public class DailyMissionsHandler : MonoBehaviour
         }
         for (int i = 0; i < rerollObj.Length; i++)
         {
-            rerollObj[i].SetActive(false);
+            rerollObj[i].SetActive(true);
         }
     }
 }
