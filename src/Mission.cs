@@ -237,6 +237,8 @@ public class Mission : MonoBehaviour {
 
 	private void OnObjectiveFail()
 	{
+		if (!active)
+			return;
 		Objectives[CurrentObjectiveIndex].ObjectiveSuccess -= OnObjectiveSuccess;
 		Objectives[CurrentObjectiveIndex].ObjectiveFail -= OnObjectiveFail;
 		Debug.Log("MISSION FAIL");

@@ -144,8 +144,7 @@ public class MissionDescriptions : MonoBehaviour
         // item must be a valid index into episodeTitlesData or this throws.
         DescriptionComponents.episodeTitle.text = this.episodeTitlesData[item];
 
-		// Each campaign opens on its first mission number; campaigns beyond five leave the last
-		// mission shown.
+		// Each campaign opens on its first mission number, as LevelManager sets it.
 		switch (item+1)
 		{
 			case 1:
@@ -155,13 +154,19 @@ public class MissionDescriptions : MonoBehaviour
 				EventManager_SetMission(4);
 				break;
 			case 3:
-				EventManager_SetMission(9);
+				EventManager_SetMission(11);
 				break;
 			case 4:
-				EventManager_SetMission(14);
+				EventManager_SetMission(18);
 				break;
 			case 5:
-                EventManager_SetMission(19);
+                EventManager_SetMission(25);
+				break;
+			case 6:
+				EventManager_SetMission(29);
+				break;
+			case 7:
+				EventManager_SetMission(35);
 				break;
 		}
 	}

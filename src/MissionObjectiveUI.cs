@@ -178,24 +178,15 @@ public class MissionObjectiveUI : MonoBehaviour
     }
 
     /// <summary>
-    /// Rewrites each line as prefix plus suffix; both lists need at least amount entries or the
-    /// indexing throws.
+    /// Rewrites each line as prefix plus suffix; a missing prefix or suffix reads as empty.
     /// </summary>
     private void OnConditionUpdated(int index)
     {
         Objective objective = objectives[index];
-        if (_mission != null)
-        {
-            ObjectiveConditionData objectiveConditionData = _mission.CurrentMissionObjective.ObjectiveConditionData[index];
-        }
-        else
-        {
-            ObjectiveConditionData objectiveConditionData2 = _specialMission.CurrentMissionObjective.ObjectiveConditionData[index];
-        }
         List<string> suffix = objective.condition.GetSuffix();
         for (int i = 0; i < objective.amount; i++)
         {
-            objective.texts[i].text = objective.prefix[i] + suffix[i];
+            objective.texts[i].text = (i < objective.prefix.Count ? objective.prefix[i] : string.Empty) + (i < suffix.Count ? suffix[i] : string.Empty);
         }
     }
 

@@ -137,9 +137,8 @@ public class SpawnerObjective : MonoBehaviour
         {
             GetTargetPlayer();
         }
-        // The zero-weight clause is also true before anything has spawned, so with kill completion
-        // on this can fire in the opening delay.
-        if ((currentWeight == 0 && CompleteObjectiveOnKillsMade) || (CompleteObjectiveOnKillsMade && killCount == CompleteObjectiveKillAmount))
+        // The zero-weight clause counts only once something has spawned and every spawn is gone.
+        if ((currentWeight == 0 && HasSpawnedAmount > 0 && CompleteObjectiveOnKillsMade) || (CompleteObjectiveOnKillsMade && killCount == CompleteObjectiveKillAmount))
         {
             OnObjectiveComplete();
         }

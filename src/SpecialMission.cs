@@ -278,6 +278,8 @@ public class SpecialMission : MonoBehaviour
     /// </summary>
     void OnObjectiveFail()
     {
+        if (!active)
+            return;
         // Remove all events from the current objective
         Objectives[CurrentObjectiveIndex].ObjectiveSuccess -= OnObjectiveSuccess;
         Objectives[CurrentObjectiveIndex].ObjectiveFail -= OnObjectiveFail;
