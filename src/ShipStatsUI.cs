@@ -140,12 +140,12 @@ public class ShipStatsUI : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Relies on _currentStats from the last UpdateSlider.
+	/// Uses _currentStats from the last UpdateSlider; before the first one there is nothing to show.
 	/// </summary>
 	protected void SetCaptainSlider() {
 		if (GarageMenu.CurrentItem != null) {
 			PlayerShipData playerShipData = GarageMenu.CurrentItem.PlayerShipData;
-			if (playerShipData != null) {
+			if (playerShipData != null && _currentStats != null) {
 				float value = GetUpgradeLevel(playerShipData.GetUpgradeLevel(SlotType, true),
 					playerShipData.GetUpgradeLevel(SlotType, false), _currentStats.GetUpgrade(SlotType).Level);
 				float commanderLevel = GetcommanderLevel();

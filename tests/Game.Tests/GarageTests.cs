@@ -1,0 +1,304 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using BattleShip.IAP;
+using UnityEngine;
+using UnityEngine.UI;
+using WelbeVel.Garage;
+using WelbeVel.IAP;
+using WelbeVel.IAP.Products;
+using WelbeVel.Serialize;
+using WelbeVel.UI;
+using Xunit;
+
+/// <summary>
+/// The garage scene as the editor holds it: catalogue, account, IAP products, menus, one
+/// GaragePlayer per ship and the "Shop" GarageMenu. Prefabs sit under an inactive holder.
+/// </summary>
+public class GarageScene
+{
+    public readonly GameObject Assets = new GameObject("Assets");
+    public Database Db;
+    public Account Account;
+    public MenuManager Menus;
+    public GarageMenu Menu;
+    public List<GaragePlayer> Players = new List<GaragePlayer>();
+    public GameObject FlagPrefab;
+
+    public GarageScene()
+    {
+        ZPlayerPrefs.Initialize("pw", "salt");
+        Assets.SetActive(false);
+        Db = Add<Database>("Database");
+        Account = Add<Account>("Account", a => a.ShopMenu = "ShopMenu");
+        Menus = Add<MenuManager>("Menus");
+        Add<WelbeVel.Audio.AudioManager>("Audio");
+    }
+
+    public static T Add<T>(string name, Action<T> setup = null) where T : Component
+    {
+        var go = new GameObject(name, typeof(RectTransform));
+        go.SetActive(false);
+        T c = go.AddComponent<T>();
+        setup?.Invoke(c);
+        go.SetActive(true);
+        return c;
+    }
+
+    public static void SetField(object target, string field, object value)
+    {
+        for (var t = target.GetType(); t != null; t = t.BaseType)
+        {
+            var f = t.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.DeclaredOnly);
+            if (f != null) { f.SetValue(target, value); return; }
+        }
+        throw new MissingFieldException(field);
+    }
+
+    public static Sprite Sprite() { return UnityEngine.Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero); }
+
+    public static PlayerShipData Data(string name, string ui, bool locked, float armorMin, float armorMax)
+    {
+        var d = ScriptableObject.CreateInstance<PlayerShipData>();
+        d.name = name;
+        d.UIFriendlyName = ui;
+        d.UIFlag = Sprite();
+        d.Locked = locked;
+        d.ArmorLvlMin = armorMin;
+        d.ArmorLvlMax = armorMax;
+        return d;
+    }
+
+    public static void SaveStats(string shipId, bool unlocked, int armorLevel)
+    {
+        ShipStats stats = CharacterShip.CreateDefaultShipsStats(unlocked);
+        stats.GetUpgrade(UpgradeSlotType.Armor).Level = armorLevel;
+        SecurePlayerPrefs.SetString(shipId + "_Stats", stats.XmlSerializeToString());
+    }
+
+    /// <summary>A tank entry whose prefab has a hull (ShipInfo), a gun mount per slot and a flag spawner.</summary>
+    public GameObject Tank(string id, PlayerShipData data, params SlotType[] guns)
+    {
+        var root = Child(Assets.transform, id);
+        var obj = root.AddComponent<ShipObject>();
+        obj.ShipData = data;
+        var hull = Child(root.transform, "Hull");
+        var info = hull.AddComponent<ShipInfo>();
+        info.MeshRenderer = hull.AddComponent<MeshRenderer>();
+        info.MeshRenderer.sharedMaterial = new Material(Shader.Find("Hull"));
+        foreach (var slot in guns)
+        {
+            obj.GunSlots.Add(new GunSlot { SlotType = slot, Controllable = true, UpgradeGunNames = { "Gun" } });
+            Child(root.transform, slot.ToString());
+        }
+        if (FlagPrefab != null)
+        {
+            Child(root.transform, "FlagPole").AddComponent<FlagSpawner>().FlagPrefab = FlagPrefab;
+        }
+        Db.Tanks.Add(new Database.Tank { ID = id, Prefab = root });
+        return root;
+    }
+
+    public static GameObject Child(Transform parent, string name)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent, false);
+        return go;
+    }
+
+    public GaragePlayer Player(string id)
+    {
+        var p = Add<GaragePlayer>("Garage" + id);
+        p.SpawnShip(id);
+        return p;
+    }
+
+    /// <summary>One GaragePlayer per tank, then the "Shop" menu over them.</summary>
+    public void Garage()
+    {
+        foreach (var tank in Db.Tanks)
+            Players.Add(Player(tank.ID));
+        Menu = Add<GarageMenu>("Shop", m => { m.ID = "Shop"; m.Items.AddRange(Players); });
+    }
+
+    public RectTransform MenuRect(string name)
+    {
+        var go = new GameObject(name, typeof(RectTransform));
+        go.SetActive(false);
+        Menus.Menus.Add(new MenuInfo { Name = name, MenuRect = (RectTransform)go.transform });
+        return (RectTransform)go.transform;
+    }
+
+    public static ShipProduct Product(string id, string ship)
+    {
+        var p = ScriptableObject.CreateInstance<ShipProduct>();
+        p.ID = id;
+        p.ShipName = ship;
+        return p;
+    }
+
+    public void Iap(params IAPProduct[] products)
+    {
+        var info = ScriptableObject.CreateInstance<IAPInfo>();
+        info.IAPProducts = products;
+        Resources.Register("WelbeVel/" + IAPInfo.FileName, info);
+        Add<IAPManager>("IAP");
+    }
+
+    public static T Widget<T>(Action<T> setup) where T : Component { return Add(typeof(T).Name, setup); }
+    public static Text Text() { return Add<Text>("Text"); }
+    public static Image Image() { return Add<Image>("Image"); }
+}
+
+public class GarageTests : TestHost
+{
+    GarageScene scene;
+    PlayerShipData dataA, dataB;
+
+    void Build(int armorLevelA, float armorMaxA)
+    {
+        scene = new GarageScene();
+        var commander = ScriptableObject.CreateInstance<CommanderDataObject>();
+        commander.Armor = 2;
+        scene.Db.Commanders.Add(commander);
+
+        dataA = GarageScene.Data("Frigate_d2", "Frigate", false, 0.2f, armorMaxA);
+        dataA.HardCurrency = 30;
+        dataA.IAPId = "shipa";
+        dataB = GarageScene.Data("Cruiser", "Cruiser", true, 0.3f, 0.8f);
+        dataB.NoTurret = true;
+        dataB.IAPId = "shipb";
+        var gun = new GameObject("FrigateGun");
+        gun.transform.SetParent(scene.Assets.transform);
+        gun.AddComponent<Gun>();
+        scene.Db.Guns.Add(new Database.Gun { ID = "Frigate", Prefab = gun });
+        scene.Tank("ShipA", dataA, SlotType.MainGunsA1);
+        scene.Tank("ShipB", dataB);
+        GarageScene.SaveStats("ShipA", true, armorLevelA);
+
+        scene.Iap(GarageScene.Product("shipa", "ShipA"), GarageScene.Product("shipb", "ShipB"));
+        scene.Garage();
+    }
+
+    ShipStatsUI ArmorStats(RectTransform upgrades)
+    {
+        return GarageScene.Widget<ShipStatsUI>(s =>
+        {
+            s.SlotType = UpgradeSlotType.Armor;
+            s.Button = GarageScene.Add<UIButton>("Button");
+            s.Level = GarageScene.Text();
+            s.BarValue = GarageScene.Text();
+            s.Captain = GarageScene.Image();
+            s.LevelSliderCurrent = GarageScene.Image();
+            s.UpgradeMenu = upgrades.name;
+            s.GarageMenu = scene.Menu;
+        });
+    }
+
+    [Fact]
+    public void BrowseBuyAndSelectAShip()
+    {
+        Build(2, 0.7f);
+        var upgrades = scene.MenuRect("Upgrades");
+        var price = GarageScene.Widget<ItemPriceUI>(p => { p.Currency = CurrencyType.Gold; p.CurrencyText = GarageScene.Text(); p.GarageMenu = scene.Menu; });
+        var name = GarageScene.Widget<CurrentShipUI>(c => { c.NameTexts = new[] { GarageScene.Text() }; c.Flags = new[] { GarageScene.Image() }; });
+        var stats = ArmorStats(upgrades);
+        var tabs = GarageScene.Widget<UISwitchMenu>(m => m.UIButtons = new[] { GarageScene.Add<UIButton>("Turret"), GarageScene.Add<UIButton>("Skins") });
+        GarageScene.Widget<CostumizationButtonsUI>(c => { c.GarageMenu = scene.Menu; c.buttonMenu = tabs; });
+        var iap = GarageScene.Widget<IAPShopButton>(b => b.GarageMenu = scene.Menu);
+        EngineLoop.RunFor(0.6f, 0.1f);
+
+        // ShipA: the account's ship, unlocked, Armor level 2 plus a commander bonus of 2 * 5.
+        GaragePlayer shipA = scene.Players[0], shipB = scene.Players[1];
+        Assert.Same(shipA, scene.Menu.CurrentItem);
+        Assert.Equal("30", price.CurrencyText.text);
+        Assert.Equal("Frigate", name.NameTexts[0].text);
+        Assert.Same(dataA.UIFlag, name.Flags[0].sprite);
+        Assert.Equal("LVL\n<Size=30>2</size>", stats.Level.text);
+        Assert.Equal("50", stats.BarValue.text);
+        Assert.Equal(0.4f, stats.LevelSliderCurrent.fillAmount, 3);
+        Assert.Equal(0.5f, stats.Captain.fillAmount, 3);
+        // The "Frigate_d2" data takes the "Frigate" gun, locked in its display pose.
+        Assert.True(shipA.Fireables[0].Guns.Single().LockRotation);
+        stats.Button.OnPointerClick(null);
+        Assert.True(upgrades.gameObject.activeSelf);
+        scene.Menus.CloseMenu("Upgrades");
+
+        // ShipB: locked, no save, no turret.
+        scene.Menu.Next();
+        EngineLoop.RunFor(0.6f, 0.1f);
+        Assert.False(shipB.ShipStats.Unlocked);
+        Assert.Equal("LVL\n<Size=30>0</size>", stats.Level.text);
+        Assert.Equal("40", stats.BarValue.text);
+        Assert.Equal(0.3f, stats.LevelSliderCurrent.fillAmount, 3);
+        Assert.False(tabs.UIButtons[0].Interactable);
+        Assert.Equal(1, tabs.SelectedIndex);
+        Assert.Equal(0, scene.Account.CurrentShipIndex);
+        stats.Button.OnPointerClick(null);
+        Assert.False(upgrades.gameObject.activeSelf);
+
+        // A click only asks Java for the rewarded ad; the purchase comes back through BuyTank_CallBack.
+        iap.OnPointerClick(null);
+        Assert.Equal("ADShowAward(2)", string.Join(";", AndroidJavaObject.Calls.Select(c => c.Method + "(" + string.Join(",", c.Arguments) + ")")));
+        Assert.False(shipB.ShipStats.Unlocked);
+        iap.BuyTank_CallBack();
+        EngineLoop.RunFor(0.6f, 0.1f);
+        Assert.True(shipB.ShipStats.Unlocked);
+        Assert.Same(shipB, scene.Menu.CurrentItem);
+        Assert.Equal(1, scene.Account.CurrentShipIndex);
+        stats.Button.OnPointerClick(null);
+        Assert.True(upgrades.gameObject.activeSelf);
+        Assert.True(scene.Player("ShipB").ShipStats.Unlocked);
+
+        scene.Account.SaveShipIndex();
+        Assert.Equal(1, GarageScene.Add<Account>("NextRun").CurrentShipIndex);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void LateEnabledStatsWaitForAnItemAndStopAtHundred()
+    {
+        Build(5, 0.95f);
+        EngineLoop.Step(0.1f);
+        // Enabled after the garage has its item: nothing to draw until the next item change.
+        var stats = ArmorStats(scene.MenuRect("Upgrades"));
+        Assert.Equal("", stats.BarValue.text);
+        scene.Menu.SetItem(0);
+        EngineLoop.RunFor(0.6f, 0.1f);
+        Assert.Equal("100", stats.BarValue.text);
+        Assert.Equal(0.95f, stats.LevelSliderCurrent.fillAmount, 3);
+        Assert.Equal(1f, stats.Captain.fillAmount, 3);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void StatsFollowTheSaveAndDefaultToTheDataLock()
+    {
+        scene = new GarageScene();
+        scene.Tank("ShipA", GarageScene.Data("A", "A", false, 0f, 1f));
+        scene.Tank("ShipB", GarageScene.Data("B", "B", true, 0f, 1f));
+        var shipA = scene.Player("ShipA");
+        var shipB = scene.Player("ShipB");
+        Assert.True(shipA.ShipStats.Unlocked);
+        Assert.False(shipB.ShipStats.Unlocked);
+        Assert.Equal(4, shipA.ShipStats.Upgrades.Count);
+        Assert.All(shipA.ShipStats.Upgrades, u => Assert.Equal(0, u.Level));
+
+        int changed = 0;
+        shipA.OnShipStatsChanged += () => changed++;
+        shipA.ShipStats.GetUpgrade(UpgradeSlotType.Weapon).Level = 3;
+        shipA.ShipStats.SkinId = "Camo";
+        shipA.Save();
+        var again = scene.Player("ShipA");
+        Assert.Equal(3, again.ShipStats.GetUpgrade(UpgradeSlotType.PrimairyGun).Level);
+        Assert.Equal("Camo", again.ShipStats.SkinId);
+
+        // Stats written elsewhere (a purchase) are read again on ShipStatsChanged.
+        GarageScene.SaveStats("ShipB", true, 4);
+        shipB.ShipStatsChanged();
+        Assert.True(shipB.ShipStats.Unlocked);
+        Assert.Equal(4, shipB.ShipStats.GetUpgrade(UpgradeSlotType.Armor).Level);
+        Assert.Equal(1, changed);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+}
