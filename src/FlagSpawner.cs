@@ -8,7 +8,8 @@ public class FlagSpawner : MonoBehaviour
 
 	public void SpawnFlag()
 	{
-
+		if (flag == null && FlagPrefab != null)
+			flag = Instantiate(FlagPrefab, transform).GetComponentInChildren<Cloth>();
 	}
 
 	/// <summary>

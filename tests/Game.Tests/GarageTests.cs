@@ -71,8 +71,13 @@ public class GarageScene
 
     public static void SaveStats(string shipId, bool unlocked, int armorLevel)
     {
-        ShipStats stats = CharacterShip.CreateDefaultShipsStats(unlocked);
-        stats.GetUpgrade(UpgradeSlotType.Armor).Level = armorLevel;
+        SaveStats(shipId, s => { s.Unlocked = unlocked; s.GetUpgrade(UpgradeSlotType.Armor).Level = armorLevel; });
+    }
+
+    public static void SaveStats(string shipId, Action<ShipStats> edit)
+    {
+        ShipStats stats = CharacterShip.CreateDefaultShipsStats(true);
+        edit(stats);
         SecurePlayerPrefs.SetString(shipId + "_Stats", stats.XmlSerializeToString());
     }
 

@@ -58,9 +58,7 @@ namespace WelbeVel.Customization
                     Database.Flag flag = Singleton<Database>.Instance.Flags[arrayIndex];
 
                     bool unlocked = ItemUnlocked(flag.ID);
-                    // This compares a catalog index with _currentItemIndex, which holds a slot
-                    // index. They only match on the first page.
-                    bool selected = _currentItemIndex == arrayIndex;
+                    bool selected = _currentItemIndex == i;
                     bool equipped = flag.ID == SkinId(_garagePlayer.ShipStats.FlagId);
 
                     skinItem.SetIcon(flag.Icon);
@@ -145,10 +143,9 @@ namespace WelbeVel.Customization
 
         protected override int CalcMaxPages()
         {
-            // Integer division happens before CeilToInt, so the result is floor(count / slots).
-            // Example: 12 flags over 6 slots gives 2, which means three pages, the last one empty.
-            // 13 flags gives 2 as well.
-            return Mathf.CeilToInt(Singleton<Database>.Instance.Flags.Count / ListItems.Length);
+            // The last page index, (count - 1) / slots. Example: 12 flags over 6 slots gives 1,
+            // which means two pages, and 13 flags gives 2.
+            return Mathf.CeilToInt((Singleton<Database>.Instance.Flags.Count - 1) / ListItems.Length);
         }
     }
 }

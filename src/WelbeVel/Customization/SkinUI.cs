@@ -51,7 +51,7 @@ namespace WelbeVel.Customization
                     Skin skin = _playerShipData.Skins[arrayIndex];
 
                     bool unlocked = ItemUnlocked(skin.Id);
-                    bool selected = _currentItemIndex == arrayIndex;
+                    bool selected = _currentItemIndex == i;
                     bool equipped = skin.Id == SkinId(_garagePlayer.ShipStats.SkinId);
 
                     skinItem.SetIcon(skin.Sprite.Value);
@@ -134,9 +134,9 @@ namespace WelbeVel.Customization
         protected override int CalcMaxPages()
         {
             int totalSkins = (_playerShipData == null ? 0 : _playerShipData.Skins.Length);
-            // Integer division floors before CeilToInt. Example: 7 skins over 6 slots gives 1,
-            // which means two pages.
-            return Mathf.CeilToInt(totalSkins / ListItems.Length);
+            // The last page index, (count - 1) / slots. Example: 7 or 12 skins over 6 slots give
+            // 1, which means two pages.
+            return Mathf.CeilToInt((totalSkins - 1) / ListItems.Length);
         }
     }
 }

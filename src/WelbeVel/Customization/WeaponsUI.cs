@@ -49,7 +49,7 @@ namespace WelbeVel.Customization
                     SpecialGun specialGun = Singleton<Database>.Instance.SpecialGuns[arrayIndex];
 
                     bool unlocked = ItemUnlocked(specialGun.ID);
-                    bool selected = _currentItemIndex == arrayIndex;
+                    bool selected = _currentItemIndex == i;
                     bool equipped = (specialGun.ID == SkinId(_garagePlayer.ShipStats.SpecialGunId));
 
                     skinItem.SetCurrencyIcon (GetCurrencyIcon(specialGun.CurrencyType));
@@ -187,9 +187,9 @@ namespace WelbeVel.Customization
 
         protected override int CalcMaxPages()
         {
-            // Integer division floors before CeilToInt. This gives the last page index, matching
-            // the zero based rule in the base class.
-            return Mathf.CeilToInt(Singleton<Database>.Instance.SpecialGuns.Count / ListItems.Length);
+            // (count - 1) / slots gives the last page index, matching the zero based rule in the
+            // base class.
+            return Mathf.CeilToInt((Singleton<Database>.Instance.SpecialGuns.Count - 1) / ListItems.Length);
         }
 
         protected void KillTweans ()
