@@ -59,6 +59,24 @@ public class CharacterShip : Ship
 
     #endregion
 
+    #region Unity Lifecycle
+
+    /// <summary>
+    /// The player's ship moves here, on the inputs gathered since the last step. AI ships steer
+    /// from their own Update and the garage ship stands still.
+    /// </summary>
+    protected override void FixedUpdate()
+    {
+        base.FixedUpdate();
+
+        if (this is PlayerShip)
+        {
+            Navigation();
+        }
+    }
+
+    #endregion
+
     #region Spawning
 
     /// <summary>

@@ -1,6 +1,7 @@
 // The stand-in's frame driver (not a Unity type): a host (the example or a test) steps Unity's
-// player loop with a given delta time. Order per frame: FixedUpdate and physics, Start, Update,
-// coroutines, Invoke, LateUpdate, scene loading, end-of-frame coroutines, destruction.
+// player loop with a given delta time. Order per frame: Start, FixedUpdate and physics, Start (of
+// scripts new since), Update, coroutines, Invoke, LateUpdate, scene loading, end-of-frame
+// coroutines, destruction.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -71,6 +72,8 @@ namespace UnityEngine
                 Time.Advance(deltaTime);
                 if (Time.deltaTime > 0f)
                 {
+                    // A script's Start comes before its first FixedUpdate too.
+                    ForEachBehaviour(mb => { if (!mb.started) { mb.started = true; mb.CallMessage("Start"); } });
                     ForEachBehaviour(mb => mb.CallMessage("FixedUpdate"));
                     foreach (var step in physicsSteps.ToArray()) step(Time.deltaTime);
                     ResumeRoutines(r => r.waitingOn is WaitForFixedUpdate);
