@@ -106,12 +106,16 @@ public class FlamethrowerFire : MonoBehaviour
 			flameSounds[j].Play();
 		}
 
-		// The flame runs a fixed 10 seconds. Only particles are stopped here.
+		// The flame runs a fixed 10 seconds.
 		yield return new WaitForSeconds(FLAMETHROWER_DURATION);
 
 		for (int i = 0; i < flamethrowerEffects.Length; i++)
 		{
 			flamethrowerEffects[i].Stop();
+		}
+		for (int j = 0; j < flameSounds.Length; j++)
+		{
+			flameSounds[j].Stop();
 		}
 
 		flameActive = false;

@@ -30,6 +30,7 @@ public abstract class PlayerScene : TestHost
         assets = new GameObject("Assets");
         assets.SetActive(false);
         Physics.IgnoreLayerCollision(LayerMask.NameToLayer("Player"), LayerMask.NameToLayer("PlayerFire"));
+        Physics.IgnoreLayerCollision(LayerMask.NameToLayer("Player"), LayerMask.NameToLayer("SpecialPower"));
     }
 
     protected GameObject Asset(string name, params System.Type[] components)
@@ -64,10 +65,29 @@ public abstract class PlayerScene : TestHost
         return shell;
     }
 
-    // The flame the player's guns get (Player.OnGunSpawned adds FlamethrowerFire).
-    protected virtual GameObject Flame()
+    // The flame each player gun gets (Player.OnGunSpawned adds FlamethrowerFire): particles that
+    // burn what they touch, and a looping sound.
+    GameObject Flame()
     {
-        return Asset("Flame", typeof(AudioSource));
+        var flame = Asset("Flame", typeof(AudioSource));
+        var sound = flame.GetComponent<AudioSource>();
+        sound.clip = AudioClip.Create("Flame", 44100, 1, 44100, false);
+        sound.loop = true;
+        var particles = flame.AddComponent<ParticleSystem>();
+        var main = particles.main;
+        main.playOnAwake = false;
+        main.startLifetime = 0.1f;
+        var emission = particles.emission;
+        emission.rate = 20;
+        var collision = flame.AddComponent<FlamethrowerCollision>();
+        collision.ImpactEffectPrefab = Asset("FlameImpact", typeof(AudioSource));
+        collision.ImpactAudioClips = new[] { sound.clip };
+        return flame;
+    }
+
+    // Parts of the level that must hear the player register.
+    protected virtual void AddToScene()
+    {
     }
 
     // The level scene: account, database, pools, camera, HUD, input, a player spawner and, when
@@ -194,6 +214,8 @@ public abstract class PlayerScene : TestHost
             enemyShip.SpawnShip("T34");
         }
 
+        new GameObject("GameStats").AddComponent<GameStats>();
+        AddToScene();
         var spawner = new GameObject("PlayerSpawner");
         spawner.SetActive(false);
         spawner.AddComponent<PlayerSpawner>().PlayerPrefab = prefab;

@@ -1,0 +1,249 @@
+using System.Collections.Generic;
+using System.Linq;
+using BehaviorDesigner.Runtime;
+using BehaviorDesigner.Runtime.Tasks;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using WelbeVel.UI;
+using Xunit;
+
+// J16: power buttons spend a charge and fire an airstrike, the flamethrower, torpedoes or a repair.
+public class SpecialPowersTests : PlayerScene
+{
+    // The aircraft's weapon: records whom it was used on.
+    class TestFireLoad : MonoBehaviour, IFireLoad
+    {
+        public readonly List<Transform> Targets = new List<Transform>();
+        public bool IsFiring { get { return false; } }
+        public void Use(Transform target) { Targets.Add(target); }
+    }
+
+    AirstrikeSpawner airstrike;
+    GameObject aircraft;
+    SpecialPowers powers;
+    readonly List<SpecialType> used = new List<SpecialType>();
+
+    protected override void AddToScene()
+    {
+        var go = new GameObject("Airstrike");
+        go.SetActive(false);
+        airstrike = go.AddComponent<AirstrikeSpawner>();
+        aircraft = Asset("Aircraft");
+        aircraft.AddComponent<AirCraftController>();
+        aircraft.AddComponent<TestFireLoad>();
+        aircraft.AddComponent<BehaviorTree>().tasks = new List<Task>
+        {
+            new ReleaseTurn(), new AirCraftFire(), new Throttle { DistanceToDeAccelerate = 50 },
+        };
+        airstrike.AircraftPrefab = aircraft;
+        go.SetActive(true);
+    }
+
+    protected override void AddToPlayer(GameObject prefab)
+    {
+        var tube = Child(prefab, "Torpedo", Vector3.zero);
+        var gun = tube.AddComponent<Gun>();
+        gun.FirePositions = new[] { tube.transform };
+        var torpedo = prefab.AddComponent<SpecialFireable>();
+        torpedo.SpecialPowerType = SpecialType.Torpedo;
+        torpedo.ProjectileType = ProjectileType.FlakCannon;
+        torpedo.Guns.Add(gun);
+    }
+
+    // The HUD's power buttons, with the account's charges.
+    void Powers(params (SpecialType type, int amount)[] charges)
+    {
+        Scene(enemy: true);
+        foreach (var (type, amount) in charges)
+            Account.Instance.SpecialPowerAmounts[type] = amount;
+        var go = new GameObject("Powers");
+        go.SetActive(false);
+        var events = go.AddComponent<PowerUpsEvent>();
+        events.OnUse = new PowerUpsEvent.SpecialUnityEvent();
+        events.OnUse.AddListener(used.Add);
+        powers = go.AddComponent<SpecialPowers>();
+        foreach (var (type, _) in charges)
+            powers.Specials.Add(new SpecialPowers.Power
+            {
+                Type = type, Button = Ui<UIButton>(type + "Button", Vector3.zero), Label = Ui<Text>(type + "Label", Vector3.zero),
+            });
+        go.SetActive(true);
+        EngineLoop.Step(Dt);
+    }
+
+    SpecialPowers.Power Click(SpecialType type)
+    {
+        var power = powers.Specials.Find(p => p.Type == type);
+        power.Button.OnPointerClick(new PointerEventData());
+        return power;
+    }
+
+    static void RunUntil(float time)
+    {
+        EngineLoop.RunFor(time - Time.time, Dt);
+    }
+
+    GameObject[] Aircraft()
+    {
+        return Object.FindObjectsOfType<AirCraftController>().Select(a => a.gameObject).ToArray();
+    }
+
+    [Fact]
+    public void AirstrikeSendsAnAircraftAtTheTargetAndRefundsWithinTheCooldown()
+    {
+        Powers((SpecialType.Airstrike, 2));
+        Camera.main.transform.position = new Vector3(0, 30, 0);
+        Transform enemy = enemyHealth.transform;
+        RunUntil(4);
+        EventManager.TargetChanged(enemy);
+        var power = Click(SpecialType.Airstrike);
+        Assert.Equal(1, Account.Instance.SpecialPowerAmounts[SpecialType.Airstrike]);
+        Assert.Equal("1", power.Label.text);
+        Assert.Equal(new[] { SpecialType.Airstrike }, used);
+        var plane = Assert.Single(Aircraft());
+        Assert.Equal(50f, plane.transform.position.y, 3);
+        Assert.Equal(-10f, plane.transform.position.z, 3);
+        Assert.InRange(plane.transform.position.x, -200f, 200f);
+        Assert.Equal(0f, plane.transform.eulerAngles.y, 3);
+        Assert.Same(enemy, ((SharedTransform)plane.GetComponent<BehaviorTree>().GetVariable("Target")).Value);
+
+        // Its tree heads forward, fires at the target and throttles up while far from it.
+        EngineLoop.Step(Dt);
+        Assert.Equal(enemy, plane.GetComponent<TestFireLoad>().Targets.Last());
+        Assert.Equal(0.7f, plane.GetComponent<AirCraftController>().Throttle, 4);
+
+        RunUntil(5);
+        Click(SpecialType.Airstrike);
+        Assert.Equal(1, Account.Instance.SpecialPowerAmounts[SpecialType.Airstrike]);
+        Assert.Equal("1", power.Label.text);
+        Assert.Single(Aircraft());
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void AirstrikeRefundsRightAfterTheSpawnerStartsAndAtADeadTarget()
+    {
+        Powers((SpecialType.Airstrike, 1));
+        EventManager.TargetChanged(enemyHealth.transform);
+        RunUntil(1);
+        Click(SpecialType.Airstrike);
+        Assert.Equal(1, Account.Instance.SpecialPowerAmounts[SpecialType.Airstrike]);
+
+        RunUntil(4);
+        enemyHealth.Damage(1000);
+        EventManager.TargetChanged(enemyHealth.transform);
+        Click(SpecialType.Airstrike);
+        Assert.Equal(1, Account.Instance.SpecialPowerAmounts[SpecialType.Airstrike]);
+        Assert.Empty(Aircraft());
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void ThrottleSlowsTheAircraftOnceItIsNearItsTarget()
+    {
+        Powers();
+        var plane = Object.Instantiate(aircraft);
+        var target = new GameObject("Target").transform;
+        target.position = new Vector3(0, 0, 100);
+        ((SharedTransform)plane.GetComponent<BehaviorTree>().GetVariable("Target")).Value = target;
+        var craft = plane.GetComponent<AirCraftController>();
+
+        EngineLoop.Step(Dt);
+        Assert.Equal(0.7f, craft.Throttle, 4);
+        target.position = plane.transform.position + new Vector3(0, 0, 49);
+        EngineLoop.Step(Dt);
+        Assert.Equal(0.5f, craft.Throttle, 4);
+    }
+
+    [Fact]
+    public void FlamethrowerBurnsTenSecondsAndAUseWhileBurningIsGivenBack()
+    {
+        Powers((SpecialType.Flamethrower, 2));
+        var flame = player.GetComponentInChildren<FlamethrowerCollision>();
+        var particles = flame.GetComponent<ParticleSystem>();
+        var sound = flame.GetComponent<AudioSource>();
+
+        Click(SpecialType.Flamethrower);
+        Assert.Equal(1, Account.Instance.SpecialPowerAmounts[SpecialType.Flamethrower]);
+        Assert.True(particles.isPlaying);
+        Assert.True(sound.isPlaying);
+        float start = Time.time;
+
+        RunUntil(3);
+        Click(SpecialType.Flamethrower);
+        Assert.Equal(1, Account.Instance.SpecialPowerAmounts[SpecialType.Flamethrower]);
+
+        // 105 per second (3 x primary damage 35), for 1/20 s after the hit.
+        var target = enemyHealth.gameObject;
+        particles.Collide(target, new ParticleCollisionEvent(target.transform.position, Vector3.up, Vector3.zero, target.GetComponent<Collider>()));
+        EngineLoop.Run(5, Dt);
+        Assert.Equal(300f - 105f * 2 * Dt, enemyHealth.CurrentHealth, 3);
+
+        RunUntil(start + 9.9f);
+        Assert.True(particles.isPlaying);
+        Assert.True(sound.isPlaying);
+        RunUntil(start + 10.3f);
+        Assert.True(particles.isStopped);
+        Assert.False(sound.isPlaying);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void TorpedoesLeaveLeftAheadAndRightWithOneAndAHalfTimesTheMainDamage()
+    {
+        Powers((SpecialType.Torpedo, 1));
+        Click(SpecialType.Torpedo);
+        Assert.Equal(0, Account.Instance.SpecialPowerAmounts[SpecialType.Torpedo]);
+
+        var shells = ShellsOut();
+        Assert.Equal(3, shells.Count);
+        foreach (var aim in new[] { new Vector3(50, 0, 750), new Vector3(0, 0, 750), new Vector3(-50, 0, 750) })
+            Assert.Contains(shells, s => Vector3.Angle(s.transform.forward, aim) < 0.01f);
+        Assert.All(shells, s => Assert.Equal(LayerMask.NameToLayer("SpecialPower"), s.gameObject.layer));
+        Assert.All(shells, s => Assert.Equal(52.5f, s.damage, 3));
+        // Only PlayerFireable shots count towards the ad popup (Fireable.OnFireCommand).
+        Assert.Equal(5, PlayerFireable.fireCount);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void RepairHealsToStartHealthAndAnEmptyPowerDoesNothing()
+    {
+        Powers((SpecialType.Repair, 1), (SpecialType.Torpedo, 0));
+        var healths = new List<float>();
+        EventManager.OnPlayerHealthChanged += healths.Add;
+        health.StartHealth = 80;
+        health.SetHealth(30);
+
+        Click(SpecialType.Repair);
+        Assert.Equal(0, Account.Instance.SpecialPowerAmounts[SpecialType.Repair]);
+        Assert.Equal(80f, health.CurrentHealth);
+        Assert.Equal(1f, healths.Last());
+
+        used.Clear();
+        var torpedo = Click(SpecialType.Torpedo);
+        Assert.Empty(used);
+        Assert.Empty(ShellsOut());
+        Assert.Equal("0", torpedo.Label.text);
+        Assert.Equal(powers.EmptyColor, torpedo.Label.color);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void InstantKillTriggerDealsTheAirstrikeDamageToTheRootHealth()
+    {
+        Powers();
+        var bomb = new GameObject("Bomb", typeof(Rigidbody));
+        bomb.GetComponent<Rigidbody>().isKinematic = true;
+        bomb.AddComponent<SphereCollider>().isTrigger = true;
+        bomb.AddComponent<InstantKillTrigger>();
+        enemyHealth.StartHealth = 1000;
+        enemyHealth.ResetHealth();
+        EngineLoop.Step(Dt);
+
+        bomb.transform.position = enemyHealth.transform.position;
+        EngineLoop.Step(Dt);
+        Assert.Equal(400f, enemyHealth.CurrentHealth);
+    }
+}
