@@ -157,7 +157,7 @@ public class Fireable : MonoBehaviour {
 		if (ProjectileType == ProjectileType.None)
 			return;
 		
-		Attack(targetPosition, target, noSpread, !(this is PlayerFireable));
+		Attack(targetPosition, target, noSpread, this is EnemyFireable || this is GroundFireable);
 	}
 
 	public virtual void Attack(Vector3 targetPosition, Transform target = null, bool noSpread = false, bool isEnemy = false)

@@ -202,8 +202,8 @@ public class SpecialPowersTests : PlayerScene
             Assert.Contains(shells, s => Vector3.Angle(s.transform.forward, aim) < 0.01f);
         Assert.All(shells, s => Assert.Equal(LayerMask.NameToLayer("SpecialPower"), s.gameObject.layer));
         Assert.All(shells, s => Assert.Equal(52.5f, s.damage, 3));
-        // Only PlayerFireable shots count towards the ad popup (Fireable.OnFireCommand).
-        Assert.Equal(5, PlayerFireable.fireCount);
+        // The player's special shots count towards the ad popup; enemy and ground guns don't.
+        Assert.Equal(2, PlayerFireable.fireCount);
         Assert.Empty(EngineLoop.Exceptions);
     }
 
