@@ -57,17 +57,17 @@ public class Ship : MonoBehaviour
     #region Methods
 
     /// <summary>
-    /// Adds amount to Speed until ResetSpeed runs after time seconds. A pending earlier reset still
+    /// Adds amount to Speed until ResetSpeedIncrease runs after time seconds. A pending earlier reset still
     /// runs and clears any newer boost.
     /// </summary>
     protected void IncreaseSpeed(float amount, float time)
     {
         speedIncrease = amount;
 
-        Invoke("ResetSpeed", time);
+        Invoke("ResetSpeedIncrease", time);
     }
 
-    void ResetSpeed()
+    void ResetSpeedIncrease()
     {
         speedIncrease = 0;
     }
