@@ -110,7 +110,6 @@ public class EndlessTests : TestHost
 
     public EndlessTests()
     {
-        ZPlayerPrefs.Initialize("YOUR_PREFS_PASSWORD", "YOUR_PREFS_SALT");
         battle = new Battle();
     }
 

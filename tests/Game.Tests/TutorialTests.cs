@@ -22,7 +22,6 @@ public class TutorialTests : TestHost
 
     public TutorialTests()
     {
-        ZPlayerPrefs.Initialize("YOUR_PREFS_PASSWORD", "YOUR_PREFS_SALT");
         battle = new Battle();
     }
 
