@@ -44,7 +44,6 @@ public class BootTests : TestHost
     [Fact]
     public void SecureReadFallsBackToPlainPrefsAndCopiesTheValue()
     {
-        ZPlayerPrefs.Initialize("YOUR_PREFS_PASSWORD", "YOUR_PREFS_SALT");
         PlayerPrefs.SetInt("Legacy", 42);
         Assert.False(ZPlayerPrefs.HasKey("Legacy"));
 

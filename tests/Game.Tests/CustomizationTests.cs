@@ -32,14 +32,13 @@ public class CustomizationTests : TestHost
 
     SkinItem SlotPrefab()
     {
-        var go = new GameObject("Slot", typeof(RectTransform));
-        go.transform.SetParent(scene.Assets.transform, false);
+        var go = Child(scene.Assets.transform, "Slot", typeof(RectTransform));
         var item = go.AddComponent<SkinItem>();
         item.SkinImage = go.AddComponent<Image>();
-        item.EquipButton = GarageScene.Child(go.transform, "Equip").AddComponent<UIButton>();
-        item.PreviewButton = GarageScene.Child(go.transform, "Preview").AddComponent<UIButton>();
-        item.SelectedButton = GarageScene.Child(go.transform, "Selected").AddComponent<UIButton>();
-        item.SkinImageButton = GarageScene.Child(go.transform, "Icon").AddComponent<UIButton>();
+        item.EquipButton = Child(go.transform, "Equip").AddComponent<UIButton>();
+        item.PreviewButton = Child(go.transform, "Preview").AddComponent<UIButton>();
+        item.SelectedButton = Child(go.transform, "Selected").AddComponent<UIButton>();
+        item.SkinImageButton = Child(go.transform, "Icon").AddComponent<UIButton>();
         go.AddComponent<SlotProbe>();
         return item;
     }
@@ -47,15 +46,15 @@ public class CustomizationTests : TestHost
     T Shop<T>(Action<T> setup = null, int slots = 6) where T : CustomizationUI
     {
         var prefab = SlotPrefab();
-        return GarageScene.Widget<T>(ui =>
+        return MakeUi<T>(ui =>
         {
             ui.TotalItems = slots;
             ui.SpawnParent = new GameObject("Slots", typeof(RectTransform)).transform;
             ui.SkinItemPrefab = prefab;
-            ui.PageCountText = GarageScene.Text();
-            ui.NextButton = GarageScene.Add<UIButton>("Next");
-            ui.PreviewButton = GarageScene.Add<UIButton>("Prev");
-            ui.BuyButton = GarageScene.Add<UIButton>("Buy", b => b.Text = GarageScene.Text());
+            ui.PageCountText = MakeUi<Text>();
+            ui.NextButton = MakeUi<UIButton>("Next");
+            ui.PreviewButton = MakeUi<UIButton>("Prev");
+            ui.BuyButton = MakeUi<UIButton>("Buy", b => b.Text = MakeUi<Text>());
             setup?.Invoke(ui);
         });
     }
@@ -135,7 +134,7 @@ public class CustomizationTests : TestHost
     [Fact]
     public void FlagsPageSelectPreviewAndRefuseWithoutGold()
     {
-        var flagPrefab = GarageScene.Child(scene.Assets.transform, "Flag");
+        var flagPrefab = Child(scene.Assets.transform, "Flag");
         flagPrefab.AddComponent<SkinnedMeshRenderer>().sharedMaterial = new Material(Shader.Find("Cloth"));
         flagPrefab.AddComponent<Cloth>();
         flagPrefab.AddComponent<Flag>().Default = new Texture2D(1, 1);
@@ -179,7 +178,7 @@ public class CustomizationTests : TestHost
     [Fact]
     public void WeaponPreviewFillsWhilePausedThenBuyInCashAndRefuseWhenShort()
     {
-        var model = GarageScene.Child(scene.Assets.transform, "A1Model");
+        var model = Child(scene.Assets.transform, "A1Model");
         Resources.Register("Guns/SpecialA1", model);
         var a1 = Weapon("SpecialA1", 1000);
         a1.Duration = 10;
@@ -188,12 +187,12 @@ public class CustomizationTests : TestHost
         a1.Prefab.Path = "Guns/SpecialA1";
         scene.Db.SpecialGuns.AddRange(new[] { a1, Weapon("SpecialB1", 1000) });
         var box = scene.MenuRect("MessageBox");
-        scene.Menus.MessageBoxTitle = GarageScene.Text();
-        scene.Menus.MessageBoxText = GarageScene.Text();
+        scene.Menus.MessageBoxTitle = MakeUi<Text>();
+        scene.Menus.MessageBoxText = MakeUi<Text>();
         var ship = OneShip(GarageScene.Data("A", "A", false, 0f, 1f));
         scene.Account.SoftCurrency = 1500;
 
-        var ui = Shop<WeaponsUI>(w => { w.DurationText = GarageScene.Text(); w.CoolDown = GarageScene.Text(); w.Damage = GarageScene.Image(); }, 2);
+        var ui = Shop<WeaponsUI>(w => { w.DurationText = MakeUi<Text>(); w.CoolDown = MakeUi<Text>(); w.Damage = MakeUi<Image>(); }, 2);
         Assert.Equal("PAGE 1/1", ui.PageCountText.text);
         Time.timeScale = 0f;
         Click(Slot(ui, 0).PreviewButton);
@@ -242,7 +241,7 @@ public class CustomizationTests : TestHost
         GarageScene.SaveStats("ShipA", s => s.SpecialGunId = "SpecialA1");
         GarageScene.SaveStats("ShipC", s => s.SpecialGunId = "Gone");
         scene.Garage();
-        var ui = GarageScene.Widget<CurrentWeaponUI>(w => { w.Image = GarageScene.Image(); w.Glow = GarageScene.Image(); w.GarageMenu = scene.Menu; });
+        var ui = MakeUi<CurrentWeaponUI>(w => { w.Image = MakeUi<Image>(); w.Glow = MakeUi<Image>(); w.GarageMenu = scene.Menu; });
         EngineLoop.Step(0.1f);
         Assert.Same(a1, ui.Image.sprite);
 
@@ -269,14 +268,14 @@ public class CustomizationTests : TestHost
         locked.Locked = true;
         scene.Db.Commanders.AddRange(new[] { free, locked });
         var lockIcon = new GameObject("Lock");
-        GarageScene.Widget<CurrentCommanderUI>(c => c.LockedObject = lockIcon);
+        MakeUi<CurrentCommanderUI>(c => c.LockedObject = lockIcon);
         Assert.False(lockIcon.activeSelf);
 
         scene.Account.CurrentCommandorIndex = 1;
         Assert.True(lockIcon.activeSelf);
         scene.Account.UnlockCommandor(1);
         Assert.False(lockIcon.activeSelf);
-        Assert.True(GarageScene.Add<Account>("NextRun").ContainsCommandor(1));
+        Assert.True(MakeUi<Account>("NextRun").ContainsCommandor(1));
         Assert.Empty(EngineLoop.Exceptions);
     }
 }

@@ -90,15 +90,15 @@ public class DailyMissionsTests : TestHost
 
     static MissionBriefing Briefing(int missions)
     {
-        return FlowHost.Make<MissionBriefing>("Briefing", b =>
+        return Make<MissionBriefing>("Briefing", b =>
         {
-            FlowHost.SetField(b, "briefing", Enumerable.Range(1, missions).Select(i =>
+            SetField(b, "briefing", Enumerable.Range(1, missions).Select(i =>
             {
                 var d = ScriptableObject.CreateInstance<DialogueData>();
                 d.Dialogue.Dialogues.Add(new DialogueData.DialogueLine { Text = "brief " + i });
                 return d;
             }).ToList());
-            FlowHost.SetField(b, "missionData", Enumerable.Range(1, missions).Select(i =>
+            SetField(b, "missionData", Enumerable.Range(1, missions).Select(i =>
             {
                 var o = ScriptableObject.CreateInstance<MissionDataObjective>();
                 o.MissionName = "Operation " + i;
@@ -186,9 +186,9 @@ public class DailyMissionsTests : TestHost
         var ship = new GameObject("Ship");
         ship.SetActive(false);
         ship.AddComponent<ShipObject>().ShipData = ScriptableObject.CreateInstance<PlayerShipData>();
-        FlowHost.Make<Database>("Database", d => d.Tanks.Add(new Database.Tank { Prefab = ship }));
-        FlowHost.Make<GameStats>("Stats");
-        var victory = FlowHost.Make<MissionFinishUI>("Victory", ui =>
+        Make<Database>("Database", d => d.Tanks.Add(new Database.Tank { Prefab = ship }));
+        Make<GameStats>("Stats");
+        var victory = Make<MissionFinishUI>("Victory", ui =>
         {
             ui.FailType = MissionFinishUI.eFailType.Complete;
             ui.Difficultys = new[] { "Easy", "Normal", "Hard" }.Select(d => new MissionFinishUI.DifficultyInfo { Difficulty = d }).ToArray();

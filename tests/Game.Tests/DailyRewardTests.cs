@@ -19,17 +19,11 @@ public class DailyRewardTests : TestHost
 
     public DailyRewardTests()
     {
-        ZPlayerPrefs.Initialize("YOUR_PREFS_PASSWORD", "YOUR_PREFS_SALT");
         DailyRewardInitialize._showOnlyOnes = false;
         ProtectedTime.CurrentUTCTime = Day1;
     }
 
-    static GameObject Child(GameObject parent, string name)
-    {
-        var go = new GameObject(name, typeof(RectTransform));
-        go.transform.SetParent(parent.transform);
-        return go;
-    }
+    static GameObject Child(GameObject parent, string name) { return Child(parent.transform, name, typeof(RectTransform)); }
 
     static DailyRewardCollectButton Slot(GameObject parent)
     {

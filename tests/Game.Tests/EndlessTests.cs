@@ -4,12 +4,12 @@ using System.Reflection;
 using EVP;
 using UnityEngine;
 using UnityEngine.AI;
-using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using WelbeVel.Audio;
 using WelbeVel.UI;
 using Xunit;
+using static TestHost;
 
 // The parts every battle scene shares: account, database (player tank "US_Sherman" with one
 // controllable gun and armor 80, enemy tanks of 100 health worth 20 each) and the player prefab.
@@ -31,7 +31,7 @@ class Battle
         data.ArmorLvlMin = data.ArmorLvlMax = 0.75f;
         data.GunModifiers = new GunSlotTypeModifier[0];
         var model = Prefab("ShermanModel", typeof(ShipObject));
-        new GameObject("MainGunsA1").transform.SetParent(model.transform, false);
+        Child(model.transform, "MainGunsA1");
         var ship = model.GetComponent<ShipObject>();
         ship.ShipData = data;
         ship.GunSlots.Add(new GunSlot { SlotType = SlotType.MainGunsA1, Controllable = true });
@@ -57,43 +57,22 @@ class Battle
         return new Database.Tank { ID = type.ToString(), TankType = type, Prefab = model };
     }
 
-    public GameObject Prefab(string name, params Type[] components)
-    {
-        var go = new GameObject(name, components);
-        go.transform.SetParent(Assets, false);
-        return go;
-    }
-
-    public static T Make<T>(Action<T> set = null, Transform parent = null) where T : Component
-    {
-        var go = new GameObject(typeof(T).Name, typeof(RectTransform));
-        go.SetActive(false);
-        go.transform.SetParent(parent, false);
-        T c = go.AddComponent<T>();
-        set?.Invoke(c);
-        go.SetActive(true);
-        return c;
-    }
+    public GameObject Prefab(string name, params Type[] components) { return Child(Assets, name, components); }
 
     // What each battle scene holds besides its own objects: stats first (its kill handler runs
     // before the others), then audio, account and database.
     public void Essentials()
     {
-        Make<GameStats>();
-        Make<AudioManager>();
-        Make<Account>();
-        Make<Database>(d =>
+        MakeUi<GameStats>();
+        MakeUi<AudioManager>();
+        MakeUi<Account>();
+        MakeUi<Database>(d =>
         {
             d.Tanks.AddRange(Tanks);
             d.Commanders.Add(ScriptableObject.CreateInstance<CommanderDataObject>());
             d.Guns.Add(new Database.Gun { ID = "ShermanData", Prefab = Gun });
             d.Projectiles.Add(new Database.Projectile { Type = ProjectileType.FlakCannon, ProjectileData = ScriptableObject.CreateInstance<ProjectileData>() });
         });
-    }
-
-    public static void Click(Component button)
-    {
-        button.GetComponent<UIButton>().OnPointerClick(new PointerEventData());
     }
 }
 
@@ -120,24 +99,17 @@ public class EndlessTests : TestHost
         EventManager.OnWaveStart += wave => waveStarted = wave;
         spawns = new GameObject("Spawns").transform;
         foreach (var point in spawnPoints)
-        {
-            var spawn = new GameObject("Spawn").transform;
-            spawn.SetParent(spawns, false);
-            spawn.position = point;
-        }
+            Child(spawns, "Spawn").transform.position = point;
 
         var tank = battle.Prefab("EnemyTank", typeof(Rigidbody), typeof(VehicleController), typeof(EnemyHealth));
         tank.tag = "Enemy";
         tank.GetComponent<Rigidbody>().isKinematic = true;
         var ai = tank.AddComponent<EndlessAI>();
-        ai.FrontCollision = new GameObject("Front", typeof(BoxCollisionEvents)).GetComponent<BoxCollisionEvents>();
-        ai.BackCollision = new GameObject("Back", typeof(BoxCollisionEvents)).GetComponent<BoxCollisionEvents>();
-        ai.FrontCollision.transform.SetParent(tank.transform, false);
-        ai.BackCollision.transform.SetParent(tank.transform, false);
-        ai.Navigator = new GameObject("Agent").AddComponent<NavMeshAgent>();
-        ai.Navigator.transform.SetParent(tank.transform, false);
+        ai.FrontCollision = Child(tank.transform, "Front", typeof(BoxCollisionEvents)).GetComponent<BoxCollisionEvents>();
+        ai.BackCollision = Child(tank.transform, "Back", typeof(BoxCollisionEvents)).GetComponent<BoxCollisionEvents>();
+        ai.Navigator = Child(tank.transform, "Agent", typeof(NavMeshAgent)).GetComponent<NavMeshAgent>();
 
-        Battle.Make<EndlessManager>(m =>
+        MakeUi<EndlessManager>(m =>
         {
             m.Enemies = new[]
             {
@@ -153,14 +125,14 @@ public class EndlessTests : TestHost
             m.BossSpawnInterval = 2;
             m.EnemyTankPrefab = tank;
         });
-        Battle.Make<PlayerSpawner>(s => s.PlayerPrefab = battle.PlayerPrefab);
+        MakeUi<PlayerSpawner>(s => s.PlayerPrefab = battle.PlayerPrefab);
         player = GameObject.FindObjectOfType<Player>();
 
         clearBanner = new GameObject("WaveClear");
         failBanner = new GameObject("WaveFailed");
         clearBanner.SetActive(false);
         failBanner.SetActive(false);
-        events = Battle.Make<EndlessEventsHandler>(h =>
+        events = MakeUi<EndlessEventsHandler>(h =>
         {
             h.EnableOnWaveEnd = new[] { clearBanner };
             h.EnableOnWaveFailed = new[] { failBanner };
@@ -168,21 +140,21 @@ public class EndlessTests : TestHost
             h.DisableOnWaveFailedAnimationFinished = new GameObject[0];
         });
 
-        var menus = Battle.Make<MenuManager>();
+        var menus = MakeUi<MenuManager>();
         waveComplete = Menu(menus, "WaveComplete", MissionFinishUI.eFailType.Complete);
-        nextWave = Battle.Make<GamePlayButtonUI>(b => { b.gameObject.AddComponent<UIButton>(); b.Type = GamePlayButtonUI.ButtonType.NextWave; }, waveComplete.transform);
+        nextWave = MakeUi<GamePlayButtonUI>(b => { b.gameObject.AddComponent<UIButton>(); b.Type = GamePlayButtonUI.ButtonType.NextWave; }, waveComplete.transform);
         repair = Menu(menus, "EmergencyRepair", MissionFinishUI.eFailType.FailRepair);
         repair.RepairVideo = new GameObject("RepairVideo").AddComponent<UIButton>();
         repair.RepairPulse = new GameObject("RepairPulse");
         endOfEndless = Menu(menus, "EndofEndless", MissionFinishUI.eFailType.Fail);
-        var highscore = Battle.Make<LeaderboardHighscore>(h =>
+        var highscore = MakeUi<LeaderboardHighscore>(h =>
         {
             h.LeaderboardIDs = new[] { new LeaderboardHighscore.LeaderboardData { TankType = TankType.US_Sherman, LeaderBoardID = "endless" } };
             h.NotLoggedInState = new GameObject("NotLoggedIn");
             h.LoggedInState = new GameObject("LoggedIn");
-            h.WorldRank = Battle.Make<Text>();
-            h.SocialRank = Battle.Make<Text>();
-            h.TankName = Battle.Make<Text>();
+            h.WorldRank = MakeUi<Text>();
+            h.SocialRank = MakeUi<Text>();
+            h.TankName = MakeUi<Text>();
             h.PostScoreOnStart = true;
         }, endOfEndless.transform);
     }
@@ -203,7 +175,7 @@ public class EndlessTests : TestHost
     void Essentials()
     {
         battle.Essentials();
-        Battle.Make<LoadInScenes>();
+        MakeUi<LoadInScenes>();
         SceneManager.RegisterScene(3, "VictoryAnimation");
         SceneManager.RegisterScene(4, "DefeatAnimation");
     }
@@ -236,10 +208,10 @@ public class EndlessTests : TestHost
         SceneManager.RegisterScene(3, "VictoryAnimation");
         SceneManager.RegisterScene(4, "DefeatAnimation");
         SceneManager.RegisterScene(5, "Endless", () => EndlessScene(new Vector3(0, 0, 100)));
-        Battle.Make<LoadInScenes>();
-        var play = Battle.Make<PlayEndless>(p => p.gameObject.AddComponent<UIButton>());
+        MakeUi<LoadInScenes>();
+        var play = MakeUi<PlayEndless>(p => p.gameObject.AddComponent<UIButton>());
 
-        Battle.Click(play);
+        Click(play);
         EngineLoop.Run(10, 0.01f);
 
         Assert.Equal(1, waveStarted);
@@ -283,7 +255,7 @@ public class EndlessTests : TestHost
         ClearWaveOne();
         player.transform.position = new Vector3(30, 0, 30);
 
-        Battle.Click(nextWave);
+        Click(nextWave);
 
         Assert.Equal(1, Time.timeScale);
         Assert.False(waveComplete.gameObject.activeSelf);
@@ -313,7 +285,7 @@ public class EndlessTests : TestHost
         ClearWaveOne();
         var account = Account.Instance;
         (int soft, int hard) = (account.SoftCurrency, account.HardCurrency);
-        Battle.Click(nextWave);
+        Click(nextWave);
         EngineLoop.RunFor(15, 0.1f);
         Kill(Alive()[0]);
         Kill(Alive()[0]);
@@ -324,7 +296,7 @@ public class EndlessTests : TestHost
         Assert.True(repair.gameObject.activeSelf);
         Assert.Equal(0, killed);
         Assert.False(failBanner.activeSelf);
-        Battle.Click(repair.RepairVideo);
+        Click(repair.RepairVideo);
         Assert.Equal(80, health.CurrentHealth);
         Assert.False(repair.RepairVideo.Interactable);
         Assert.False(repair.RepairPulse.activeSelf);
@@ -370,7 +342,7 @@ public class EndlessTests : TestHost
         EndlessScene(new Vector3(0, 0, 100));
         var pause = new GameObject("Pause", typeof(RectTransform));
         MenuManager.Instance.Menus.Add(new MenuInfo { Name = "Pause", MenuRect = (RectTransform)pause.transform });
-        var end = Battle.Make<GamePlayButtonUI>(b =>
+        var end = MakeUi<GamePlayButtonUI>(b =>
         {
             b.gameObject.AddComponent<UIButton>();
             b.gameObject.AddComponent<Text>();
@@ -382,7 +354,7 @@ public class EndlessTests : TestHost
         MenuManager.Instance.OpenMenu("Pause", false, true);
         Time.timeScale = 0;
 
-        Battle.Click(end);
+        Click(end);
 
         Assert.Equal(GamePlayButtonUI.ButtonType.EndEndless, end.Type);
         Assert.Equal(1, Time.timeScale);

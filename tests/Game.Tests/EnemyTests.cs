@@ -21,26 +21,10 @@ public class EnemyTests : TestHost
     GameObject player;
     readonly List<ExternalBehaviorTree> trees = new List<ExternalBehaviorTree>();
 
-    static object Get(object target, string field)
-    {
-        for (Type t = target.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null) return f.GetValue(target);
-        }
-        throw new ArgumentException(field);
-    }
-
-    static void AssertNear(Vector3 expected, Vector3 actual)
-    {
-        Assert.True(Vector3.Distance(expected, actual) < 1e-3f, "expected " + expected + ", got " + actual);
-    }
-
     // Prefabs sit active under an inactive holder, so they never run but their copies do.
     GameObject Prefab(string name, Transform parent = null, Vector3 position = default(Vector3))
     {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent ?? prefabs, false);
+        var go = Child(parent ?? prefabs, name);
         go.transform.localPosition = position;
         return go;
     }
@@ -107,8 +91,7 @@ public class EnemyTests : TestHost
 
     static BoxCollisionEvents Bumper(GameObject unit, string name, float z)
     {
-        var go = new GameObject(name);
-        go.transform.SetParent(unit.transform, false);
+        var go = Child(unit.transform, name);
         go.transform.localPosition = new Vector3(0, 0, z);
         var box = go.AddComponent<BoxCollider>();
         box.isTrigger = true;
@@ -185,7 +168,7 @@ public class EnemyTests : TestHost
         foreach (var fireable in tank.Fireables)
         {
             Assert.IsType<EnemyFireable>(fireable);
-            Assert.Equal(new object[] { 30f, 2f, 100f }, new[] { Get(fireable, "damage"), Get(fireable, "kd"), Get(fireable, "range") });
+            Assert.Equal(new object[] { 30f, 2f, 100f }, new[] { GetField(fireable, "damage"), GetField(fireable, "kd"), GetField(fireable, "range") });
         }
         Assert.Equal(LayerMask.NameToLayer("Enemy"), tank.ShipObject.gameObject.layer);
         Assert.Equal(1, tank.Navigator.avoidancePriority);

@@ -10,6 +10,7 @@ using WelbeVel.IAP.Products;
 using WelbeVel.Serialize;
 using WelbeVel.UI;
 using Xunit;
+using static TestHost;
 
 /// <summary>
 /// The garage scene as the editor holds it: catalogue, account, IAP products, menus, one
@@ -27,32 +28,11 @@ public class GarageScene
 
     public GarageScene()
     {
-        ZPlayerPrefs.Initialize("pw", "salt");
         Assets.SetActive(false);
-        Db = Add<Database>("Database");
-        Account = Add<Account>("Account", a => a.ShopMenu = "ShopMenu");
-        Menus = Add<MenuManager>("Menus");
-        Add<WelbeVel.Audio.AudioManager>("Audio");
-    }
-
-    public static T Add<T>(string name, Action<T> setup = null) where T : Component
-    {
-        var go = new GameObject(name, typeof(RectTransform));
-        go.SetActive(false);
-        T c = go.AddComponent<T>();
-        setup?.Invoke(c);
-        go.SetActive(true);
-        return c;
-    }
-
-    public static void SetField(object target, string field, object value)
-    {
-        for (var t = target.GetType(); t != null; t = t.BaseType)
-        {
-            var f = t.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.DeclaredOnly);
-            if (f != null) { f.SetValue(target, value); return; }
-        }
-        throw new MissingFieldException(field);
+        Db = MakeUi<Database>("Database");
+        Account = MakeUi<Account>("Account", a => a.ShopMenu = "ShopMenu");
+        Menus = MakeUi<MenuManager>("Menus");
+        MakeUi<WelbeVel.Audio.AudioManager>("Audio");
     }
 
     public static Sprite Sprite() { return UnityEngine.Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero); }
@@ -104,16 +84,9 @@ public class GarageScene
         return root;
     }
 
-    public static GameObject Child(Transform parent, string name)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        return go;
-    }
-
     public GaragePlayer Player(string id)
     {
-        var p = Add<GaragePlayer>("Garage" + id);
+        var p = MakeUi<GaragePlayer>("Garage" + id);
         p.SpawnShip(id);
         return p;
     }
@@ -123,7 +96,7 @@ public class GarageScene
     {
         foreach (var tank in Db.Tanks)
             Players.Add(Player(tank.ID));
-        Menu = Add<GarageMenu>("Shop", m => { m.ID = "Shop"; m.Items.AddRange(Players); });
+        Menu = MakeUi<GarageMenu>("Shop", m => { m.ID = "Shop"; m.Items.AddRange(Players); });
     }
 
     public RectTransform MenuRect(string name)
@@ -147,12 +120,8 @@ public class GarageScene
         var info = ScriptableObject.CreateInstance<IAPInfo>();
         info.IAPProducts = products;
         Resources.Register("WelbeVel/" + IAPInfo.FileName, info);
-        Add<IAPManager>("IAP");
+        MakeUi<IAPManager>("IAP");
     }
-
-    public static T Widget<T>(Action<T> setup) where T : Component { return Add(typeof(T).Name, setup); }
-    public static Text Text() { return Add<Text>("Text"); }
-    public static Image Image() { return Add<Image>("Image"); }
 }
 
 public class GarageTests : TestHost
@@ -173,8 +142,7 @@ public class GarageTests : TestHost
         dataB = GarageScene.Data("Cruiser", "Cruiser", true, 0.3f, 0.8f);
         dataB.NoTurret = true;
         dataB.IAPId = "shipb";
-        var gun = new GameObject("FrigateGun");
-        gun.transform.SetParent(scene.Assets.transform);
+        var gun = Child(scene.Assets.transform, "FrigateGun");
         gun.AddComponent<Gun>();
         scene.Db.Guns.Add(new Database.Gun { ID = "Frigate", Prefab = gun });
         scene.Tank("ShipA", dataA, SlotType.MainGunsA1);
@@ -187,14 +155,14 @@ public class GarageTests : TestHost
 
     ShipStatsUI ArmorStats(RectTransform upgrades)
     {
-        return GarageScene.Widget<ShipStatsUI>(s =>
+        return MakeUi<ShipStatsUI>(s =>
         {
             s.SlotType = UpgradeSlotType.Armor;
-            s.Button = GarageScene.Add<UIButton>("Button");
-            s.Level = GarageScene.Text();
-            s.BarValue = GarageScene.Text();
-            s.Captain = GarageScene.Image();
-            s.LevelSliderCurrent = GarageScene.Image();
+            s.Button = MakeUi<UIButton>("Button");
+            s.Level = MakeUi<Text>();
+            s.BarValue = MakeUi<Text>();
+            s.Captain = MakeUi<Image>();
+            s.LevelSliderCurrent = MakeUi<Image>();
             s.UpgradeMenu = upgrades.name;
             s.GarageMenu = scene.Menu;
         });
@@ -205,12 +173,12 @@ public class GarageTests : TestHost
     {
         Build(2, 0.7f);
         var upgrades = scene.MenuRect("Upgrades");
-        var price = GarageScene.Widget<ItemPriceUI>(p => { p.Currency = CurrencyType.Gold; p.CurrencyText = GarageScene.Text(); p.GarageMenu = scene.Menu; });
-        var name = GarageScene.Widget<CurrentShipUI>(c => { c.NameTexts = new[] { GarageScene.Text() }; c.Flags = new[] { GarageScene.Image() }; });
+        var price = MakeUi<ItemPriceUI>(p => { p.Currency = CurrencyType.Gold; p.CurrencyText = MakeUi<Text>(); p.GarageMenu = scene.Menu; });
+        var name = MakeUi<CurrentShipUI>(c => { c.NameTexts = new[] { MakeUi<Text>() }; c.Flags = new[] { MakeUi<Image>() }; });
         var stats = ArmorStats(upgrades);
-        var tabs = GarageScene.Widget<UISwitchMenu>(m => m.UIButtons = new[] { GarageScene.Add<UIButton>("Turret"), GarageScene.Add<UIButton>("Skins") });
-        GarageScene.Widget<CostumizationButtonsUI>(c => { c.GarageMenu = scene.Menu; c.buttonMenu = tabs; });
-        var iap = GarageScene.Widget<IAPShopButton>(b => b.GarageMenu = scene.Menu);
+        var tabs = MakeUi<UISwitchMenu>(m => m.UIButtons = new[] { MakeUi<UIButton>("Turret"), MakeUi<UIButton>("Skins") });
+        MakeUi<CostumizationButtonsUI>(c => { c.GarageMenu = scene.Menu; c.buttonMenu = tabs; });
+        var iap = MakeUi<IAPShopButton>(b => b.GarageMenu = scene.Menu);
         EngineLoop.RunFor(0.6f, 0.1f);
 
         // ShipA: the account's ship, unlocked, Armor level 2 plus a commander bonus of 2 * 5.
@@ -256,7 +224,7 @@ public class GarageTests : TestHost
         Assert.True(scene.Player("ShipB").ShipStats.Unlocked);
 
         scene.Account.SaveShipIndex();
-        Assert.Equal(1, GarageScene.Add<Account>("NextRun").CurrentShipIndex);
+        Assert.Equal(1, MakeUi<Account>("NextRun").CurrentShipIndex);
         Assert.Empty(EngineLoop.Exceptions);
     }
 

@@ -20,8 +20,7 @@ public class HudTests : TestHost
         go.SetActive(false);
         var frame = (RectTransform)go.transform;
         frame.sizeDelta = new Vector2(150, 150);
-        map = (RectTransform)new GameObject("Map", typeof(RectTransform)).transform;
-        map.SetParent(frame, false);
+        map = (RectTransform)Child(frame, "Map", typeof(RectTransform)).transform;
 
         var radar = go.AddComponent<GameRadar>();
         radar.thisRadar = frame;
@@ -52,11 +51,6 @@ public class HudTests : TestHost
     {
         return Enumerable.Range(0, map.childCount).Select(i => map.GetChild(i).gameObject)
             .Where(g => g.activeSelf).Select(g => g.GetComponent<Image>()).ToArray();
-    }
-
-    static void AssertNear(Vector3 expected, Vector3 actual)
-    {
-        Assert.True(Vector3.Distance(expected, actual) < 1e-3f, "expected " + expected + ", got " + actual);
     }
 
     static Transform Unit(float x, float z, float yaw = 0f)
@@ -154,19 +148,7 @@ public class HudTests : TestHost
         new GameObject("Camera").AddComponent<Camera>().tag = "MainCamera";
         var canvas = new GameObject("Canvas", typeof(RectTransform));
         canvas.AddComponent<CanvasScaler>();
-        var go = new GameObject("Hud", typeof(RectTransform));
-        go.transform.SetParent(canvas.transform, false);
-        go.SetActive(false);
-        hud = go.AddComponent<HudObjective>();
-        hud.UnitType = "M";
-        go.SetActive(true);
-    }
-
-    static Text Label(Transform parent)
-    {
-        var go = new GameObject("Label");
-        go.transform.SetParent(parent, false);
-        return go.AddComponent<Text>();
+        hud = MakeUi<HudObjective>("Hud", h => h.UnitType = "M", canvas.transform);
     }
 
     static ObjectiveIcon Icon(Vector3 position, ObjectiveIcon.HideType hide = ObjectiveIcon.HideType.None)
@@ -179,10 +161,10 @@ public class HudTests : TestHost
         var icon = go.AddComponent<ObjectiveIcon>();
         icon.UIIconPrefab = prefab.AddComponent<Image>();
         icon.ScreenOffset = new Vector2(20, 20);
-        icon.TextLeft = Label(go.transform);
-        icon.TextRight = Label(go.transform);
-        icon.TextTop = Label(go.transform);
-        icon.TextBottem = Label(go.transform);
+        icon.TextLeft = Child<Text>(go.transform, "Label");
+        icon.TextRight = Child<Text>(go.transform, "Label");
+        icon.TextTop = Child<Text>(go.transform, "Label");
+        icon.TextBottem = Child<Text>(go.transform, "Label");
         icon.Arrow = new GameObject("Arrow").AddComponent<Image>();
         icon.AngleOffset = 10;
         icon.HideIcon = hide;

@@ -18,11 +18,7 @@ public class LanguageTests : TestHost
 
     static LanguageManager Manager(Language initial)
     {
-        var go = new GameObject("LanguageManager");
-        go.SetActive(false);
-        go.AddComponent<LanguageManager>().initLanguage = initial;
-        go.SetActive(true);
-        return go.GetComponent<LanguageManager>();
+        return Make<LanguageManager>(m => m.initLanguage = initial);
     }
 
     static T Labelled<T, TLabel>(bool active) where T : Component where TLabel : MonoBehaviour
@@ -106,11 +102,7 @@ public class LanguageTests : TestHost
     {
         LocalizationManager.AddLanguage("English");
         LocalizationManager.AddLanguage("Chinese");
-        var go = new GameObject(typeof(T).Name);
-        go.SetActive(false);
-        var c = go.AddComponent<T>();
-        go.SetActive(true);
-        return c;
+        return Make<T>();
     }
 
     [Fact]

@@ -1,9 +1,7 @@
 using System;
 using System.IO;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using WelbeVel.UI;
 using Xunit;
 
 public class LeaderboardTests : TestHost
@@ -11,24 +9,9 @@ public class LeaderboardTests : TestHost
     GameObject notLoggedIn, loggedIn;
     Text worldRank, socialRank, tankName;
 
-    public LeaderboardTests()
-    {
-        ZPlayerPrefs.Initialize("YOUR_PREFS_PASSWORD", "YOUR_PREFS_SALT");
-    }
-
-    static T Make<T>(Action<T> set = null) where T : Component
-    {
-        var go = new GameObject(typeof(T).Name, typeof(RectTransform));
-        go.SetActive(false);
-        T c = go.AddComponent<T>();
-        set?.Invoke(c);
-        go.SetActive(true);
-        return c;
-    }
-
     static void Click<T>() where T : Component
     {
-        UnityEngine.Object.FindObjectOfType<T>().GetComponent<UIButton>().OnPointerClick(new PointerEventData());
+        Click(UnityEngine.Object.FindObjectOfType<T>());
     }
 
     static Database.Tank Tank(string id, TankType type, string uiName)
@@ -46,22 +29,22 @@ public class LeaderboardTests : TestHost
     LeaderboardHighscore Scene(bool postOnStart, params LeaderboardHighscore.LeaderboardData[] ids)
     {
         SecurePlayerPrefs.SetInt("CurrentShipIndex", 1);
-        Make<Account>();
-        Make<Database>(d =>
+        MakeUi<Account>();
+        MakeUi<Database>(d =>
         {
             d.Tanks.Add(Tank("US_Sherman", TankType.US_Sherman, "Sherman"));
             d.Tanks.Add(Tank("DE_Panther", TankType.DE_Panther, "Panther"));
         });
         var spawns = new GameObject("Spawns").transform;
-        Make<EndlessManager>(e => { e.SpawnsParent = spawns; e.Enemies = new EndlessManager.EndlessEnemy[0]; });
+        MakeUi<EndlessManager>(e => { e.SpawnsParent = spawns; e.Enemies = new EndlessManager.EndlessEnemy[0]; });
         EndlessManager.Instance.TotalWaveStats.Kills = 42;
 
         notLoggedIn = new GameObject("NotLoggedIn");
         loggedIn = new GameObject("LoggedIn");
-        worldRank = Make<Text>();
-        socialRank = Make<Text>();
-        tankName = Make<Text>();
-        return Make<LeaderboardHighscore>(h =>
+        worldRank = MakeUi<Text>();
+        socialRank = MakeUi<Text>();
+        tankName = MakeUi<Text>();
+        return MakeUi<LeaderboardHighscore>(h =>
         {
             h.LeaderboardIDs = ids;
             h.NotLoggedInState = notLoggedIn;
@@ -112,8 +95,8 @@ public class LeaderboardTests : TestHost
     [Fact]
     public void SignedOutLeaderboardClickSignsInAndTheNextClickShowsTheBoard()
     {
-        Make<ShowLeaderboardsUI>();
-        Make<ShowAchievementsUI>();
+        MakeUi<ShowLeaderboardsUI>();
+        MakeUi<ShowAchievementsUI>();
 
         Click<ShowAchievementsUI>();
         Assert.False(Social.localUser.authenticated);

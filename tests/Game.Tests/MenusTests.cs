@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -17,32 +16,14 @@ public class MenusTests : TestHost
         return go;
     }
 
-    static T Make<T>(string name) where T : Component
-    {
-        var go = Inactive(name);
-        var c = go.AddComponent<T>();
-        go.SetActive(true);
-        return c;
-    }
-
-    static void SetField(object target, string name, object value)
-    {
-        target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
-    }
-
-    static void Click(UIButton button)
-    {
-        button.OnPointerClick(new PointerEventData());
-    }
-
     [Fact]
     public void TabButtonsSwitchMenusPagesAndSelection()
     {
-        var buttons = new[] { Make<UIButton>("bt0"), Make<UIButton>("bt1"), Make<UIButton>("bt2") };
-        var next = Make<UIButton>("next");
-        var prev = Make<UIButton>("prev");
+        var buttons = new[] { MakeUi<UIButton>("bt0"), MakeUi<UIButton>("bt1"), MakeUi<UIButton>("bt2") };
+        var next = MakeUi<UIButton>("next");
+        var prev = MakeUi<UIButton>("prev");
         var menus = new[] { "Armor", "Guns", "Speed" }.Select(n => new GameObject(n, typeof(RectTransform)).GetComponent<RectTransform>()).ToArray();
-        var page = Make<Text>("page");
+        var page = MakeUi<Text>("page");
 
         var go = Inactive("switch");
         var menu = go.AddComponent<UISwitchMenu>();
@@ -74,8 +55,8 @@ public class MenusTests : TestHost
         Assert.True(buttons[2].Selected);
 
         // GoldMineManager: two tabs over two buttons.
-        var btMine = Make<UIButton>("btMine");
-        var btReward = Make<UIButton>("btReward");
+        var btMine = MakeUi<UIButton>("btMine");
+        var btReward = MakeUi<UIButton>("btReward");
         var tabMine = new GameObject("tabMine");
         var tabReward = new GameObject("tabReward");
         var mineGo = Inactive("mine");
@@ -94,7 +75,7 @@ public class MenusTests : TestHost
     [Fact]
     public void InverseActiveStateMarksEveryButtonButTheChosenOne()
     {
-        var buttons = new[] { Make<UIButton>("bt0"), Make<UIButton>("bt1"), Make<UIButton>("bt2") };
+        var buttons = new[] { MakeUi<UIButton>("bt0"), MakeUi<UIButton>("bt1"), MakeUi<UIButton>("bt2") };
         var go = Inactive("group");
         var group = go.AddComponent<UIToggleGroup>();
         group.UIButtons = buttons;
@@ -112,8 +93,8 @@ public class MenusTests : TestHost
     [Fact]
     public void ManagerTogglesTheRegisteredOverlayAndASecondManagerYields()
     {
-        var manager = Make<InfoScreenManager>("manager");
-        var second = Make<InfoScreenManager>("manager2");
+        var manager = MakeUi<InfoScreenManager>("manager");
+        var second = MakeUi<InfoScreenManager>("manager2");
         var screenGo = Inactive("screen");
         var screen = screenGo.AddComponent<InfoScreen>();
         var overlayGo = Inactive("overlay");
@@ -139,7 +120,7 @@ public class MenusTests : TestHost
     [Fact]
     public void MultipleScreensStayInBoundsAndHideTogether()
     {
-        var manager = Make<InfoScreenManager>("manager");
+        var manager = MakeUi<InfoScreenManager>("manager");
         var overlay = Inactive("overlayScreen").AddComponent<InfoScreen>();
         var screens = new[] { "s0", "s1", "s2" }.Select(n => Inactive(n).AddComponent<InfoScreen>()).ToArray();
         var go = Inactive("multi");
@@ -188,7 +169,7 @@ public class MenusTests : TestHost
     [Fact]
     public void DraggableFollowsThePointerUntilReleasedAndLandsOnADroppable()
     {
-        var drag = Make<UIDraggable>("drag");
+        var drag = MakeUi<UIDraggable>("drag");
         drag.transform.position = new Vector3(80, 90, 0);
         var pointer = new PointerEventData { position = new Vector2(100, 100) };
         drag.OnPointerDown(pointer);
@@ -203,7 +184,7 @@ public class MenusTests : TestHost
         EngineLoop.Step(0.02f);
         Assert.Equal(new Vector3(280, 190, 0), drag.transform.position);
 
-        var drop = Make<UIDroppable>("drop");
+        var drop = MakeUi<UIDroppable>("drop");
         drop.OnTriggerEnter2D(drag.myColl);
         Assert.Same(drag, drop.curDragable);
         Assert.Empty(EngineLoop.Exceptions);
@@ -212,7 +193,7 @@ public class MenusTests : TestHost
     [Fact]
     public void NonInteractableButtonRunsNoClickListener()
     {
-        var button = Make<UIButton>("button");
+        var button = MakeUi<UIButton>("button");
         int clicks = 0;
         button.onClick.AddListener(() => clicks++);
         button.Interactable = false;

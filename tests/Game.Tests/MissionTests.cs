@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -22,26 +21,6 @@ public abstract class MissionSceneHost : TestHost
     protected int begun, completed, specialCompleted, failed, objectivesCompleted;
     protected readonly List<string> shown = new List<string>();
 
-    protected static T Add<T>(Action<T> setup = null) where T : Component
-    {
-        var go = new GameObject(typeof(T).Name);
-        go.SetActive(false);
-        T c = go.AddComponent<T>();
-        setup?.Invoke(c);
-        go.SetActive(true);
-        return c;
-    }
-
-    protected static void Set(object target, string field, object value)
-    {
-        for (Type t = target.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null) { f.SetValue(target, value); return; }
-        }
-        throw new MissingFieldException(target.GetType().Name, field);
-    }
-
     protected static ObjectiveConditionData TimeLimit(float seconds, bool successOnZero)
     {
         return new ObjectiveConditionData { ConditionType = ConditionType.TimeLimit, TimeLimit = seconds, SuccessOnZero = successOnZero };
@@ -55,35 +34,34 @@ public abstract class MissionSceneHost : TestHost
     /// <summary>Managers, HUD and screens; the player's ship has the given reward multiplier.</summary>
     protected void BuildWorld(float rewardMultiplier, int shipIndex = 0)
     {
-        ZPlayerPrefs.Initialize("pw", "salt");
         foreach (var term in new[] { "Objectives Text=Objectives", "Time Limit Objective=Time", "Reach Destination Objective=Reach" })
             LocalizationManager.AddTerm("English", "Objectives/" + term.Split('=')[0], term.Split('=')[1]);
         LocalizationManager.AddTerm("English", "Missions Screen/Mission Text", "Mission %");
 
-        levels = Add<LevelManager>();
-        loader = Add<LoadInScenes>();
-        account = Add<Account>();
+        levels = Make<LevelManager>();
+        loader = Make<LoadInScenes>();
+        account = Make<Account>();
         account.CurrentShipIndex = shipIndex;
         var ship = ScriptableObject.CreateInstance<PlayerShipData>();
         ship.RewardMultiplier = rewardMultiplier;
         var prefab = new GameObject("ShipPrefab");
         prefab.SetActive(false);
         prefab.AddComponent<ShipObject>().ShipData = ship;
-        Add<Database>(db =>
+        Make<Database>(db =>
         {
             for (int i = 0; i < 8; i++) db.Tanks.Add(new Database.Tank { Prefab = prefab });
             for (int i = 0; i < 11; i++) db.Missions.Add(ScriptableObject.CreateInstance<MissionDataObject>());
             db.SpecialMissions.Add(ScriptableObject.CreateInstance<SpecialMissionDataObject>());
         });
-        Add<GameStats>();
+        Make<GameStats>();
         victory = Screen(MissionFinishUI.eFailType.Complete);
         defeat = Screen(MissionFinishUI.eFailType.Failed);
 
-        hudTitle = Add<Text>();
+        hudTitle = Make<Text>();
         var line = new GameObject("LinePrefab");
         line.SetActive(false);
         line.AddComponent<Text>();
-        hud = Add<MissionObjectiveUI>(ui => { ui.ObjectiveText = hudTitle; ui.ObjectiveTextPrefab = line; });
+        hud = Make<MissionObjectiveUI>(ui => { ui.ObjectiveText = hudTitle; ui.ObjectiveTextPrefab = line; });
 
         MissionEvents.OnMissionBegin += () => begun++;
         MissionEvents.OnMissionComplete += () => completed++;
@@ -96,27 +74,27 @@ public abstract class MissionSceneHost : TestHost
 
     static MissionFinishUI Screen(MissionFinishUI.eFailType type)
     {
-        return Add<MissionFinishUI>(s =>
+        return Make<MissionFinishUI>(s =>
         {
             s.FailType = type;
             s.Difficultys = new[] { "Easy", "Normal", "Hard" }.Select(d => new MissionFinishUI.DifficultyInfo { Difficulty = d }).ToArray();
-            s.DifficultyText = Add<Text>();
+            s.DifficultyText = Make<Text>();
             foreach (FieldInfo f in typeof(MissionFinishUI).GetFields())
                 if (f.FieldType == typeof(MissionFinishUI.StatsBar)) f.SetValue(s, new MissionFinishUI.StatsBar());
-            s.CurrentCurrency.CashText = Add<Text>();
-            s.CurrentCurrency.GoldText = Add<Text>();
+            s.CurrentCurrency.CashText = Make<Text>();
+            s.CurrentCurrency.GoldText = Make<Text>();
         });
     }
 
     /// <summary>A mission object (Mission or SpecialMission) as the scene holds it, inspector fields set.</summary>
     protected static T AddMission<T>(ScriptableObject data, uint number, List<ObjectiveConditionData> globals, params MissionObjective[] objectives) where T : MonoBehaviour
     {
-        return Add<T>(m =>
+        return Make<T>(m =>
         {
-            Set(m, "Data", data);
-            Set(m, "MissionNumber", number);
-            Set(m, "Objectives", new List<MissionObjective>(objectives));
-            Set(m, "GlobalConditions", globals ?? new List<ObjectiveConditionData>());
+            SetField(m, "Data", data);
+            SetField(m, "MissionNumber", number);
+            SetField(m, "Objectives", new List<MissionObjective>(objectives));
+            SetField(m, "GlobalConditions", globals ?? new List<ObjectiveConditionData>());
         });
     }
 }
@@ -136,12 +114,12 @@ public class MissionTests : MissionSceneHost
 
     void BuildMenu()
     {
-        menu = Add<MissionDescriptions>(m =>
+        menu = Make<MissionDescriptions>(m =>
         {
             m.episodeTitlesData = new List<string> { "One", "Two", "Three" };
             m.DescriptionComponents = new MissionDescriptions.Components();
             foreach (FieldInfo f in typeof(MissionDescriptions.Components).GetFields())
-                f.SetValue(m.DescriptionComponents, Add<Text>());
+                f.SetValue(m.DescriptionComponents, Make<Text>());
         });
     }
 
@@ -205,7 +183,7 @@ public class MissionTests : MissionSceneHost
         SceneManager.RegisterScene(1, "GUI");
         int aborted = 0;
         MissionEvents.OnAbortMission += () => aborted++;
-        Add<AbortMission>().OnAbortButton();
+        Make<AbortMission>().OnAbortButton();
         EngineLoop.Run(10, 0.1f);
         Assert.Equal(1, aborted);
         Assert.Equal("GUI", SceneManager.GetActiveScene().name);
@@ -295,14 +273,14 @@ public class MissionTests : MissionSceneHost
         BuildWorld(rewardMultiplier: 1f, shipIndex: ship);
         var message = new GameObject("WrongMechMessage").AddComponent<RectTransform>();
         message.gameObject.SetActive(false);
-        Add<MenuManager>(m => m.Menus.Add(new MenuInfo { Name = "WrongMechMessage", MenuRect = message }));
+        Make<MenuManager>(m => m.Menus.Add(new MenuInfo { Name = "WrongMechMessage", MenuRect = message }));
         EventManager.SetMission(30);
         string[] scenes = { "CampaignBulge", "Essentials", "VictoryAnimation", "DefeatAnimation", "Mission31" };
         for (int i = 0; i < scenes.Length; i++) SceneManager.RegisterScene(i + 1, scenes[i]);
         int nextLoads = 0;
         EventManager.OnLoadNextMission += () => nextLoads++;
 
-        var button = Add<GamePlayButtonUI>(b => b.Type = GamePlayButtonUI.ButtonType.NextMission);
+        var button = Make<GamePlayButtonUI>(b => b.Type = GamePlayButtonUI.ButtonType.NextMission);
         button.GetComponent<UIButton>().onClick.Invoke();
 
         Assert.Equal(loads ? 1 : 0, nextLoads);

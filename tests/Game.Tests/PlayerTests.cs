@@ -33,17 +33,11 @@ public abstract class PlayerScene : TestHost
         Physics.IgnoreLayerCollision(LayerMask.NameToLayer("Player"), LayerMask.NameToLayer("SpecialPower"));
     }
 
-    protected GameObject Asset(string name, params System.Type[] components)
-    {
-        var go = new GameObject(name, components);
-        go.transform.SetParent(assets.transform, false);
-        return go;
-    }
+    protected GameObject Asset(string name, params System.Type[] components) { return Child(assets.transform, name, components); }
 
     protected static GameObject Child(GameObject parent, string name, Vector3 localPosition)
     {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent.transform, false);
+        var go = Child(parent.transform, name);
         go.transform.localPosition = localPosition;
         return go;
     }
@@ -94,7 +88,6 @@ public abstract class PlayerScene : TestHost
     // asked, an enemy 100 ahead of the player.
     protected void Scene(int speedLevel = 3, float commanderSpeed = 0, bool enemy = true)
     {
-        ZPlayerPrefs.Initialize("YOUR_PREFS_PASSWORD", "YOUR_PREFS_SALT");
         // Saved ship stats: speed upgraded, everything else at level 0.
         if (speedLevel >= 0)
         {

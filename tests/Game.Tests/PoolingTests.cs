@@ -1,17 +1,11 @@
 using System;
 using System.IO;
-using System.Reflection;
 using PathologicalGames;
 using UnityEngine;
 using Xunit;
 
 public class PoolingTests : TestHost
 {
-    static void Set(object target, string field, object value)
-    {
-        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
-    }
-
     // The scene: a SpawnManager whose object holds the "Projectiles" and "Ships" pools.
     static SpawnManager BuildSpawnManager()
     {
@@ -126,10 +120,10 @@ public class PoolingTests : TestHost
         go.SetActive(false);
         var pool = go.AddComponent<WelbeVel.Pool.Impl.PoolBase>();
         var handler = go.AddComponent<PoolableEffectHandler>();
-        Set(handler, "_pool", pool);
-        Set(handler, "_prefab", prefab);
-        Set(handler, "_capacity", 2);
-        Set(handler, "_resizable", true);
+        SetField(handler, "_pool", pool);
+        SetField(handler, "_prefab", prefab);
+        SetField(handler, "_capacity", 2);
+        SetField(handler, "_resizable", true);
         go.SetActive(true);
 
         handler.Instantiation(4);

@@ -7,6 +7,7 @@ using UnityEngine.UI;
 using WelbeVel.LoadingScreen;
 using WelbeVel.UI;
 using Xunit;
+using static TestHost;
 
 // What the scenes hold, built as the editor would: objects made inactive, fields set, then enabled.
 internal static class FlowHost
@@ -31,17 +32,6 @@ internal static class FlowHost
         RegisterScenes(missions.ToDictionary(m => m, m => (Action)null));
     }
 
-    internal static T Make<T>(string name, Action<T> setup = null, Transform parent = null) where T : Component
-    {
-        var go = new GameObject(name);
-        if (parent != null) go.transform.SetParent(parent);
-        go.SetActive(false);
-        var c = go.AddComponent<T>();
-        setup?.Invoke(c);
-        go.SetActive(true);
-        return c;
-    }
-
     internal static Text Text(string name, Transform parent, string value = "")
     {
         var text = Make<Text>(name, null, parent);
@@ -49,19 +39,9 @@ internal static class FlowHost
         return text;
     }
 
-    internal static void SetField(object target, string field, object value)
-    {
-        var type = target.GetType();
-        System.Reflection.FieldInfo info = null;
-        for (; info == null && type != null; type = type.BaseType)
-            info = type.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
-        info.SetValue(target, value);
-    }
-
     /// <summary>The objects kept across scene loads (after the boot scene's prefs key): account, loading screen (with its bar and screen) and LoadInScenes.</summary>
     internal static (LoadInScenes flow, LoadingScreen screen, Text percent) Globals(float fakeLoadTime = 1f)
     {
-        ZPlayerPrefs.Initialize("YOUR_PREFS_PASSWORD", "YOUR_PREFS_SALT");
         var account = Make<Account>("Account");
         UnityEngine.Object.DontDestroyOnLoad(account.gameObject);
 
@@ -69,8 +49,7 @@ internal static class FlowHost
         root.SetActive(false);
         var screen = root.AddComponent<LoadingScreen>();
         screen.FakeLoadTime = fakeLoadTime;
-        screen.Screen = new GameObject("Screen");
-        screen.Screen.transform.SetParent(root.transform);
+        screen.Screen = Child(root.transform, "Screen");
         var bar = root.AddComponent<ProgressBar>();
         bar.Text = Text("Percent", root.transform);
         root.SetActive(true);
@@ -95,7 +74,7 @@ public class SceneFlowTests : TestHost
         AudioSource music = null;
         FlowHost.RegisterScenes(new Dictionary<int, Action>
         {
-            [3] = () => music = FlowHost.Make<AudioSequencePlayer>("Music", p =>
+            [3] = () => music = Make<AudioSequencePlayer>("Music", p =>
             {
                 p.gameObject.AddComponent<AudioSource>();
                 p.PlayList = new List<AudioData> { new AudioData { Clip = AudioClip.Create("theme", 44100, 1, 44100, false), Loop = true } };
@@ -143,7 +122,7 @@ public class SceneFlowTests : TestHost
         EventManager.SetDifficulty(2);
         EngineLoop.Step(0.1f);
 
-        var next = FlowHost.Make<GamePlayButtonUI>("Next", b => b.Type = GamePlayButtonUI.ButtonType.NextMission);
+        var next = Make<GamePlayButtonUI>("Next", b => b.Type = GamePlayButtonUI.ButtonType.NextMission);
         next.GetComponent<UIButton>().onClick.Invoke();
         Assert.Equal(0.0f, screen.Progress);
         EngineLoop.RunFor(1.5f, 0.1f);
@@ -154,13 +133,13 @@ public class SceneFlowTests : TestHost
         Assert.Equal(4, MissionBriefing.staticCurrentMission);
         Assert.Equal(1f, screen.Progress);
 
-        FlowHost.Make<GamePlayButtonUI>("Restart", b => b.Type = GamePlayButtonUI.ButtonType.RestartMission)
+        Make<GamePlayButtonUI>("Restart", b => b.Type = GamePlayButtonUI.ButtonType.RestartMission)
             .GetComponent<UIButton>().onClick.Invoke();
         EngineLoop.RunFor(1.5f, 0.1f);
         Assert.Equal(2, mission4Built);
         Assert.Equal(4, flow.CurrentMission);
 
-        FlowHost.Make<AbortMission>("Abort").OnAbortButton();
+        Make<AbortMission>("Abort").OnAbortButton();
         EngineLoop.RunFor(1.5f, 0.1f);
         Assert.Equal(new[] { "GUI" }, FlowHost.LoadedScenes());
         Assert.Equal(1, SceneManager.GetActiveScene().buildIndex);
@@ -194,7 +173,7 @@ public class SceneFlowTests : TestHost
         var (flow, screen, _) = FlowHost.Globals();
         flow.isDailyMission = true;
 
-        FlowHost.Make<PlayEndless>("Play").GetComponent<UIButton>().onClick.Invoke();
+        Make<PlayEndless>("Play").GetComponent<UIButton>().onClick.Invoke();
         EngineLoop.RunFor(1.5f, 0.1f);
 
         Assert.Equal(new[] { "Level_Scene", "Essentials", "VictoryAnimation", "DefeatAnimation", "Endless" }, FlowHost.LoadedScenes());
@@ -212,10 +191,10 @@ public class SceneFlowTests : TestHost
         I2.Loc.LocalizationManager.AddTerm("English", "Loading Screen Tips/Tip Ad", "ad tip");
         var (flow, screen, _) = FlowHost.Globals(fakeLoadTime: 10f);
         var parent = screen.Screen.transform;
-        var dots = FlowHost.Make<LoadingText>("Dots", t => t.textComponent = FlowHost.Text("Label", t.transform, "Loading"), parent);
+        var dots = Make<LoadingText>("Dots", t => t.textComponent = FlowHost.Text("Label", t.transform, "Loading"), parent);
         var textures = new Texture[] { new Texture2D(1, 1), new Texture2D(1, 1) };
-        var image = FlowHost.Make<LoadingScreenImage>("Image", s => { s.gameObject.AddComponent<RawImage>(); s.Screens = textures; }, parent);
-        var tips = FlowHost.Make<LoadingScreenTips>("Tips", t => t.text = FlowHost.Text("Tip", t.transform), parent);
+        var image = Make<LoadingScreenImage>("Image", s => { s.gameObject.AddComponent<RawImage>(); s.Screens = textures; }, parent);
+        var tips = Make<LoadingScreenTips>("Tips", t => t.text = FlowHost.Text("Tip", t.transform), parent);
         EngineLoop.Step(0.1f);
         Assert.False(screen.Screen.activeSelf);
 
@@ -242,9 +221,9 @@ public class SceneFlowTests : TestHost
     public void ASceneHoldingStartFakeLoadingOpensWithAFullFakeLoad()
     {
         FlowHost.RegisterScenes();
-        SceneManager.RegisterScene(1, "GUI", () => FlowHost.Make<StartFakeLoading>("FakeLoad"));
+        SceneManager.RegisterScene(1, "GUI", () => Make<StartFakeLoading>("FakeLoad"));
         var (_, screen, _) = FlowHost.Globals(fakeLoadTime: 2f);
-        var loader = FlowHost.Make<SceneLoader>("SceneLoader");
+        var loader = Make<SceneLoader>("SceneLoader");
 
         loader.LoadScenes(new[] { "GUI", "Essentials" });
         EngineLoop.RunFor(1f, 0.1f);

@@ -20,26 +20,6 @@ public class ShopTests : TestHost
 {
     Text boxTitle, boxText;
 
-    // The boot scene's Initialization opens the secure prefs before any menu runs.
-    public ShopTests() { ZPlayerPrefs.Initialize("YOUR_PREFS_PASSWORD", "YOUR_PREFS_SALT"); }
-
-    internal static T Make<T>(string name, Action<T> setup = null) where T : Component
-    {
-        var go = new GameObject(name);
-        go.SetActive(false);
-        var c = go.AddComponent<T>();
-        setup?.Invoke(c);
-        go.SetActive(true);
-        return c;
-    }
-
-    internal static T Child<T>(GameObject parent, string name) where T : Component
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent.transform);
-        return go.AddComponent<T>();
-    }
-
     static T Product<T>(string id, float price = 0f, bool showUI = true) where T : DefaultProduct
     {
         var p = ScriptableObject.CreateInstance<T>();
@@ -63,8 +43,8 @@ public class ShopTests : TestHost
         Make<Account>("Account");
         Make<MenuManager>("Menus", m =>
         {
-            m.MessageBoxTitle = boxTitle = Child<Text>(m.gameObject, "Title");
-            m.MessageBoxText = boxText = Child<Text>(m.gameObject, "Text");
+            m.MessageBoxTitle = boxTitle = Child<Text>(m.transform, "Title");
+            m.MessageBoxText = boxText = Child<Text>(m.transform, "Text");
         });
         return Make<IAPManager>("IAP", m => m.gameObject.AddComponent<IAPMessage>());
     }
@@ -77,9 +57,9 @@ public class ShopTests : TestHost
         var root = new GameObject("ShopButton", typeof(RectTransform));
         root.transform.SetParent(holder.transform);
         var button = root.AddComponent<IAPButtonDefault>();
-        button.TitleText = Child<Text>(root, "Title");
-        button.PriceText = Child<Text>(root, "Price");
-        button.Image = Child<Image>(root, "Image");
+        button.TitleText = Child<Text>(root.transform, "Title");
+        button.PriceText = Child<Text>(root.transform, "Price");
+        button.Image = Child<Image>(root.transform, "Image");
         button.ProductPurchaseState = state;
         return root;
     }
@@ -156,8 +136,8 @@ public class ShopTests : TestHost
             b.ProductPurchaseState = IAPButton.ButtonState.DisableObject;
             b.SpecialOfferGameObject = new GameObject("Badge");
             b.SpecialOfferGameObject.SetActive(false);
-            b.DiscountText = Child<Text>(b.gameObject, "Discount");
-            b.TimerText = Child<Text>(b.gameObject, "Timer");
+            b.DiscountText = Child<Text>(b.transform, "Discount");
+            b.TimerText = Child<Text>(b.transform, "Timer");
         });
         EngineLoop.Step(0.02f);
 

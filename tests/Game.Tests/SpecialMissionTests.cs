@@ -89,15 +89,15 @@ public class SpecialMissionTests : MissionSceneHost
         var lower = new SpecialMissionDataObject.Difficulty { BaseDifficultyModifier = 0.2f, TargetShip = 2, IncreasePerLowerShip = 0.15f };
         var higher = new SpecialMissionDataObject.Difficulty { BaseDifficultyModifier = -0.7f, TargetShip = 3, IncreasePerHigherShip = 0.1f };
 
-        Set(mission, "Data", Data(null, lower));
+        SetField(mission, "Data", Data(null, lower));
         account.CurrentShipIndex = 0;
         Assert.Equal(1.5f, EventManager.RequestDifficulty(), 4);
 
-        Set(mission, "Data", Data(null, higher));
+        SetField(mission, "Data", Data(null, higher));
         account.CurrentShipIndex = 4;
         Assert.Equal(0.5f, EventManager.RequestDifficulty(), 4);
 
-        Set(mission, "Data", Data(lower));
+        SetField(mission, "Data", Data(lower));
         Assert.Equal(1f, EventManager.RequestDifficulty(), 4);
 
         var reward = new SpecialMission.MissionData("", "", 2, null, null, null).GetDifficultyReward(3);

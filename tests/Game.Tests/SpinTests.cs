@@ -7,13 +7,10 @@ using WelbeVel.IAP;
 using WelbeVel.IAP.Products;
 using WelbeVel.SpinTheWheel;
 using Xunit;
-using static ShopTests;
 
 public class SpinTests : TestHost
 {
     const string FreeKey = "SpinTheWheel_SpinCount", BoughtKey = "SpinTheWheel_IAPSpins";
-
-    public SpinTests() { ZPlayerPrefs.Initialize("YOUR_PREFS_PASSWORD", "YOUR_PREFS_SALT"); }
 
     // The wheel screen's store: Account and IAPManager over an IAPInfo listing the three spin packs.
     static IAPManager Store()
@@ -38,7 +35,7 @@ public class SpinTests : TestHost
             w.Wheel = new GameObject("Disc").transform;
             w.WheelItems = Enumerable.Range(0, items).Select(i =>
             {
-                var item = Child<WheelItem>(w.gameObject, "Item" + i);
+                var item = Child<WheelItem>(w.transform, "Item" + i);
                 item.ItemName = prize;
                 item.Amount = amount;
                 item.WinningEffect = new GameObject("Win");
@@ -49,7 +46,7 @@ public class SpinTests : TestHost
             var shake = new GameObject("Popup");
             shake.SetActive(false);
             w.TextShakeEffect = shake.AddComponent<TextShakeEffect>();
-            w.TextShakeEffect.Text = Child<Text>(shake, "Text");
+            w.TextShakeEffect.Text = Child<Text>(shake.transform, "Text");
         });
     }
 

@@ -30,7 +30,7 @@ public class TutorialTests : TestHost
     void Scene()
     {
         battle.Essentials();
-        Battle.Make<LoadInScenes>();
+        MakeUi<LoadInScenes>();
         player = Object.Instantiate(battle.PlayerPrefab).GetComponent<Player>();
         var cameraGo = new GameObject("GameCamera");
         cameraGo.tag = "GameCamera";
@@ -41,7 +41,7 @@ public class TutorialTests : TestHost
         view.tag = "MainCamera";
         view.transform.SetParent(cameraGo.transform, false);
         cameraGo.SetActive(true);
-        hud = Battle.Make<GUIInputController>(h =>
+        hud = MakeUi<GUIInputController>(h =>
         {
             foreach (string path in HudParts)
             {
@@ -70,7 +70,7 @@ public class TutorialTests : TestHost
     // The tutorial object with its pages as children, the first one showing.
     static T Tutorial<T>(int pages, System.Action<T> set = null) where T : UIPageSequence
     {
-        return Battle.Make<T>(t =>
+        return MakeUi<T>(t =>
         {
             for (int i = 0; i < pages; i++)
             {
@@ -134,13 +134,13 @@ public class TutorialTests : TestHost
         Assert.False(Part("NewControls/Power-Ups/Repair").gameObject.activeSelf);
         Assert.False(Part("NewControls/Fire").gameObject.activeSelf);
 
-        Battle.Click(Part("NewControls/Power-Ups/Airstrike"));
+        Click(Part("NewControls/Power-Ups/Airstrike"));
         Assert.Equal(4, Page(tutorial));
         Assert.Equal(1, account.SpecialPowerAmounts[SpecialType.Airstrike]);
         Assert.Equal(40, health.CurrentHealth);
         Assert.True(new[] { "NewControls/Fire", "Status", "NewControls/Power-Ups/Repair" }.All(p => Part(p).gameObject.activeSelf));
 
-        Battle.Click(Part("NewControls/Power-Ups/Repair"));
+        Click(Part("NewControls/Power-Ups/Repair"));
         Assert.Equal(5, Page(tutorial));
         Assert.Equal(80, health.CurrentHealth);
         EngineLoop.RunFor(3.9f, 0.1f);
@@ -162,7 +162,7 @@ public class TutorialTests : TestHost
 
         Assert.False(Account.Instance.IgnoreSave);
         Object.DestroyImmediate(Account.Instance.gameObject);
-        var amounts = Battle.Make<Account>().SpecialPowerAmounts;
+        var amounts = MakeUi<Account>().SpecialPowerAmounts;
         Assert.Equal((1, 2, 0), (amounts[SpecialType.Airstrike], amounts[SpecialType.Flamethrower], amounts[SpecialType.Repair]));
     }
 
@@ -171,7 +171,7 @@ public class TutorialTests : TestHost
     {
         var tutorial = StartShooting(2, 0, 0);
         ReachSpecialStep();
-        Battle.Click(Part("NewControls/Power-Ups/Airstrike"));
+        Click(Part("NewControls/Power-Ups/Airstrike"));
         var health = player.GetComponent<PlayerHealth>();
 
         health.SetHealth(30);
@@ -179,7 +179,7 @@ public class TutorialTests : TestHost
         Assert.Equal(70, health.CurrentHealth);
 
         EventManager.FireInput();
-        Battle.Click(Part("NewControls/Power-Ups/Airstrike"));
+        Click(Part("NewControls/Power-Ups/Airstrike"));
         Assert.Equal(4, Page(tutorial));
         Assert.Null(hud.TurnOffByName("NoSuchPart"));
     }

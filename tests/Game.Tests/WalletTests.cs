@@ -2,38 +2,17 @@ using System;
 using System.Linq;
 using GeneralMenus;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using WelbeVel.UI;
 using Xunit;
 
 public class WalletTests : TestHost
 {
-    public WalletTests()
-    {
-        ZPlayerPrefs.Initialize("YOUR_PREFS_PASSWORD", "YOUR_PREFS_SALT");
-    }
-
-    // A scene object: inactive while its components are added and set, then activated.
-    static T Make<T>(Action<T> set = null) where T : Component
-    {
-        var go = new GameObject(typeof(T).Name, typeof(RectTransform));
-        go.SetActive(false);
-        T c = go.AddComponent<T>();
-        set?.Invoke(c);
-        go.SetActive(true);
-        return c;
-    }
-
-    static Account MakeAccount() { return Make<Account>(a => a.ShopMenu = "Shop"); }
-
-    static Text MakeText() { return Make<Text>(); }
-
-    static void Click(Component c) { c.GetComponent<UIButton>().OnPointerClick(new PointerEventData()); }
+    static Account MakeAccount() { return MakeUi<Account>(a => a.ShopMenu = "Shop"); }
 
     static PurchaseSpecialPower MakePurchase(int price, CurrencyType currency)
     {
-        return Make<PurchaseSpecialPower>(p =>
+        return MakeUi<PurchaseSpecialPower>(p =>
         {
             p.SpecialType = SpecialType.Airstrike;
             p.PowerUpAmount = 2;
@@ -50,10 +29,10 @@ public class WalletTests : TestHost
         SecurePlayerPrefs.SetInt("SoftCurrency", 500);
         SecurePlayerPrefs.SetInt("Airstrike", 1);
         var account = MakeAccount();
-        var cash = MakeText();
-        Make<CurrencyUI>(u => { u.Currency = CurrencyType.SoftCurrency; u.CurrencyText = cash; });
-        var charges = MakeText();
-        var note = Make<SpecialPowerNotification>(n => { n.SpecialType = SpecialType.Airstrike; n.NotificationText = charges; });
+        var cash = MakeUi<Text>();
+        MakeUi<CurrencyUI>(u => { u.Currency = CurrencyType.SoftCurrency; u.CurrencyText = cash; });
+        var charges = MakeUi<Text>();
+        var note = MakeUi<SpecialPowerNotification>(n => { n.SpecialType = SpecialType.Airstrike; n.NotificationText = charges; });
         var buy = MakePurchase(200, CurrencyType.SoftCurrency);
         EngineLoop.Step(0.1f);
 
@@ -88,11 +67,11 @@ public class WalletTests : TestHost
         shop.SetActive(false);
         var switcher = shop.AddComponent<UISwitchMenu>();
         switcher.Menus = tabs.Select(t => (RectTransform)t.transform).ToArray();
-        typeof(UIToggleGroup).GetField("selectedIndex", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(switcher, 1);
+        SetField(switcher, "selectedIndex", 1);
         var box = new GameObject("MessageBox", typeof(RectTransform));
         box.SetActive(false);
-        Text title = MakeText(), message = MakeText();
-        var menus = Make<MenuManager>(m =>
+        Text title = MakeUi<Text>(), message = MakeUi<Text>();
+        var menus = MakeUi<MenuManager>(m =>
         {
             m.Menus.Add(new MenuInfo { Name = "Shop", MenuRect = (RectTransform)shop.transform });
             m.Menus.Add(new MenuInfo { Name = "MessageBox", MenuRect = (RectTransform)box.transform });
@@ -156,7 +135,7 @@ public class WalletTests : TestHost
     public void PickupsAndTheFreeMoneyClickAddAndSaveAtOnce()
     {
         var account = MakeAccount();
-        var free = Make<FreeMoneyButton>(f => { f.Type = CurrencyType.HardCurrency; f.Amount = 5; });
+        var free = MakeUi<FreeMoneyButton>(f => { f.Type = CurrencyType.HardCurrency; f.Amount = 5; });
 
         EventManager.Pickup(PickupType.Gold, 2.9f);
         Assert.Equal(2, ZPlayerPrefs.GetInt("HardCurrency"));
