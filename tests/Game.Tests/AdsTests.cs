@@ -178,15 +178,13 @@ public class AdsTests : TestHost
         MobileComponent.Mobile = "";
         MobileComponent Build()
         {
-            var go = new GameObject("Mobile");
-            go.SetActive(false);
-            var mobile = go.AddComponent<MobileComponent>();
-            mobile.MoreExciting = Child<Button>(go, "More");
-            mobile.Privacy = Child<Button>(go, "Privacy");
-            mobile.MoreExciting.gameObject.SetActive(false);
-            mobile.Privacy.gameObject.SetActive(false);
-            go.SetActive(true);
-            return mobile;
+            return Make<MobileComponent>("Mobile", mobile =>
+            {
+                mobile.MoreExciting = Child<Button>(mobile.gameObject, "More");
+                mobile.Privacy = Child<Button>(mobile.gameObject, "Privacy");
+                mobile.MoreExciting.gameObject.SetActive(false);
+                mobile.Privacy.gameObject.SetActive(false);
+            });
         }
 
         var first = Build();
@@ -214,13 +212,11 @@ public class AdsTests : TestHost
         vg_interstitial.GBundleId = "com.example.naval";
         RateScreen Build()
         {
-            var go = new GameObject("Rate");
-            go.SetActive(false);
-            var rate = go.AddComponent<RateScreen>();
-            rate.Screen = new GameObject("Screen");
-            rate.Screen.SetActive(false);
-            go.SetActive(true);
-            return rate;
+            return Make<RateScreen>("Rate", rate =>
+            {
+                rate.Screen = new GameObject("Screen");
+                rate.Screen.SetActive(false);
+            });
         }
 
         PlayerPrefs.SetInt("AskToRate", 3);
@@ -253,13 +249,11 @@ public class AdsTests : TestHost
         WWW.RegisterReply(Server + "load=0&bid=com.example.naval&deviceid=" + SystemInfo.deviceUniqueIdentifier, bannerXml);
         WWW.RegisterReply("http://houseads.example/banner.png", BannerPng);
         var canvas = new GameObject("InstCanvas", typeof(CanvasScaler));
-        var go = new GameObject("HouseAd");
-        go.SetActive(false);
-        var ad = go.AddComponent<vg_interstitialingame>();
-        ad.instcanvas = canvas;
-        ad.instImage = Child<Image>(canvas, "Banner");
-        go.SetActive(true);
-        return ad;
+        return Make<vg_interstitialingame>("HouseAd", ad =>
+        {
+            ad.instcanvas = canvas;
+            ad.instImage = Child<Image>(canvas, "Banner");
+        });
     }
 
     static int Now()

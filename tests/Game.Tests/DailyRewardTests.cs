@@ -48,44 +48,32 @@ public class DailyRewardTests : TestHost
     // the DailyRewardsUI, and last the DailyRewardInitialize (its DailyRewardsUI left to be found).
     DailyRewardInitialize BuildMenuScene(int softCurrency = 100)
     {
-        var accountGo = new GameObject("account");
-        accountGo.SetActive(false);
-        accountGo.AddComponent<Account>();
-        accountGo.SetActive(true);
+        Make<Account>("account");
         Account.Instance.SoftCurrency = softCurrency;
 
         menu = new GameObject("DailyRewardMenu", typeof(RectTransform)).GetComponent<RectTransform>();
         menu.gameObject.SetActive(false);
         slots = new[] { Slot(menu.gameObject), Slot(menu.gameObject) };
-        var managerGo = new GameObject("menus");
-        managerGo.SetActive(false);
-        managerGo.AddComponent<MenuManager>().Menus.Add(new MenuInfo { Name = "DailyReward", MenuRect = menu });
-        managerGo.SetActive(true);
+        Make<MenuManager>("menus", m => m.Menus.Add(new MenuInfo { Name = "DailyReward", MenuRect = menu }));
 
-        var uiGo = new GameObject("rewards");
-        uiGo.SetActive(false);
-        ui = uiGo.AddComponent<DailyRewardsUI>();
-        ui.DailyRewardMenuName = "DailyReward";
-        ui.UnlockDelay = 0.4f;
-        ui.Rewards = new[]
+        ui = Make<DailyRewardsUI>("rewards", u =>
         {
-            new DailyRewardsUI.Reward { Name = "Cash", Amount = 500 },
-            new DailyRewardsUI.Reward { Name = "Gold", Amount = 5, Currency = CurrencyType.HardCurrency },
-        };
-        ui.Buttons = slots;
-        uiGo.SetActive(true);
+            u.DailyRewardMenuName = "DailyReward";
+            u.UnlockDelay = 0.4f;
+            u.Rewards = new[]
+            {
+                new DailyRewardsUI.Reward { Name = "Cash", Amount = 500 },
+                new DailyRewardsUI.Reward { Name = "Gold", Amount = 5, Currency = CurrencyType.HardCurrency },
+            };
+            u.Buttons = slots;
+        });
 
         return Initializer();
     }
 
     static DailyRewardInitialize Initializer()
     {
-        var go = new GameObject("init");
-        go.SetActive(false);
-        var init = go.AddComponent<DailyRewardInitialize>();
-        init.DelayTime = 2f;
-        go.SetActive(true);
-        return init;
+        return Make<DailyRewardInitialize>("init", i => i.DelayTime = 2f);
     }
 
     static void Click(DailyRewardCollectButton slot)

@@ -134,11 +134,7 @@ public class EnemyTests : TestHost
 
     static T Spawn<T>(T prefab, Vector3 position) where T : EnemyTankAI
     {
-        var spawner = new GameObject("Spawner");
-        spawner.SetActive(false);
-        spawner.transform.position = position;
-        spawner.AddComponent<EnemySpawner>().Type = TankType.DE_PanzerIV;
-        spawner.SetActive(true);
+        Make<EnemySpawner>("Spawner", s => { s.transform.position = position; s.Type = TankType.DE_PanzerIV; });
         return Object.FindObjectsOfType<T>().Single();
     }
 

@@ -209,10 +209,7 @@ public abstract class PlayerScene : TestHost
 
         new GameObject("GameStats").AddComponent<GameStats>();
         AddToScene();
-        var spawner = new GameObject("PlayerSpawner");
-        spawner.SetActive(false);
-        spawner.AddComponent<PlayerSpawner>().PlayerPrefab = prefab;
-        spawner.SetActive(true);
+        Make<PlayerSpawner>(s => s.PlayerPrefab = prefab);
 
         player = Object.FindObjectOfType<Player>();
         health = player.GetComponent<PlayerHealth>();
