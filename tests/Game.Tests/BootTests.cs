@@ -17,6 +17,7 @@ public class BootTests : TestHost
         {
             float before = slider.value;
             EngineLoop.Step(0.1f);
+            if (i == 4) Assert.Equal(0.3f, slider.value, 2);
             if (logoEnd < 0f && authenticated > 0) logoEnd = slider.value;
             Assert.True(slider.value >= before);
         }
