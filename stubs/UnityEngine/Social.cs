@@ -37,6 +37,7 @@ namespace UnityEngine
         static LocalUser user = new LocalUser();
         /// <summary>Scores reported while signed in, by leaderboard id.</summary>
         public static readonly Dictionary<string, long> ReportedScores = new Dictionary<string, long>();
+        /// <summary>Calls of ShowLeaderboardUI and ShowAchievementsUI.</summary>
         public static int leaderboardUIShown, achievementsUIShown;
 
         public static ILocalUser localUser { get { return user; } }
@@ -52,7 +53,7 @@ namespace UnityEngine
             if (ok && (!ReportedScores.TryGetValue(board, out var best) || score > best)) ReportedScores[board] = score;
             callback?.Invoke(ok);
         }
-        public static void ShowLeaderboardUI() { if (user.authenticated) leaderboardUIShown++; }
-        public static void ShowAchievementsUI() { if (user.authenticated) achievementsUIShown++; }
+        public static void ShowLeaderboardUI() { leaderboardUIShown++; }
+        public static void ShowAchievementsUI() { achievementsUIShown++; }
     }
 }

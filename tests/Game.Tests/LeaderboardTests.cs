@@ -100,15 +100,14 @@ public class LeaderboardTests : TestHost
 
         Click<ShowAchievementsUI>();
         Assert.False(Social.localUser.authenticated);
+        Assert.Equal(1, Social.achievementsUIShown);
 
         Click<ShowLeaderboardsUI>();
         Assert.True(Social.localUser.authenticated);
         Assert.Equal(0, Social.leaderboardUIShown);
 
         Click<ShowLeaderboardsUI>();
-        Click<ShowAchievementsUI>();
         Assert.Equal(1, Social.leaderboardUIShown);
-        Assert.Equal(1, Social.achievementsUIShown);
         Assert.Empty(EngineLoop.Exceptions);
     }
 
