@@ -150,6 +150,7 @@ public class PoolingTests : TestHost
         EngineLoop.Step(0.1f);
         Assert.False(first.gameObject.activeSelf);
         Assert.Equal(1, handler.CountAlive);
+        Assert.True(handler.IsPlaying);
 
         handler.Stop();
         Assert.True(second.isStopped);
