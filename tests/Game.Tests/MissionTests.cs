@@ -265,6 +265,31 @@ public class MissionTests : MissionSceneHost
         Assert.Empty(EngineLoop.Exceptions);
     }
 
+    // Kill completion counts an empty field only once something has spawned: before the first
+    // spawn nothing ends the objective.
+    [Fact]
+    public void SpawnerWithKillCompletionWaitsForItsFirstSpawn()
+    {
+        Make<LoadInScenes>();
+        int cleared = 0;
+        MissionEvents.OnClearEnableGameObjectsCondition += () => cleared++;
+        var tank = new GameObject("Tank");
+        tank.SetActive(false);
+        tank.AddComponent<EnemyTankAI>();
+        Make<SpawnerObjective>(s =>
+        {
+            s.CompleteObjectiveOnKillsMade = true;
+            s.EnemyTankPrefab = tank;
+            s.SpawnLocationsParent = new GameObject("Spawns").transform;
+            s.EnemyTargetPositionsParent = new GameObject("Targets").transform;
+        });
+
+        EngineLoop.RunFor(3f, 0.1f);
+
+        Assert.Equal(0, cleared);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
     [Theory]
     [InlineData(3, false)]
     [InlineData(8, true)]

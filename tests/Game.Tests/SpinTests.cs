@@ -89,6 +89,8 @@ public class SpinTests : TestHost
     {
         var iap = Store();
         var wheel = Wheel<PaidSpin>("Cash", 500);
+        var bought = new List<string>();
+        iap.OnPurchase.AddListener(p => bought.Add(p.ID));
 
         wheel.BuySpins(2);
         Assert.Equal(0, wheel.SpinCount);
@@ -98,6 +100,7 @@ public class SpinTests : TestHost
         wheel.BuySpins(3);
         iap.BuyProduct("IAPSpinPack1");
         Assert.Equal(3, SecurePlayerPrefs.GetInt(BoughtKey));
+        Assert.Equal(new[] { "IAPSpinPack2", "IAPSpinPack1" }, bought);
 
         wheel.BuySpins(3);
         Assert.Equal(6, SecurePlayerPrefs.GetInt(BoughtKey));
