@@ -122,7 +122,8 @@ public class CustomizationTests : TestHost
         Assert.Equal("Equip Selected - - - -", States(ui));
         ui.gameObject.SetActive(false);
 
-        var again = Shop<SkinUI>();
+        var again = Shop<SkinUI>(slots: 2);
+        Assert.Equal("PAGE 1/1", again.PageCountText.text);
         Assert.False(Probe(again, 1).Unlocked);
         Click(Slot(again, 0).SkinImageButton);
         Assert.Same(plain, hull.sharedMaterial);

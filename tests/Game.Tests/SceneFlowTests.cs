@@ -148,12 +148,14 @@ public class SceneFlowTests : TestHost
     }
 
     [Theory]
+    [InlineData(27, "Level_Scene", "Mission28")]
     [InlineData(28, "CampaignBulge", "Mission29")]
+    [InlineData(34, "CampaignBulge", "Mission35")]
     [InlineData(35, "CampaignBaltics", "Mission36")]
     [InlineData(39, "GUI", null)]
     public void NextMissionPicksTheLevelSceneByNumberAndTheLastGoesToTheMenu(int from, string level, string mission)
     {
-        FlowHost.RegisterScenes(29, 36);
+        FlowHost.RegisterScenes(28, 29, 35, 36);
         var (flow, _, _) = FlowHost.Globals();
         EventManager.SetMission(from);
 
