@@ -39,6 +39,9 @@ public class DestroyTargetsCondition : ObjectiveCondition
     public override void Begin()
     {
         EventManager.OnEnemyKilled += OnTargetKilled;
+        foreach (MissionDestructibles group in destructibles)
+            foreach (Transform target in group.DestructibleItems)
+                EventManager.RegisterTargetEnemy(target);
         base.Begin();
 
         CheckTargets();

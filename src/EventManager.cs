@@ -46,6 +46,12 @@ public static class EventManager
             OnRegisterNavAgent(item);
     }
 
+    public static void RegisterTargetEnemy(Transform item)
+    {
+        if (OnRegisterTargetEnemy != null)
+            OnRegisterTargetEnemy(item);
+    }
+
     public static void RegisterDestination(Transform item)
     {
         if (OnRegisterDestination != null)

@@ -1,5 +1,5 @@
+using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using WelbeVel.Hud;
@@ -61,12 +61,6 @@ public class HudTests : TestHost
         return t;
     }
 
-    static void RaiseTargetEnemy(Transform item)
-    {
-        var field = typeof(EventManager).GetField("OnRegisterTargetEnemy", BindingFlags.Static | BindingFlags.NonPublic);
-        ((EventManager.GenericDelegate<Transform>)field.GetValue(null))(item);
-    }
-
     [Fact]
     public void RadarShowsABlipPerUnitAroundThePlayerAndRemovesItWhenTheUnitGoes()
     {
@@ -89,7 +83,7 @@ public class HudTests : TestHost
         AssertNear(new Vector3(-10, 0, 0), blips[1].transform.localPosition);
         Assert.Equal(45f, radar.thisRadar.localEulerAngles.z, 3);
 
-        RaiseTargetEnemy(enemy);
+        EventManager.RegisterTargetEnemy(enemy);
         Assert.Same(targetSprite.sprite, blips[0].sprite);
         Assert.Equal(new Vector2(40, 40), blips[0].rectTransform.sizeDelta);
         Assert.Equal(3, Blips().Length);
@@ -101,6 +95,41 @@ public class HudTests : TestHost
         EngineLoop.Step(Dt);
         Assert.All(objects, o => Assert.True(o == null));
         Assert.Empty(Blips());
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void DestroyTargetsObjectiveMarksItsTargetsOnTheRadarWhenItBegins()
+    {
+        Radar();
+        EventManager.RegisterPlayer(Unit(0, 0));
+        var guns = new[] { Unit(30, 40), Unit(-30, 40) };
+        var other = Unit(0, 50);
+        foreach (var unit in guns.Append(other)) EventManager.RegisterEnemy(unit);
+        var group = Make<MissionDestructibles>(d => d.DestructibleItems = guns);
+        var condition = new ObjectiveConditionData { ConditionType = ConditionType.DestroyTargets, Destructibles = new[] { group }, RequiredTargets = 2 };
+        Make<Mission>(m =>
+        {
+            SetField(m, "Data", ScriptableObject.CreateInstance<MissionDataObject>());
+            SetField(m, "Objectives", new List<MissionObjective> { new MissionObjective { ObjectiveConditionData = new List<ObjectiveConditionData> { condition } } });
+        });
+        int completed = 0;
+        MissionEvents.OnMissionComplete += () => completed++;
+
+        EngineLoop.Step(Dt);
+        var blips = Blips();
+        Assert.Equal(3, blips.Length);
+        Assert.Same(targetSprite.sprite, blips[0].sprite);
+        Assert.Same(targetSprite.sprite, blips[1].sprite);
+        Assert.Null(blips[2].sprite);
+
+        EventManager.EnemyKilled(guns[0]);
+        EngineLoop.Step(Dt);
+        Assert.True(blips[0].gameObject == null);
+        Assert.Equal(2, Blips().Length);
+        Assert.Equal(0, completed);
+        EventManager.EnemyKilled(guns[1]);
+        Assert.Equal(1, completed);
         Assert.Empty(EngineLoop.Exceptions);
     }
 
