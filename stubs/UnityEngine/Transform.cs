@@ -21,6 +21,11 @@ namespace UnityEngine
         internal void CopyFrom(Transform other)
         {
             localPos = other.localPos; localRot = other.localRot; localScl = other.localScl;
+            if (this is RectTransform r && other is RectTransform o)
+            {
+                r.sizeDelta = o.sizeDelta; r.anchorMin = o.anchorMin; r.anchorMax = o.anchorMax;
+                r.pivot = o.pivot; r.offsetMin = o.offsetMin; r.offsetMax = o.offsetMax;
+            }
         }
 
         // Takes the place of another Transform on the same GameObject (a Transform becoming a RectTransform).

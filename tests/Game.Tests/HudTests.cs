@@ -69,6 +69,11 @@ public class HudTests : TestHost
         var enemy = Unit(30, 40, yaw: 90);
         var ally = Unit(-10, 0);
         var destination = Unit(0, 20);
+        var prefab = radar.EnemyPrefab.rectTransform;
+        prefab.sizeDelta = new Vector2(24, 18);
+        prefab.anchorMin = prefab.anchorMax = Vector2.zero;
+        prefab.pivot = new Vector2(0, 1);
+        ((RectTransform)Child(prefab, "Icon", typeof(RectTransform)).transform).sizeDelta = new Vector2(8, 6);
         EventManager.RegisterEnemy(enemy);
         EventManager.RegisterAlly(ally);
         EventManager.RegisterDestination(destination);
@@ -77,6 +82,9 @@ public class HudTests : TestHost
         var blips = Blips();
         Assert.Equal(3, blips.Length);
         Assert.All(blips, b => Assert.Equal(Color.white, b.color));
+        var copy = blips[0].rectTransform;
+        Assert.Equal((new Vector2(24, 18), Vector2.zero, Vector2.zero, new Vector2(0, 1)), (copy.sizeDelta, copy.anchorMin, copy.anchorMax, copy.pivot));
+        Assert.Equal(new Vector2(8, 6), ((RectTransform)copy.GetChild(0)).sizeDelta);
         EngineLoop.Step(Dt);
         AssertNear(new Vector3(30, 40, 0), blips[0].transform.localPosition);
         Assert.Equal(0f, Mathf.DeltaAngle(blips[0].transform.localEulerAngles.z, -90f), 3);
