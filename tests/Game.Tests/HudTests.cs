@@ -1,5 +1,5 @@
+using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using WelbeVel.Hud;
@@ -61,12 +61,6 @@ public class HudTests : TestHost
         return t;
     }
 
-    static void RaiseTargetEnemy(Transform item)
-    {
-        var field = typeof(EventManager).GetField("OnRegisterTargetEnemy", BindingFlags.Static | BindingFlags.NonPublic);
-        ((EventManager.GenericDelegate<Transform>)field.GetValue(null))(item);
-    }
-
     [Fact]
     public void RadarShowsABlipPerUnitAroundThePlayerAndRemovesItWhenTheUnitGoes()
     {
@@ -75,6 +69,11 @@ public class HudTests : TestHost
         var enemy = Unit(30, 40, yaw: 90);
         var ally = Unit(-10, 0);
         var destination = Unit(0, 20);
+        var prefab = radar.EnemyPrefab.rectTransform;
+        prefab.sizeDelta = new Vector2(24, 18);
+        prefab.anchorMin = prefab.anchorMax = Vector2.zero;
+        prefab.pivot = new Vector2(0, 1);
+        ((RectTransform)Child(prefab, "Icon", typeof(RectTransform)).transform).sizeDelta = new Vector2(8, 6);
         EventManager.RegisterEnemy(enemy);
         EventManager.RegisterAlly(ally);
         EventManager.RegisterDestination(destination);
@@ -83,13 +82,16 @@ public class HudTests : TestHost
         var blips = Blips();
         Assert.Equal(3, blips.Length);
         Assert.All(blips, b => Assert.Equal(Color.white, b.color));
+        var copy = blips[0].rectTransform;
+        Assert.Equal((new Vector2(24, 18), Vector2.zero, Vector2.zero, new Vector2(0, 1)), (copy.sizeDelta, copy.anchorMin, copy.anchorMax, copy.pivot));
+        Assert.Equal(new Vector2(8, 6), ((RectTransform)copy.GetChild(0)).sizeDelta);
         EngineLoop.Step(Dt);
         AssertNear(new Vector3(30, 40, 0), blips[0].transform.localPosition);
         Assert.Equal(0f, Mathf.DeltaAngle(blips[0].transform.localEulerAngles.z, -90f), 3);
         AssertNear(new Vector3(-10, 0, 0), blips[1].transform.localPosition);
         Assert.Equal(45f, radar.thisRadar.localEulerAngles.z, 3);
 
-        RaiseTargetEnemy(enemy);
+        EventManager.RegisterTargetEnemy(enemy);
         Assert.Same(targetSprite.sprite, blips[0].sprite);
         Assert.Equal(new Vector2(40, 40), blips[0].rectTransform.sizeDelta);
         Assert.Equal(3, Blips().Length);
@@ -101,6 +103,41 @@ public class HudTests : TestHost
         EngineLoop.Step(Dt);
         Assert.All(objects, o => Assert.True(o == null));
         Assert.Empty(Blips());
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void DestroyTargetsObjectiveMarksItsTargetsOnTheRadarWhenItBegins()
+    {
+        Radar();
+        EventManager.RegisterPlayer(Unit(0, 0));
+        var guns = new[] { Unit(30, 40), Unit(-30, 40) };
+        var other = Unit(0, 50);
+        foreach (var unit in guns.Append(other)) EventManager.RegisterEnemy(unit);
+        var group = Make<MissionDestructibles>(d => d.DestructibleItems = guns);
+        var condition = new ObjectiveConditionData { ConditionType = ConditionType.DestroyTargets, Destructibles = new[] { group }, RequiredTargets = 2 };
+        Make<Mission>(m =>
+        {
+            SetField(m, "Data", ScriptableObject.CreateInstance<MissionDataObject>());
+            SetField(m, "Objectives", new List<MissionObjective> { new MissionObjective { ObjectiveConditionData = new List<ObjectiveConditionData> { condition } } });
+        });
+        int completed = 0;
+        MissionEvents.OnMissionComplete += () => completed++;
+
+        EngineLoop.Step(Dt);
+        var blips = Blips();
+        Assert.Equal(3, blips.Length);
+        Assert.Same(targetSprite.sprite, blips[0].sprite);
+        Assert.Same(targetSprite.sprite, blips[1].sprite);
+        Assert.Null(blips[2].sprite);
+
+        EventManager.EnemyKilled(guns[0]);
+        EngineLoop.Step(Dt);
+        Assert.True(blips[0].gameObject == null);
+        Assert.Equal(2, Blips().Length);
+        Assert.Equal(0, completed);
+        EventManager.EnemyKilled(guns[1]);
+        Assert.Equal(1, completed);
         Assert.Empty(EngineLoop.Exceptions);
     }
 
