@@ -208,6 +208,15 @@ public class LevelManager : MonoBehaviour
     {
         Debug.Log("spec Completed debug");
 
+        lastSpecialMissionCompleted = -1;
+
+        // Checked before the completion flag below is written, so this records only a first
+        // clear at this difficulty.
+        if (!IsSpecialMissionCompleted())
+        {
+            lastSpecialMissionCompleted = LoadInScenes.Instance.CurrentSpecialMission;
+        }
+
         // Increments when the current special mission is below the cap, whether or not it was the
         // highest unlocked one.
         if (LoadInScenes.Instance.CurrentSpecialMission < LevelManager.LastSpecialMissionIndex)
@@ -297,7 +306,10 @@ public class LevelManager : MonoBehaviour
 
     public bool DidJustComplete()
     {
-        // True only while the current mission is the one most recently cleared for the first time.
+        // True only while the current mission (during a special mission, the current special
+        // mission) is the one most recently cleared for the first time.
+        if (LoadInScenes.Instance.isSpecialMission)
+            return LoadInScenes.Instance.CurrentSpecialMission == lastSpecialMissionCompleted;
         return LoadInScenes.Instance.CurrentMission == lastNewCompletedLevel;
     }
 

@@ -30,7 +30,7 @@ public class SpecialMissionTests : MissionSceneHost
     [Fact]
     public void SpecialMissionIsPlayedWonPaidAndUnlocksTheNext()
     {
-        Play(2, Objective(TimeLimit(20f, true)));
+        var first = Play(2, Objective(TimeLimit(20f, true)));
         EngineLoop.Step(0.1f);
         Assert.Equal(1, begun);
         Assert.Equal(new[] { "Objectives 1/1 | Time <color=orange>00:20</color>" }, shown);
@@ -44,12 +44,22 @@ public class SpecialMissionTests : MissionSceneHost
         Assert.Equal(1, PlayerPrefs.GetInt("CompletedSpecial2Difficulty1"));
         Assert.Equal(1, PlayerPrefs.GetInt("AskToRate"));
         Assert.Equal("Normal", victory.DifficultyText.text);
-        // The clear is recorded before the screen pays, and DidJustComplete only knows campaign
-        // levels: the first clear of a special mission is paid as a replay, half cash and no gold.
-        Assert.Equal((150, 0), (account.SoftCurrency, account.HardCurrency));
+        // The first clear pays the full reward and gold, and so does the rewarded video.
+        Assert.Equal((300, 20), (account.SoftCurrency, account.HardCurrency));
+        victory.RewardVideo = Make<WelbeVel.UI.UIButton>();
+        victory.SendMessage("RewardVideoComplete");
+        Assert.Equal((600, 40), (account.SoftCurrency, account.HardCurrency));
 
         EventManager.PlayerKilled();
         Assert.Equal(0, failed);
+
+        // Won again: the replay rate, half cash and no gold.
+        Object.Destroy(first.gameObject);
+        EngineLoop.Step(0.1f);
+        AddMission<SpecialMission>(Data(), 2, null, Objective(TimeLimit(20f, true)));
+        EngineLoop.Step(0.1f);
+        MissionEvents.ExternalCompleteMission();
+        Assert.Equal((2, 750, 40), (specialCompleted, account.SoftCurrency, account.HardCurrency));
         Assert.Empty(EngineLoop.Exceptions);
     }
 
