@@ -11,14 +11,6 @@ using Xunit;
 // J16: power buttons spend a charge and fire an airstrike, the flamethrower, torpedoes or a repair.
 public class SpecialPowersTests : PlayerScene
 {
-    // The aircraft's weapon: records whom it was used on.
-    class TestFireLoad : MonoBehaviour, IFireLoad
-    {
-        public readonly List<Transform> Targets = new List<Transform>();
-        public bool IsFiring { get { return false; } }
-        public void Use(Transform target) { Targets.Add(target); }
-    }
-
     AirstrikeSpawner airstrike;
     GameObject aircraft;
     SpecialPowers powers;
@@ -31,10 +23,16 @@ public class SpecialPowersTests : PlayerScene
         airstrike = go.AddComponent<AirstrikeSpawner>();
         aircraft = Asset("Aircraft");
         aircraft.AddComponent<AirCraftController>();
-        aircraft.AddComponent<TestFireLoad>();
+        // Its payload: the airstrike's bomb, on the special powers' layer.
+        var payload = Asset("Payload", typeof(Rigidbody));
+        payload.layer = LayerMask.NameToLayer("SpecialPower");
+        payload.GetComponent<Rigidbody>().isKinematic = true;
+        payload.AddComponent<SphereCollider>().isTrigger = true;
+        payload.AddComponent<InstantKillTrigger>();
+        aircraft.AddComponent<AirCraftFireLoad>().Payload = payload;
         aircraft.AddComponent<BehaviorTree>().tasks = new List<Task>
         {
-            new ReleaseTurn(), new AirCraftFire(), new Throttle { DistanceToDeAccelerate = 50 },
+            new ReleaseTurn(), new AirCraftFire(), new IsFiring(), new Throttle { DistanceToDeAccelerate = 50 },
         };
         airstrike.AircraftPrefab = aircraft;
         go.SetActive(true);
@@ -108,9 +106,8 @@ public class SpecialPowersTests : PlayerScene
         Assert.Equal(0f, plane.transform.eulerAngles.y, 3);
         Assert.Same(enemy, ((SharedTransform)plane.GetComponent<BehaviorTree>().GetVariable("Target")).Value);
 
-        // Its tree heads forward, fires at the target and throttles up while far from it.
+        // Its tree heads forward, fires and throttles up while far from the target.
         EngineLoop.Step(Dt);
-        Assert.Equal(enemy, plane.GetComponent<TestFireLoad>().Targets.Last());
         Assert.Equal(0.7f, plane.GetComponent<AirCraftController>().Throttle, 4);
 
         RunUntil(5);
@@ -118,6 +115,46 @@ public class SpecialPowersTests : PlayerScene
         Assert.Equal(1, Account.Instance.SpecialPowerAmounts[SpecialType.Airstrike]);
         Assert.Equal("1", power.Label.text);
         Assert.Single(Aircraft());
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void AirstrikeAircraftDropsItsPayloadOnceOnTheCruiserForTheAirstrikeDamage()
+    {
+        Powers((SpecialType.Airstrike, 3));
+        enemyHealth.StartHealth = 700;
+        enemyHealth.ResetHealth();
+        RunUntil(4);
+        EventManager.TargetChanged(enemyHealth.transform);
+        Click(SpecialType.Airstrike);
+        Assert.Equal(2, Account.Instance.SpecialPowerAmounts[SpecialType.Airstrike]);
+        var load = Assert.Single(Aircraft()).GetComponent<AirCraftFireLoad>();
+        Assert.False(load.IsFiring);
+
+        // Released at the tree's first update, it lands on the cruiser a second later.
+        EngineLoop.Step(Dt);
+        RunUntil(Time.time + 0.9f);
+        Assert.True(load.IsFiring);
+        Assert.Equal(700f, enemyHealth.CurrentHealth);
+        RunUntil(Time.time + 0.2f);
+        Assert.False(load.IsFiring);
+        Assert.Equal(100f, enemyHealth.CurrentHealth);
+        RunUntil(Time.time + 2);
+        Assert.Equal(100f, enemyHealth.CurrentHealth);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void AirstrikeAircraftReleasesNothingWhenItsTargetIsGone()
+    {
+        Powers((SpecialType.Airstrike, 1));
+        RunUntil(4);
+        EventManager.TargetChanged(enemyHealth.transform);
+        Click(SpecialType.Airstrike);
+        Object.DestroyImmediate(enemyHealth.gameObject);
+        EngineLoop.Step(Dt);
+        Assert.False(Assert.Single(Aircraft()).GetComponent<AirCraftFireLoad>().IsFiring);
+        Assert.Empty(Object.FindObjectsOfType<InstantKillTrigger>());
         Assert.Empty(EngineLoop.Exceptions);
     }
 
