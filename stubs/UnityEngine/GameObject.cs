@@ -15,6 +15,7 @@ namespace UnityEngine
 
         internal readonly List<Component> components = new List<Component>();
         bool active = true;
+        bool changingActive;
         int sceneHandle;
         string objectTag = "Untagged";
 
@@ -62,12 +63,19 @@ namespace UnityEngine
         internal Component[] ComponentsSnapshot() { return components.ToArray(); }
 
         // ---- activation ----
+        // Unity refuses a SetActive on an object from within its own activation or deactivation.
         public void SetActive(bool value)
         {
             if (active == value || destroyed) return;
+            if (changingActive)
+            {
+                Debug.LogError("GameObject is already being activated or deactivated.");
+                return;
+            }
             var subtree = Subtree().ToList();
             var before = subtree.Select(g => g.activeInHierarchy).ToList();
             active = value;
+            changingActive = true;
             for (int i = 0; i < subtree.Count; i++)
             {
                 bool now = subtree[i].activeInHierarchy;
@@ -75,6 +83,7 @@ namespace UnityEngine
                 if (now) subtree[i].OnBecameActive();
                 else subtree[i].OnBecameInactive();
             }
+            changingActive = false;
         }
 
         internal IEnumerable<GameObject> Subtree()

@@ -61,7 +61,7 @@ public class GarageScene
         SecurePlayerPrefs.SetString(shipId + "_Stats", stats.XmlSerializeToString());
     }
 
-    /// <summary>A tank entry whose prefab has a hull (ShipInfo), a gun mount per slot and a flag spawner.</summary>
+    /// <summary>A shop tank entry whose prefab has a hull (ShipInfo), a gun mount per slot and a flag spawner.</summary>
     public GameObject Tank(string id, PlayerShipData data, params SlotType[] guns)
     {
         var root = Child(Assets.transform, id);
@@ -80,7 +80,7 @@ public class GarageScene
         {
             Child(root.transform, "FlagPole").AddComponent<FlagSpawner>().FlagPrefab = FlagPrefab;
         }
-        Db.Tanks.Add(new Database.Tank { ID = id, Prefab = root });
+        Db.Tanks.Add(new Database.Tank { ID = id, Prefab = root, ShopItem = true });
         return root;
     }
 
@@ -91,11 +91,11 @@ public class GarageScene
         return p;
     }
 
-    /// <summary>One GaragePlayer per tank, then the "Shop" menu over them.</summary>
+    /// <summary>One empty GaragePlayer per shop tank, then the "Shop" menu over them (it spawns their ships).</summary>
     public void Garage()
     {
-        foreach (var tank in Db.Tanks)
-            Players.Add(Player(tank.ID));
+        foreach (var tank in Db.Tanks.FindAll(t => t.ShopItem))
+            Players.Add(MakeUi<GaragePlayer>("Garage"));
         Menu = MakeUi<GarageMenu>("Shop", m => { m.ID = "Shop"; m.Items.AddRange(Players); });
     }
 
@@ -127,7 +127,7 @@ public class GarageScene
 public class GarageTests : TestHost
 {
     GarageScene scene;
-    PlayerShipData dataA, dataB;
+    PlayerShipData dataA, dataB, dataC;
 
     void Build(int armorLevelA, float armorMaxA)
     {
@@ -146,7 +146,10 @@ public class GarageTests : TestHost
         gun.AddComponent<Gun>();
         scene.Db.Guns.Add(new Database.Gun { ID = "Frigate", Prefab = gun });
         scene.Tank("ShipA", dataA, SlotType.MainGunsA1);
+        scene.Db.Tanks.Add(new Database.Tank { ID = "Hulk" });
         scene.Tank("ShipB", dataB);
+        dataC = GarageScene.Data("Raider", "Raider", true, 0f, 1f);
+        scene.Tank("ShipC", dataC);
         GarageScene.SaveStats("ShipA", true, armorLevelA);
 
         scene.Iap(GarageScene.Product("shipa", "ShipA"), GarageScene.Product("shipb", "ShipB"));
@@ -181,6 +184,9 @@ public class GarageTests : TestHost
         var iap = MakeUi<IAPShopButton>(b => b.GarageMenu = scene.Menu);
         EngineLoop.RunFor(0.6f, 0.1f);
 
+        // The menu spawned the shop tanks (not the Hulk) into its items, in order.
+        Assert.Equal(new[] { "ShipA", "ShipB", "ShipC" }, scene.Players.Select(p => p.ShipID));
+        Assert.Equal(new[] { dataA, dataB, dataC }, scene.Players.Select(p => p.GetComponentInChildren<ShipObject>(true).ShipData));
         // ShipA: the account's ship, unlocked, Armor level 2 plus a commander bonus of 2 * 5.
         GaragePlayer shipA = scene.Players[0], shipB = scene.Players[1];
         Assert.Same(shipA, scene.Menu.CurrentItem);
@@ -218,13 +224,35 @@ public class GarageTests : TestHost
         EngineLoop.RunFor(0.6f, 0.1f);
         Assert.True(shipB.ShipStats.Unlocked);
         Assert.Same(shipB, scene.Menu.CurrentItem);
-        Assert.Equal(1, scene.Account.CurrentShipIndex);
+        Assert.Equal(2, scene.Account.CurrentShipIndex);
         stats.Button.OnPointerClick(null);
         Assert.True(upgrades.gameObject.activeSelf);
-        Assert.True(scene.Player("ShipB").ShipStats.Unlocked);
 
         scene.Account.SaveShipIndex();
-        Assert.Equal(1, MakeUi<Account>("NextRun").CurrentShipIndex);
+        Assert.Equal(2, MakeUi<Account>("NextRun").CurrentShipIndex);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void ABuyButtonHidingOnPurchaseHasItsNestedSetActiveRefused()
+    {
+        Build(2, 0.7f);
+        var iap = MakeUi<IAPShopButton>(b => { b.GarageMenu = scene.Menu; b.ProductPurchaseState = WelbeVel.IAP.UI.IAPButton.ButtonState.DisableObject; });
+        EngineLoop.Step(0.1f);
+        scene.Menu.Next();
+        Assert.True(iap.gameObject.activeSelf);
+
+        // The purchase reselects ShipB while its product is not yet marked bought: the button's
+        // OnEnable hides it again, which is refused; the purchase event then hides it.
+        var errors = new System.IO.StringWriter();
+        var stderr = Console.Error;
+        Console.SetError(errors);
+        try { iap.BuyTank_CallBack(); }
+        finally { Console.SetError(stderr); }
+        EngineLoop.Step(0.1f);
+        Assert.Contains("GameObject is already being activated or deactivated.", errors.ToString());
+        Assert.False(iap.gameObject.activeSelf);
+        Assert.True(scene.Players[1].ShipStats.Unlocked);
         Assert.Empty(EngineLoop.Exceptions);
     }
 

@@ -9,6 +9,20 @@ namespace WelbeVel.Garage
     /// </summary>
     public class GarageMenu : ItemSelect<GaragePlayer>
     {
+        /// <summary>
+        /// Each item shows the matching shop tank of Database.Tanks, in order, before the start
+        /// item is selected.
+        /// </summary>
+        protected override void Start()
+        {
+            var shopTanks = Singleton<Database>.Instance.Tanks.FindAll(x => x.ShopItem);
+            for (int i = 0; i < Items.Count && i < shopTanks.Count; i++)
+            {
+                Items[i].SpawnShip(shopTanks[i].ID);
+            }
+            base.Start();
+        }
+
         protected override int GetStartIndex()
         {
             int shipIndex = Singleton<Account>.Instance.CurrentShipIndex;
