@@ -62,7 +62,8 @@ public class CharacterShip : Ship
     #region Unity Lifecycle
 
     /// <summary>
-    /// The player's ship moves here, on the inputs gathered since the last step. AI ships steer
+    /// The player's ship moves here, on the inputs gathered since the last step: throttle and
+    /// brake drive its vehicle, which moves the body, and Navigation alone turns it. AI ships steer
     /// from their own Update and the garage ship stands still.
     /// </summary>
     protected override void FixedUpdate()
@@ -71,6 +72,12 @@ public class CharacterShip : Ship
 
         if (this is PlayerShip)
         {
+            EVP.VehicleController vehicle = GetComponent<EVP.VehicleController>();
+            if (vehicle != null)
+            {
+                vehicle.throttleInput = throttleInput;
+                vehicle.brakeInput = brakeInput;
+            }
             Navigation();
         }
     }

@@ -271,14 +271,25 @@ public class PlayerTests : PlayerScene
         Assert.False(input.ThrottleControls[0].activeSelf);
         Assert.True(input.TouchControlsScreen.activeSelf);
 
-        // Drive: throttle for 1 s, release, brake for 1 s.
+        // Drive: throttle for 1 s, release, brake for 1 s. The vehicle moves the body straight
+        // ahead at its top speed, keeps it when released and stops on the brake.
+        var body = player.GetComponent<Rigidbody>();
+        float topSpeed = player.GetComponent<VehicleController>().maxSpeedForward;
         Hold(input.ToggleThrottle, 50);
         Assert.Equal(0.28f, player.CurrentSpeed, 3);
         Assert.Equal(0.5f, speeds.Last(), 3);
+        Assert.Equal(topSpeed, body.velocity.z, 3);
+        Assert.InRange(player.transform.position.z, 5, topSpeed);
+        Assert.Equal(0f, player.transform.position.x, 3);
         EngineLoop.Run(20, Dt);
         Assert.Equal(0.28f, player.CurrentSpeed, 3);
+        Assert.Equal(topSpeed, body.velocity.z, 3);
         Hold(input.ToggleBrake, 50);
         Assert.Equal(0f, player.CurrentSpeed, 3);
+        Assert.Equal(0f, body.velocity.z);
+        float stoppedAt = player.transform.position.z;
+        EngineLoop.Run(10, Dt);
+        Assert.Equal(stoppedAt, player.transform.position.z);
 
         // Aim: the crosshair ray finds the enemy.
         Transform enemy = enemyHealth.transform;
@@ -323,10 +334,14 @@ public class PlayerTests : PlayerScene
         Assert.True(player.GetComponent<Rigidbody>().isKinematic);
         Assert.Contains(Object.FindObjectsOfType<Transform>(), t => t.name.StartsWith("Explosion"));
 
-        // A dead player takes no more hits.
+        // A dead player takes no more hits and no longer drives.
         health.Damage(10);
         Assert.Equal(1, kills);
         Assert.Equal(0f, healths.Last());
+        Vector3 wreck = player.transform.position;
+        Hold(input.ToggleThrottle, 50);
+        Assert.Equal(wreck, player.transform.position);
+        Assert.Equal(Vector3.zero, body.velocity);
         Assert.Empty(EngineLoop.Exceptions);
     }
 
@@ -351,6 +366,59 @@ public class PlayerTests : PlayerScene
         EngineLoop.Run(51, Dt);
         Assert.Equal(-0.28f, player.CurrentSpeed, 3);
         Assert.True(Mathf.DeltaAngle(0, player.transform.eulerAngles.y) < -1f);
+    }
+
+    [Fact]
+    public void SteeringWhileDrivingTurnsTheCourse()
+    {
+        Scene(enemy: false);
+        input.ToggleThrottle(true);
+        input.ToggleRight(true);
+        EngineLoop.Run(50, Dt);
+        Assert.InRange(player.transform.eulerAngles.y, 5, 90);
+        Assert.True(player.transform.position.x > 0.5f);
+        Assert.True(Vector3.Angle(player.GetComponent<Rigidbody>().velocity, player.transform.forward) < 1);
+    }
+
+    // A mech: UFPS's controller walks the CharacterController by MechPlayerInput's move vector.
+    bool mech;
+
+    protected override void AddToPlayer(GameObject prefab)
+    {
+        if (!mech) return;
+        var model = database.Tanks[0].Prefab;
+        model.AddComponent<ShipInfo>().MeshRenderer = model.AddComponent<MeshRenderer>();
+        prefab.AddComponent<CharacterController>();
+        prefab.AddComponent<vp_FPPlayerEventHandler>();
+        prefab.AddComponent<vp_FPController>();
+        prefab.AddComponent<MechPlayerInput>();
+    }
+
+    [Fact]
+    public void MechWalksByItsMoveInputFasterWithMoreSpeedAndStops()
+    {
+        mech = true;
+        Scene(enemy: false);
+        var walker = player.GetComponent<CharacterController>();
+        EventManager.UpdateInput(new Vector2(0, 1));
+        EngineLoop.RunFor(1, Dt);
+        float walked = player.transform.position.z;
+        Assert.True(walked > 1);
+        Assert.Equal(walked, walker.velocity.z, 3);
+
+        // Speed upgraded: the motor accelerates more and the mech walks faster.
+        player.ShipStats.GetUpgrade(UpgradeSlotType.Speed).Level = 5;
+        player.SetShipStats();
+        EngineLoop.RunFor(1, Dt);
+        Assert.True(player.transform.position.z - walked > 1.2f * walked);
+
+        EventManager.UpdateInput(Vector2.zero);
+        EngineLoop.Step(Dt);
+        float stoppedAt = player.transform.position.z;
+        EngineLoop.Run(10, Dt);
+        Assert.Equal(stoppedAt, player.transform.position.z);
+        Assert.Equal(Vector3.zero, walker.velocity);
+        Assert.Empty(EngineLoop.Exceptions);
     }
 
     [Fact]

@@ -189,6 +189,7 @@ public class TutorialTests : TestHost
     [InlineData(ControlType.Tilt, 2)]
     public void SteeringTutorialShowsTheControlsPageOnceThenTheRadar(ControlType controls, int controlsPage)
     {
+        battle.PlayerPrefab.AddComponent<EVP.VehicleController>();
         Scene();
         Account.Instance.RotateControls = controls;
         var target = new GameObject("Target");
@@ -197,11 +198,14 @@ public class TutorialTests : TestHost
         Assert.False(target.activeSelf);
         Assert.True(HudParts.Take(10).All(p => !Part(p).gameObject.activeSelf));
 
-        player.Rigidbody.velocity = new Vector3(0, 0, 10);
-        EngineLoop.RunFor(2.9f, 0.05f);
-        Assert.Equal(0, Page(tutorial));
-        EngineLoop.RunFor(0.3f, 0.05f);
+        // Throttle held: the ship drives off, and the controls page shows once it has gone 30.
+        for (int i = 0; i < 200 && Page(tutorial) == 0; i++)
+        {
+            EventManager.UpdateThrottleInput(1);
+            EngineLoop.Step(0.05f);
+        }
         Assert.Equal(controlsPage, Page(tutorial));
+        Assert.InRange(player.transform.position.z, 30, 30.3f);
 
         EngineLoop.RunFor(2, 0.05f);
         EventManager.UpdateXAcceleration(0.4f);
