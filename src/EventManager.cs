@@ -245,6 +245,30 @@ public static class EventManager
             OnSpecialTurretFire();
     }
 
+    public static void UpdateSpecialTurretCooldown(float value)
+    {
+        if (OnUpdateSpecialTurretCooldown != null)
+            OnUpdateSpecialTurretCooldown(value);
+    }
+
+    public static void UpdateSpecialTurretDuration(float value)
+    {
+        if (OnUpdateSpecialTurretDuration != null)
+            OnUpdateSpecialTurretDuration(value);
+    }
+
+    public static void SpecialTurretAvailable(TurretType type)
+    {
+        if (OnSpecialTurretAvailable != null)
+            OnSpecialTurretAvailable(type);
+    }
+
+    public static void SpecialTurretInRange(bool inRange)
+    {
+        if (OnSpecialTurretInRange != null)
+            OnSpecialTurretInRange(inRange);
+    }
+
     #endregion
 
     #region Input

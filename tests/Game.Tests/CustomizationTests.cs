@@ -186,6 +186,9 @@ public class CustomizationTests : TestHost
         a1.CoolDown = 30;
         a1.DamageUI = 0.8f;
         a1.Prefab.Path = "Guns/SpecialA1";
+        // The special gun's turret, mounted in the hangar too.
+        model.AddComponent<PlayerTurretAI>();
+        model.AddComponent<SpecialTurret>().SpecialGun = a1;
         scene.Db.SpecialGuns.AddRange(new[] { a1, Weapon("SpecialB1", 1000) });
         var box = scene.MenuRect("MessageBox");
         scene.Menus.MessageBoxTitle = MakeUi<Text>();

@@ -12,7 +12,7 @@ using Xunit;
 public abstract class PlayerScene : TestHost
 {
     protected const float Dt = 0.02f;
-    const string ShipId = "US_Sherman";
+    protected const string ShipId = "US_Sherman";
 
     readonly GameObject assets;
     protected Database database;

@@ -5,6 +5,7 @@ using BehaviorDesigner.Runtime.Tasks;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using WelbeVel.Serialize;
 using WelbeVel.UI;
 using Xunit;
 
@@ -15,6 +16,8 @@ public class SpecialPowersTests : PlayerScene
     GameObject aircraft;
     SpecialPowers powers;
     readonly List<SpecialType> used = new List<SpecialType>();
+    SpecialGun specialGun;
+    SpecialTurretFireButton turretButton;
 
     protected override void AddToScene()
     {
@@ -35,6 +38,36 @@ public class SpecialPowersTests : PlayerScene
             new ReleaseTurn(), new AirCraftFire(), new IsFiring(), new Throttle { DistanceToDeAccelerate = 50 },
         };
         airstrike.AircraftPrefab = aircraft;
+        go.SetActive(true);
+        if (specialGun != null)
+            MountSpecialGun();
+    }
+
+    // The equipped special gun: its prefab carries the turret, its target finder and one barrel;
+    // the HUD shows its fire button.
+    void MountSpecialGun()
+    {
+        var prefab = Asset("SpecialC1", typeof(PlayerTurretAI));
+        prefab.GetComponent<PlayerTurretAI>().ViewLayer = LayerMask.GetMask("Enemy");
+        var barrel = Child(prefab, "Barrel", new Vector3(0, 3, 0));
+        var gun = barrel.AddComponent<Gun>();
+        gun.FirePositions = new[] { barrel.transform };
+        var turret = prefab.AddComponent<SpecialTurret>();
+        turret.SpecialGun = specialGun;
+        turret.Guns.Add(gun);
+        Resources.Register("Guns/SpecialC1", prefab);
+        specialGun.Prefab.Path = "Guns/SpecialC1";
+        database.SpecialGuns.Add(specialGun);
+        var stats = SerializeToString.XmlDeserializeFromString<ShipStats>(SecurePlayerPrefs.GetString(ShipId + "_Stats"));
+        stats.SpecialGunId = specialGun.ID;
+        SecurePlayerPrefs.SetString(ShipId + "_Stats", SerializeToString.XmlSerializeToString(stats));
+
+        var go = new GameObject("SpecialTurretButton");
+        go.SetActive(false);
+        turretButton = go.AddComponent<SpecialTurretFireButton>();
+        turretButton.FireButtonImage = Ui<Image>("Fire", Vector3.zero);
+        turretButton.ButtonTimerImage = Ui<Image>("Timer", Vector3.zero);
+        turretButton.ButtonIconImage = Ui<Image>("Icon", Vector3.zero);
         go.SetActive(true);
     }
 
@@ -68,6 +101,39 @@ public class SpecialPowersTests : PlayerScene
             });
         go.SetActive(true);
         EngineLoop.Step(Dt);
+    }
+
+    // The player spawns with a special cannon equipped: 300 a shot, a shot a second for 10 s, then
+    // 30 s to cool down.
+    void SpecialCannon(bool enemy)
+    {
+        specialGun = ScriptableObject.CreateInstance<SpecialGun>();
+        specialGun.ID = "SpecialC1";
+        specialGun.TurretType = TurretType.Cannon;
+        specialGun.ProjectileType = ProjectileType.FlakCannon;
+        specialGun.Duration = 10;
+        specialGun.CoolDown = 30;
+        specialGun.Damage = 0.5f;
+        specialGun.FireRate = 0.9f;
+        specialGun.Sprite.Path = "Icons/SpecialC1";
+        Resources.Register("Icons/SpecialC1", GarageScene.Sprite());
+        Scene(enemy: enemy);
+    }
+
+    // Plays on for the given seconds; the ad popup that the player's shots bring up is closed at once.
+    int PlayClosingAds(float seconds)
+    {
+        int ads = 0;
+        for (float end = Time.time + seconds; Time.time < end;)
+        {
+            EngineLoop.Step(Dt);
+            if (Time.timeScale == 0)
+            {
+                ads++;
+                pop.Continue.onClick.Invoke();
+            }
+        }
+        return ads;
     }
 
     SpecialPowers.Power Click(SpecialType type)
@@ -191,6 +257,76 @@ public class SpecialPowersTests : PlayerScene
         target.position = plane.transform.position + new Vector3(0, 0, 49);
         EngineLoop.Step(Dt);
         Assert.Equal(0.5f, craft.Throttle, 4);
+    }
+
+    [Fact]
+    public void EquippedSpecialCannonFiresFromItsButtonForItsDurationThenCoolsDown()
+    {
+        var inRange = new List<bool>();
+        EventManager.OnSpecialTurretInRange += inRange.Add;
+        SpecialCannon(enemy: true);
+        Assert.True(turretButton.FireButtonImage.enabled && turretButton.ButtonTimerImage.enabled && turretButton.ButtonIconImage.enabled);
+        Assert.Same(specialGun.Sprite.Value, turretButton.ButtonIconImage.sprite);
+        Assert.True(turretButton.FireButtonImage.raycastTarget);
+
+        enemyHealth.StartHealth = 5000;
+        enemyHealth.ResetHealth();
+        Transform enemy = enemyHealth.transform;
+        enemy.position = new Vector3(0, 0, 60);
+        EventManager.RegisterEnemy(enemy);
+        EngineLoop.Step(Dt);
+        Assert.True(inRange.Last());
+        enemy.position = new Vector3(0, 0, 200);
+        EngineLoop.Step(Dt);
+        Assert.False(inRange.Last());
+        enemy.position = new Vector3(0, 0, 60);
+        EngineLoop.Step(Dt);
+        Assert.True(inRange.Last());
+
+        // Fired: a shot a second for 10 s while the timer drains; the sixth shot brings up the ad.
+        var hits = new List<float>();
+        enemyHealth.OnHit += () => hits.Add(Time.time);
+        var durations = new List<float>();
+        EventManager.OnUpdateSpecialTurretDuration += durations.Add;
+        turretButton.FireButtonClicked();
+        Assert.False(turretButton.FireButtonImage.raycastTarget);
+        Assert.Equal(0, PlayClosingAds(5));
+        Assert.Equal(5, hits.Count);
+        Assert.Equal(0, PlayerFireable.fireCount);
+        Assert.Equal(0.5f, turretButton.ButtonTimerImage.fillAmount, 1);
+        Assert.Equal(1, PlayClosingAds(6));
+        Assert.Equal(new[] { 1f, 0f }, new[] { durations.First(), durations.Last() });
+        Assert.Equal(durations.OrderByDescending(d => d), durations);
+        Assert.Equal(10, hits.Count);
+        Assert.Equal(2000f, enemyHealth.CurrentHealth, 3);
+        for (int i = 1; i < hits.Count; i++)
+            Assert.InRange(hits[i] - hits[i - 1], 1f - Dt / 2, 1f + 3 * Dt);
+
+        // Then it cools down for 30 s, the timer filling back, and takes clicks again.
+        PlayClosingAds(15);
+        Assert.Equal(0.5f, turretButton.ButtonTimerImage.fillAmount, 1);
+        Assert.False(turretButton.FireButtonImage.raycastTarget);
+        Assert.Equal(2000f, enemyHealth.CurrentHealth, 3);
+        PlayClosingAds(15.5f);
+        Assert.True(turretButton.FireButtonImage.raycastTarget);
+        turretButton.FireButtonClicked();
+        PlayClosingAds(1);
+        Assert.Equal(1700f, enemyHealth.CurrentHealth, 3);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void SpecialCannonWithNoTargetFiresNothingButItsTimersRun()
+    {
+        SpecialCannon(enemy: false);
+        turretButton.FireButtonClicked();
+        PlayClosingAds(5);
+        Assert.Equal(0.5f, turretButton.ButtonTimerImage.fillAmount, 1);
+        Assert.Empty(ShellsOut());
+        PlayClosingAds(36);
+        Assert.True(turretButton.FireButtonImage.raycastTarget);
+        Assert.Equal(5, PlayerFireable.fireCount);
+        Assert.Empty(EngineLoop.Exceptions);
     }
 
     [Fact]
