@@ -91,9 +91,8 @@ public class EnemyFireable : Fireable
         // refreshes the stored projectedPosition.
         Vector3 targetPos = !target.CompareTag("Player") ? target.position : GetProjectedPosition(difficulty);
 
-        // The stored projection is used whenever it is non-zero, and the current target position
-        // is used only when no projection has been made.
-        OnFireCommand(projectedPosition == Vector3.zero ? target.position : projectedPosition);
+        // A player target with no projection made yet (zero) is aimed at directly.
+        OnFireCommand(targetPos == Vector3.zero ? target.position : targetPos);
 	}
 
     Vector3 GetProjectedPosition(DifficultyType type)

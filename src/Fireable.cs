@@ -196,13 +196,13 @@ public class Fireable : MonoBehaviour {
 			}
 			else
 			{
-				// With no shell, damage goes straight to the target's Health, with a quieter sound
-				// per gun.
+				// With no shell, the damage of each of the gun's barrels goes straight to the
+				// target's Health, with a quieter sound per gun.
 				if (target != null)
 				{
 					Health targetHealth = target.GetComponent<Health>();
 					if (targetHealth != null)
-						targetHealth.Damage(dmg);
+						targetHealth.Damage(dmg * Guns[i].FirePositions.Length);
 				}
 				PlaySound(0.65f, UnityEngine.Random.Range(0.9f, 1.1f));
 			}

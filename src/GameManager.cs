@@ -26,16 +26,16 @@ public class GameManager : MonoBehaviour
         EventManager.OnEnemyKilled += EventManager_OnEnemyKilled;
         EventManager.OnAgentKilled += EventManager_OnAgentKilled;
         EventManager.OnRequestRandomEnemy += OnRequestRandomEnemy;
-        // Resets on every enable, so enemy priorities restart at 1 while ally priorities keep
+        // Resets on every enable, so enemy priorities restart at 11 while ally priorities keep
         // counting up.
-        priorityCounter = 1;
+        priorityCounter = 11;
     }
 
     Transform OnRequestRandomEnemy(Transform item)
     {
         
-        // Returns null when no enemy is alive. Even when one is alive, a single random pick may
-        // land on a dead or destroyed entry and also return null, so callers must handle null.
+        // Returns null when no enemy is alive. Otherwise the first living enemy from a random
+        // entry onward, wrapping round the list.
         if (enemysList != null && enemysList.Count > 0)
         {
             bool hasAliveEnemy = false;
@@ -51,10 +51,13 @@ public class GameManager : MonoBehaviour
             if (hasAliveEnemy)
             {
                 var random = Random.Range(0, enemysList.Count);
-                if (enemysList[random] != null && enemysList[random].GetComponent<Health>().IsAlive())
+                for (int i = 0; i < enemysList.Count; i++, random = (random + 1) % enemysList.Count)
+                {
+                    if (enemysList[random] != null && enemysList[random].GetComponent<Health>().IsAlive())
                     {
                         return enemysList[random].transform;
                     }
+                }
             }
         }
         return null;

@@ -15,11 +15,19 @@ public class PlayerFireable : Fireable
 
     public UnityEngine.UI.Text fireCountText;
     public static int fireCount = 0;
+    bool started;
 	protected void OnEnable()
 	{
 		EventManager.OnPickup += EventManager_OnPickup;
 		EventManager.OnAimPositionChanged += EventManager_OnAimChanged;
-
+		// Start adds the Controllable set the first time; OnDisable removes it, so a later enable
+		// adds it back.
+		if(started && Controllable)
+		{
+			EventManager.OnTargetChanged += EventManager_OnTargetChanged;
+			EventManager.OnFireInput += FireCommand;
+			EventManager.OnCameraYawChanged += EventManager_OnCameraYawChanged;
+		}
 	}
 	
 	/// <summary>
@@ -58,6 +66,7 @@ public class PlayerFireable : Fireable
         // Read after the branch; FireCommand relies on it to choose between leading and aiming
         // directly.
         difficulty = (DifficultyType)WelbeVel.Singleton<LoadInScenes>.Instance.Difficulty;
+		started = true;
 	}
 	
 	/// <summary>

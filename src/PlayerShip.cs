@@ -29,6 +29,14 @@ public class PlayerShip : CharacterShip
 		EventManager.OnSteeringInputChanged += EventManager_OnSteeringInputChanged;
 		EventManager.OnThrottleInputChanged += EventManager_OnThrottleInputChanged;
 	}
+
+	protected override void OnDisable ()
+	{
+		base.OnDisable ();
+		EventManager.OnBrakeInputChanged -= EventManager_OnBrakeInputChanged;
+		EventManager.OnSteeringInputChanged -= EventManager_OnSteeringInputChanged;
+		EventManager.OnThrottleInputChanged -= EventManager_OnThrottleInputChanged;
+	}
 	
 	protected override void Start ()
 	{

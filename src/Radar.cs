@@ -41,7 +41,10 @@ public class Radar : MonoBehaviour
 
     public void ResetRadar()
     {
-        // Only the list is cleared; existing blip images stay in the scene.
+        for (int i = 0; i < Blips.Count; i++)
+        {
+            Destroy(Blips[i].image.gameObject);
+        }
         Blips.Clear();
     }
 

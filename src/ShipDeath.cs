@@ -180,7 +180,7 @@ public class ShipDeath : Death
             }
         }
 
-        if (rotate && SinkForwardsOrBackwards != 0)
+        if (SinkForwardsOrBackwards != 0)
         {
             // This is the per-frame pitch step, with its direction set by the sign of sinkSide. It
             // is multiplied by currentForwardBank (10) when applied.

@@ -36,8 +36,9 @@ public class TankCanHitTarget : Action
         }
         foreach (var fireable in _characterShip.Fireables)
         {
-            // AllGuns makes every fireable a candidate, whatever its slot type.
-            if (fireable.SlotType == SlotType || AllGuns)
+            // AllGuns makes every fireable a candidate, whatever its slot type. Empty entries are
+            // skipped.
+            if (fireable != null && (fireable.SlotType == SlotType || AllGuns))
             {
 
                 // Fireables that are not EnemyFireable are skipped and never decide the result.

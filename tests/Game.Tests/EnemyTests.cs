@@ -167,7 +167,7 @@ public class EnemyTests : TestHost
             Assert.Equal(new object[] { 30f, 2f, 100f }, new[] { GetField(fireable, "damage"), GetField(fireable, "kd"), GetField(fireable, "range") });
         }
         Assert.Equal(LayerMask.NameToLayer("Enemy"), tank.ShipObject.gameObject.layer);
-        Assert.Equal(1, tank.Navigator.avoidancePriority);
+        Assert.Equal(11, tank.Navigator.avoidancePriority);
         Assert.Equal(new[] { tank.gameObject }, (List<GameObject>)GlobalVariables.Instance.GetVariable("Enemy").GetValue());
         var tree = tank.GetComponentInChildren<BehaviorTree>();
         Assert.Same(trees[1], tree.ExternalBehavior);
@@ -317,7 +317,7 @@ public class EnemyTests : TestHost
         Scene(0, 1f);
         var tank = SpawnedTank<EnemyTankAI>(AIType.Patrol, Vector3.zero);
         EventManager.RegisterEnemy(tank.transform);
-        Assert.Equal(2, tank.Navigator.avoidancePriority);
+        Assert.Equal(12, tank.Navigator.avoidancePriority);
         Assert.Single((List<GameObject>)GlobalVariables.Instance.GetVariable("Enemy").GetValue());
     }
 
@@ -351,5 +351,33 @@ public class EnemyTests : TestHost
         Assert.Equal(true, tree.GetVariable("UseRouteToTarget").GetValue());
         Assert.Equal(route, (List<GameObject>)tree.GetVariable("RouteToTarget").GetValue());
         Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void TankOrderedToAnotherTargetAfterLeadingThePlayerAimsAtThatTarget()
+    {
+        Scene(difficulty: 2, modifier: 1f);
+        var tank = SpawnedTank<EnemyTankAI>(AIType.Patrol, Vector3.zero);
+        var ally = new GameObject("Ally");
+        ally.transform.position = new Vector3(50, 0, 0);
+        var listener = tank.GetComponentInChildren<BehaviorEventListener>();
+        listener.ShipAttack(player.transform);
+        EngineLoop.RunFor(2.1f, Dt);
+        var before = Object.FindObjectsOfType<StraightShell>();
+        listener.ShipAttack(ally.transform);
+        var shells = Object.FindObjectsOfType<StraightShell>().Except(before).ToArray();
+        Assert.Equal(6, shells.Length);
+        Assert.All(shells, s => AssertNear((new Vector3(50, 1, 0) - s.transform.position).normalized, s.transform.forward));
+    }
+
+    [Fact]
+    public void CanHitTargetTaskPassesOverAnEmptyGunEntry()
+    {
+        Scene(0, 1f);
+        var tank = SpawnedTank<EnemyTankAI>(AIType.Patrol, Vector3.zero);
+        tank.Fireables.Insert(0, null);
+        var task = new TankCanHitTarget { AllGuns = true, Target = player };
+        SetField(task, "_characterShip", tank);
+        Assert.Equal(BehaviorDesigner.Runtime.Tasks.TaskStatus.Success, task.OnUpdate());
     }
 }

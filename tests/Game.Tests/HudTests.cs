@@ -293,4 +293,17 @@ public class HudTests : TestHost
         Assert.Equal("50 M", icon.TextTop.text);
         Assert.Empty(EngineLoop.Exceptions);
     }
+
+    [Fact]
+    public void ResetRadarTakesItsBlipsOff()
+    {
+        var radar = Radar();
+        EventManager.RegisterPlayer(Unit(0, 0));
+        EventManager.RegisterEnemy(Unit(30, 40));
+        EventManager.RegisterAlly(Unit(-10, 0));
+        Assert.Equal(2, Blips().Length);
+        radar.ResetRadar();
+        EngineLoop.Step(Dt);
+        Assert.Empty(Blips());
+    }
 }

@@ -465,4 +465,28 @@ public class PlayerTests : PlayerScene
         float before = health.CurrentHealth;
         for (int i = 0; i < 50 && health.CurrentHealth == before; i++) EngineLoop.Step(Dt);
     }
+
+    [Fact]
+    public void ShipDisabledAndEnabledAgainTakesEachInputOnceAndStillFires()
+    {
+        Scene(enemy: false);
+        player.gameObject.SetActive(false);
+        EventManager.UpdateSteeringInput(0.5f);
+        player.gameObject.SetActive(true);
+        EventManager.UpdateSteeringInput(0.25f);
+        Assert.Equal(0.25f, (float)GetField(player, "steerInput"));
+        input.PressFire();
+        Assert.Equal(2, ShellsOut().Count);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void GunWithoutShellDealsTheDamageOfEveryBarrelToItsTarget()
+    {
+        Scene();
+        database.Projectiles[0].Shell = null;
+        EngineLoop.Step(Dt);
+        input.PressFire();
+        Assert.Equal(242f, enemyHealth.CurrentHealth, 3);
+    }
 }
