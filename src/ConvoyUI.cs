@@ -26,6 +26,14 @@ public class ConvoyUI : MonoBehaviour
         EventManager.OnRegisterAlly -= RegisterEnemy;
     }
 
+    protected void OnDestroy()
+    {
+        foreach (Health health in _enemysHealth)
+        {
+            health.OnHit -= OnEnemyHit;
+        }
+    }
+
     protected void RegisterEnemy(Transform trans)
     {
         Health health = trans.GetComponent<Health>();

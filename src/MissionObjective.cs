@@ -17,8 +17,7 @@ public class MissionObjective
     public ObjectiveCondition[] objectiveConditions { get; protected set; }
 
     /// <summary>
-    /// Counts every slot, including null ones and unfinished conditions, so the result is always
-    /// the array length.
+    /// Counts the completed conditions; null slots and unfinished conditions are skipped.
     /// </summary>
     public int ObjectiveConditionCompleteCount()
     {
@@ -26,7 +25,8 @@ public class MissionObjective
 
         foreach (ObjectiveCondition objCon in objectiveConditions)
         {
-            count++;
+            if (objCon != null && objCon.Complete)
+                count++;
         }
 
         return count;
@@ -105,9 +105,10 @@ public class MissionObjective
                 active = true;
                 if(alreadyComplete)
                 {
-                    // Fires the success handler at once, which stops every condition, including
-                    // ones not built yet in this loop.
+                    // Fires the success handler at once, which stops the conditions built so far;
+                    // the later ones are not built.
                     objectiveConditions[i].ConditionSuccess();
+                    break;
                 }
             }
         }

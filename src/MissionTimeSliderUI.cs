@@ -29,7 +29,7 @@ public class MissionTimeSliderUI : MonoBehaviour
         EventManager.OnHideObjectiveTimeLimit += OnHideObjectiveTimeLmit;
     }
 
-    private void OnDestroy()
+    private void OnDisable()
     {
         EventManager.OnSetObjectiveTimeLimit -= SetObjectiveTimeLimit;
         EventManager.OnHideObjectiveTimeLimit -= OnHideObjectiveTimeLmit;

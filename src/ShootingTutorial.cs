@@ -27,12 +27,22 @@ public class ShootingTutorial : UIPageSequence
 
     Transform target;
 
+    Tween initializeCall;
+    bool initialized;
+
     private void OnEnable()
     {
-        DOVirtual.DelayedCall(0.1f, () =>
+        initializeCall = DOVirtual.DelayedCall(0.1f, () =>
         {
             Initialize();
         });
+    }
+
+    private void OnDisable()
+    {
+        // Disabled or destroyed within the delay: the pending start is dropped, and OnEnable
+        // schedules it again.
+        initializeCall.Kill();
     }
 
     void Initialize()
@@ -117,6 +127,7 @@ public class ShootingTutorial : UIPageSequence
         // Stays raised for the tutorial's lifetime and is cleared in OnDestroy and
         // OnApplicationQuit.
         Account.Instance.IgnoreSave = true;
+        initialized = true;
     }
 
     /// <summary>
@@ -281,6 +292,10 @@ public class ShootingTutorial : UIPageSequence
         EventManager.OnPickup -= OnPickUp;
         EventManager.OnFireInput -= OnFired;
 
+        // Nothing was lent before Initialize ran, so the real counts stay as they are.
+        if (!initialized)
+            return;
+
         // Lent counts are dropped and pickups kept. For example, airstrikes that started empty
         // with 2 picked up end at 2.
         Account.Instance.SpecialPowerAmounts[SpecialType.Airstrike] = ((!airWasEmtpy) ? airCount : 0) + pickupAir;
@@ -299,6 +314,8 @@ public class ShootingTutorial : UIPageSequence
     /// </summary>
     void OnApplicationQuit()
     {
+        if (!initialized)
+            return;
         Account.Instance.SpecialPowerAmounts[SpecialType.Airstrike] = ((!airWasEmtpy) ? airCount : 0) + pickupAir;
 
         Account.Instance.SpecialPowerAmounts[SpecialType.Flamethrower] = ((!torpedoWasEmpty) ? torpedoCount : 0) + pickupTorpedo;

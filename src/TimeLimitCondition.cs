@@ -49,13 +49,12 @@ public class TimeLimitCondition : ObjectiveCondition
         // 0 and is still at or below zero.
         if (remainingTime <= 0)
         {
-            // When successOnZero is set but there is no success handler, the fail handler is
-            // called instead.
+            // With successOnZero only the success handlers are called, never the fail ones.
             if (successOnZero && GlobalConditionSuccess != null)
             {
                 GlobalConditionSuccess();
             }
-            else if (GlobalConditionFail != null)
+            else if (!successOnZero && GlobalConditionFail != null)
             {
                 GlobalConditionFail();
             }
@@ -64,7 +63,7 @@ public class TimeLimitCondition : ObjectiveCondition
             {
                 ConditionSuccess();
             }
-            else if (ConditionFail != null)
+            else if (!successOnZero && ConditionFail != null)
             {
                 ConditionFail();
             }

@@ -312,4 +312,72 @@ public class MissionTests : MissionSceneHost
         Assert.Equal(!loads, message.gameObject.activeSelf);
         Assert.Equal(loads ? 31 : 30, loader.CurrentMission);
     }
+
+    [Fact]
+    public void ObjectiveCountsOnlyItsCompletedConditions()
+    {
+        BuildWorld(rewardMultiplier: 1f);
+        var objective = Objective(TimeLimit(1f, true), TimeLimit(5f, false));
+        AddMission<Mission>(MissionData(200, 10), 5, null, objective);
+        EngineLoop.Step(0.1f);
+        Assert.Equal(0, objective.ObjectiveConditionCompleteCount());
+        EngineLoop.RunFor(1.5f, 0.1f);
+        Assert.Equal(2, objective.ObjectiveConditionCompleteCount());
+    }
+
+    // No run of a mission completes a global condition; Stop does it here. The objective then ends
+    // at once, and the condition after the global one is never started.
+    [Fact]
+    public void AnAlreadyCompleteGlobalConditionEndsTheObjectiveBeforeLaterConditionsStart()
+    {
+        var global = new GlobalMissionObjective(new List<ObjectiveConditionData> { TimeLimit(1f, true) });
+        global.Begin();
+        global.objectiveConditions[0].Stop();
+        var gate = new GameObject("Gate");
+        gate.SetActive(false);
+        var objective = Objective(new ObjectiveConditionData { ConditionType = ConditionType.SubscribeToGlobal, GlobalIndex = 0 },
+            new ObjectiveConditionData { ConditionType = ConditionType.EnableGameObjects, EnableGameObjects = new[] { gate } });
+        int succeeded = 0;
+        objective.ObjectiveSuccess += () => succeeded++;
+
+        objective.Begin(ref global);
+        MissionEvents.ClearEnableGameObjectsCondition();
+
+        Assert.Equal(1, succeeded);
+        Assert.False(gate.activeSelf);
+    }
+
+    [Fact]
+    public void TimeLimitThatSucceedsOnZeroNeverReportsFailure()
+    {
+        var limit = new TimeLimitCondition(1f, true);
+        int failures = 0;
+        limit.GlobalConditionFail += () => failures++;
+        limit.ConditionFail += () => failures++;
+        limit.Begin();
+        EngineLoop.Step(1.5f);
+        limit.UpdateCondition();
+        Assert.Equal(0, failures);
+    }
+
+    // Disabled and enabled again, then destroyed: a later time limit must not reach the old bar.
+    [Fact]
+    public void TimeSliderDestroyedAfterBeingReEnabledHearsNoMoreTimeLimits()
+    {
+        var ui = MakeUi<MissionTimeSliderUI>(u =>
+        {
+            u.gameObject.AddComponent<Image>();
+            u.TimeSlider = MakeUi<Image>();
+            u.ObjectiveDescriptionText = MakeUi<Text>();
+        });
+        ui.gameObject.SetActive(false);
+        ui.gameObject.SetActive(true);
+        Object.Destroy(ui.gameObject);
+        EngineLoop.Step(0.1f);
+
+        EventManager.SetObjectiveTimeLimit(15f, 15f, "Hold");
+
+        Assert.False(ui.TimeSlider.enabled);
+        Assert.False(ui.ObjectiveDescriptionText.enabled);
+    }
 }

@@ -224,4 +224,23 @@ public class TutorialTests : TestHost
         Assert.Equal(4, Page(tutorial));
         Assert.Empty(EngineLoop.Exceptions);
     }
+
+    // Destroyed before its short start delay ends: nothing is lent, the real counts and saving stay.
+    [Fact]
+    public void ShootingTutorialDestroyedBeforeItStartsKeepsThePowersAndSaving()
+    {
+        Scene();
+        var amounts = Account.Instance.SpecialPowerAmounts;
+        (amounts[SpecialType.Flamethrower], amounts[SpecialType.Repair], amounts[SpecialType.Airstrike]) = (3, 2, 4);
+        Account.Instance.Save();
+        var tutorial = Tutorial<ShootingTutorial>(7);
+        Object.Destroy(tutorial.gameObject);
+        EngineLoop.RunFor(0.3f, 0.05f);
+
+        Assert.False(Account.Instance.IgnoreSave);
+        Object.DestroyImmediate(Account.Instance.gameObject);
+        amounts = MakeUi<Account>().SpecialPowerAmounts;
+        Assert.Equal((3, 2, 4), (amounts[SpecialType.Flamethrower], amounts[SpecialType.Repair], amounts[SpecialType.Airstrike]));
+        Assert.Empty(EngineLoop.Exceptions);
+    }
 }
