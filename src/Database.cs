@@ -59,8 +59,7 @@ public class Database : WelbeVel.Singleton<Database>
             ID = ID.Substring(0, ID.IndexOf("_d"));
         }
         Database.Gun data = this.Guns.Find(x => x.ID == ID);
-        // The error is only logged. InitGun then dereferences the null entry and throws, and the
-        // same applies to every Get that calls an Init method.
+        // A missing entry is only logged, and the Init methods skip null, so callers receive null.
         if (data == null)
         {
             Debug.LogError("Unable to find Gun! ID: " + ID);
@@ -137,9 +136,8 @@ public class Database : WelbeVel.Singleton<Database>
 
     public DialogueData GetDialogueData(string ID)
     {
-        // DialogueData is read before the null check, so an unknown ID throws here rather than
-        // reaching the log.
-        DialogueData data = this.Dialogues.Find(x => x.DialogueID == ID).DialogueData;
+        // An unknown ID gives null, which is logged.
+        DialogueData data = this.Dialogues.Find(x => x.DialogueID == ID)?.DialogueData;
         if (data == null)
         {
             Debug.LogError("Unable to find DialogueData!");
@@ -160,8 +158,7 @@ public class Database : WelbeVel.Singleton<Database>
 
     public Database.Flag GetFlag(string ID)
     {
-        // This is the only lookup that tolerates a missing entry: InitFlag checks for null and the
-        // method returns null without logging.
+        // A missing entry is not logged: InitFlag checks for null and the method returns null.
         Database.Flag data = this.Flags.Find(x => x.ID == ID);
         this.InitFlag(data);
         return data;
@@ -173,7 +170,7 @@ public class Database : WelbeVel.Singleton<Database>
     {
         // Each Init loads only when no asset is assigned and a path is set, so assets placed in
         // the inspector take precedence and the load happens once per entry.
-        if (!obj.Prefab && !string.IsNullOrEmpty(obj.Path))
+        if (obj != null && !obj.Prefab && !string.IsNullOrEmpty(obj.Path))
         {
             obj.Prefab = WelbeVel.Utility.UtilityFunctions.GetAsset<GameObject>(obj.Path);
         }
@@ -196,7 +193,7 @@ public class Database : WelbeVel.Singleton<Database>
 
     private void InitTank(Database.Tank obj)
     {
-        if (!obj.Prefab && !string.IsNullOrEmpty(obj.Path))
+        if (obj != null && !obj.Prefab && !string.IsNullOrEmpty(obj.Path))
         {
             obj.Prefab = WelbeVel.Utility.UtilityFunctions.GetAsset<GameObject>(obj.Path);
         }
@@ -204,7 +201,7 @@ public class Database : WelbeVel.Singleton<Database>
 
     private void InitEnemy(Database.Enemy obj)
     {
-        if (!obj.Prefab && !string.IsNullOrEmpty(obj.Path))
+        if (obj != null && !obj.Prefab && !string.IsNullOrEmpty(obj.Path))
         {
             obj.Prefab = WelbeVel.Utility.UtilityFunctions.GetAsset<GameObject>(obj.Path);
         }
@@ -212,11 +209,11 @@ public class Database : WelbeVel.Singleton<Database>
 
     private void InitProjectile(Database.Projectile obj)
     {
-        if (!obj.Shell && !string.IsNullOrEmpty(obj.Path))
+        if (obj != null && !obj.Shell && !string.IsNullOrEmpty(obj.Path))
         {
             obj.Shell = WelbeVel.Utility.UtilityFunctions.GetAsset<GameObject>(obj.Path);
         }
-        if (!obj.HitEffect && !string.IsNullOrEmpty(obj.HitEffectPath))
+        if (obj != null && !obj.HitEffect && !string.IsNullOrEmpty(obj.HitEffectPath))
         {
             obj.HitEffect = WelbeVel.Utility.UtilityFunctions.GetAsset<GameObject>(obj.HitEffectPath);
         }
@@ -224,7 +221,7 @@ public class Database : WelbeVel.Singleton<Database>
 
     private void InitPickup(Database.Pickup obj)
     {
-        if (!obj.Prefab && !string.IsNullOrEmpty(obj.Path))
+        if (obj != null && !obj.Prefab && !string.IsNullOrEmpty(obj.Path))
         {
             obj.Prefab = WelbeVel.Utility.UtilityFunctions.GetAsset<GameObject>(obj.Path);
         }
@@ -261,7 +258,7 @@ public class Database : WelbeVel.Singleton<Database>
 
     private void InitDialogueCharacter(Database.DialogueCharacter obj)
     {
-        if (!obj.Sprite && !string.IsNullOrEmpty(obj.Path))
+        if (obj != null && !obj.Sprite && !string.IsNullOrEmpty(obj.Path))
         {
             obj.Sprite = WelbeVel.Utility.UtilityFunctions.GetAsset<Sprite>(obj.Path, obj.Path);
         }

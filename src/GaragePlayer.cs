@@ -145,7 +145,7 @@ public class GaragePlayer : CharacterShip
         }
         // The default is read from the spawned model. The highlight getters copy its texture, and
         // deselecting restores it.
-        _defaultShipMaterial = shipInfo.MeshRenderer.sharedMaterial;
+        _defaultShipMaterial = shipInfo != null ? shipInfo.MeshRenderer.sharedMaterial : null;
         foreach (var fireable in Fireables)
         {
             foreach (var gun in fireable.Guns)
@@ -163,7 +163,7 @@ public class GaragePlayer : CharacterShip
         // = 1. Level 0 gives -1, which the next line clamps to 0.
         int upgradeGunIndex = Mathf.RoundToInt(level / 5.0f * gunSlot.UpgradeGunNames.Count - 1);
         upgradeGunIndex = Mathf.Clamp(upgradeGunIndex, 0, gunSlot.UpgradeGunNames.Count - 1);
-        return Singleton<Database>.Instance.GetGun(ShipObject.ShipData.name).Prefab;
+        return Singleton<Database>.Instance.GetGun(gunSlot.UpgradeGunNames[upgradeGunIndex]).Prefab;
     }
 
     protected override GameObject GetGunForSlot(SlotType slot, bool controllable)
@@ -222,8 +222,8 @@ public class GaragePlayer : CharacterShip
                 SetShipShader(selected ? ShipSeletedMaterial : defaultShipMaterial);
                 break;
             case UpgradeSlotType.Speed:
-                // Speed highlights the renderer held by shipInfo, through SetTracksShader.
-                SetTracksShader(selected ? ShipSeletedMaterial : defaultShipMaterial);
+                // Speed highlights the track renderers, through SetTracksShader.
+                SetTracksShader(selected ? TracksSelectedMaterial : _defaultTrackMaterial);
                 break;
 
         }
@@ -285,12 +285,12 @@ public class GaragePlayer : CharacterShip
         }
     }
 
-    protected void SetTracksShader(Material mat)
+    protected void SetTracksShader(Material[] mats)
     {
-        // Assigns only when the material differs, so repeated calls change nothing.
-        if (shipInfo.MeshRenderer.sharedMaterial != mat)
+        // Every track renderer takes the same materials, one per slot.
+        foreach (var track in shipInfo.Tracks)
         {
-            shipInfo.MeshRenderer.sharedMaterial = mat;
+            track.sharedMaterials = mats;
         }
     }
 

@@ -38,19 +38,16 @@ public class IsShipVisibleListener : MonoBehaviour {
 	}
 
     /// <summary>
-    /// Only one handler is ever attached at a time, chosen by VisibilityState, so only that one is
-    /// removed here.
+    /// Only one handler is attached at a time, but VisibilityState may already hold the new state,
+    /// so both are removed here.
     /// </summary>
     void ResetShip() {
 
 		if (curShip == null) {
 			return;
 		}
-        if (VisibilityState) {
-            curShip.BecameInVisible -= IsInvisible;
-        } else {
-            curShip.BecameVisible -= IsVisible;
-        }
+        curShip.BecameInVisible -= IsInvisible;
+        curShip.BecameVisible -= IsVisible;
 	}
 
     void ToggleVisibility () {

@@ -30,14 +30,16 @@ public class LanguageManager : MonoBehaviour
         }
     }
 
+#if UNITY_EDITOR
     private void Update()
     {
         if (Input.GetKeyDown(KeyCode.R))
         {
-            // Pressing R wipes every saved PlayerPrefs value, progress included.
+            // In the editor only, pressing R wipes every saved PlayerPrefs value, progress included.
             PlayerPrefs.DeleteAll();
         }
     }
+#endif
 
     public static void ChangLanguge()
     {

@@ -41,8 +41,8 @@ public class LoadingScreenTips : MonoBehaviour
             {
                 tip = UnityEngine.Random.Range(0, Tips.Length);
             }
-            // The shown tip is read from localization by its index, and lastTip is not updated
-            // here.
+            lastTip = tip;
+            // The shown tip is read from localization by its index.
             message = I2.Loc.ScriptLocalization.Get("Loading Screen Tips/Tip " + tip);
         }
 
@@ -56,7 +56,7 @@ public class LoadingScreenTips : MonoBehaviour
         {
             tip = Random.Range(0, Tips.Length);
         }
-        // Only this method records lastTip, and it returns the untranslated English tip.
+        // Records lastTip like OnEnable, and returns the untranslated English tip.
         lastTip = tip;
         return Tips[tip];
     }

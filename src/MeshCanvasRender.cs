@@ -50,8 +50,11 @@ public class MeshCanvasRender : Graphic {
 			item.position = (verticies [index] - mesh.bounds.center) * lol;
 			item.uv0 = uv [index];
 			item.normal = normals [index];
-			// Only vertices are added, no triangles.
 			vh.AddVert (item);
+			// Every third vertex closes a triangle of the three just added.
+			if (i % 3 == 2) {
+				vh.AddTriangle (i - 2, i - 1, i);
+			}
 		}
 
 

@@ -238,8 +238,8 @@ public class Player : PlayerShip
             int index = Mathf.RoundToInt(upgradeSlot.Level / 5f * gunSlot.UpgradeGunNames.Count - 1);
 
             index = Mathf.Clamp(index, 0, gunSlot.UpgradeGunNames.Count - 1);
-            // The gun prefab is looked up by the ship data's name.
-            prefab = Singleton<Database>.Instance.GetGun(ShipObject.ShipData.name).Prefab;
+            // The gun prefab is the slot's upgrade gun at that index.
+            prefab = Singleton<Database>.Instance.GetGun(gunSlot.UpgradeGunNames[index]).Prefab;
 			Gun gun = prefab.GetComponent<Gun> ();
             if ( controllable )
             {

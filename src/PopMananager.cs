@@ -27,6 +27,7 @@ public class PopMananager : MonoBehaviour
             Destroy(this.gameObject);
     }
 
+#if UNITY_EDITOR
     private void Update()
     {
         if (Input.GetKeyDown("r"))
@@ -34,6 +35,7 @@ public class PopMananager : MonoBehaviour
             PlayerPrefs.DeleteAll();//测试使用
         }
     }
+#endif
 
 
 }

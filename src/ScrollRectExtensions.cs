@@ -42,8 +42,8 @@ public static class ScrollRectExtensions
 
 	public static void ScrollToMax (this ScrollRect p_scrollRect)
 	{
-		var x = p_scrollRect.vertical ? 1 : 0;
-		var y = p_scrollRect.vertical ? 0 : 1;
+		var x = p_scrollRect.vertical ? 0 : 1;
+		var y = p_scrollRect.vertical ? 1 : 0;
 		p_scrollRect.normalizedPosition = new Vector2 (x, y);
 	}
 

@@ -71,6 +71,6 @@ public static class SecurePlayerPrefs
 
     public static bool HasKey(string key)
     {
-        return PlayerPrefs.HasKey(key);
+        return ZPlayerPrefs.HasKey(key) || PlayerPrefs.HasKey(key);
     }
 }

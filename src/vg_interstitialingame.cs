@@ -32,8 +32,8 @@ public class vg_interstitialingame : MonoBehaviour
     {
 
 
-        houseadslink = "http://houseads.example";
-        houseadslinkbanner = "http://houseads.example";
+        houseadslink = "https://houseads.example";
+        houseadslinkbanner = "https://houseads.example";
         BundleId = vg_interstitial.GBundleId;
     }
 

@@ -239,7 +239,7 @@ public class AdsTests : TestHost
         Assert.False(Build().Screen.activeSelf);
     }
 
-    const string Server = "http://houseads.example/loadbanneringame.php?";
+    const string Server = "https://houseads.example/loadbanneringame.php?";
     // A 2x1 RGB PNG.
     static readonly byte[] BannerPng = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAIAAAABCAIAAAB7QOjdAAAADUlEQVR4nGP4zwAE/wEHAAH/4iOeWQAAAABJRU5ErkJggg==");
 
@@ -297,5 +297,15 @@ public class AdsTests : TestHost
         Assert.Single(WWW.Requests);
         Assert.Equal(0, PlayerPrefs.GetInt("vginstshowtimeoutpromo"));
         Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void TheRKeyLeavesTheSavesAlone()
+    {
+        BuildPopup();
+        PlayerPrefs.SetInt("Gold", 5);
+        Input.SetKey(KeyCode.R, true);
+        EngineLoop.Step(0.02f);
+        Assert.Equal(5, PlayerPrefs.GetInt("Gold"));
     }
 }

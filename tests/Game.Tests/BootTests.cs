@@ -53,4 +53,14 @@ public class BootTests : TestHost
         PlayerPrefs.DeleteKey("Legacy");
         Assert.Equal(42, SecurePlayerPrefs.GetInt("Legacy", 7));
     }
+
+    [Fact]
+    public void SecureHasKeySeesKeysWrittenThroughItAndLegacyKeys()
+    {
+        Assert.False(SecurePlayerPrefs.HasKey("Gold"));
+        SecurePlayerPrefs.SetInt("Gold", 5);
+        Assert.True(SecurePlayerPrefs.HasKey("Gold"));
+        PlayerPrefs.SetInt("Legacy", 1);
+        Assert.True(SecurePlayerPrefs.HasKey("Legacy"));
+    }
 }

@@ -34,7 +34,7 @@ class Battle
         Child(model.transform, "MainGunsA1");
         var ship = model.GetComponent<ShipObject>();
         ship.ShipData = data;
-        ship.GunSlots.Add(new GunSlot { SlotType = SlotType.MainGunsA1, Controllable = true });
+        ship.GunSlots.Add(new GunSlot { SlotType = SlotType.MainGunsA1, Controllable = true, UpgradeGunNames = { "ShermanData" } });
         Tanks = new[] { new Database.Tank { ID = "US_Sherman", TankType = TankType.US_Sherman, Prefab = model } }
             .Concat(new[] { TankType.UK_Cromwell, TankType.DE_PanzerIV }.Select(EnemyTank)).ToArray();
         Gun = Prefab("Gun", typeof(Gun));

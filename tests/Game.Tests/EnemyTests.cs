@@ -352,4 +352,30 @@ public class EnemyTests : TestHost
         Assert.Equal(route, (List<GameObject>)tree.GetVariable("RouteToTarget").GetValue());
         Assert.Empty(EngineLoop.Exceptions);
     }
+
+    [Fact]
+    public void APooledPlaceholderSwapsOnlyTheSlotHoldingIt()
+    {
+        Scene(1, 1f);
+        GameObject ship = Prefab("Ship"), placeholder = Prefab("Placeholder");
+        ship.AddComponent<IsShipVisible>();
+        placeholder.AddComponent<IsShipVisible>();
+        Func<IsShipVisibleListener> slot = () =>
+        {
+            var s = Child<IsShipVisibleListener>(new GameObject("Enemy", typeof(Health)).transform, "Slot");
+            s.SetShipPrefabs(ship, placeholder, null);
+            return s;
+        };
+        var first = slot();
+        var held = first.GetComponentInChildren<IsShipVisible>();
+        held.OnBecameVisible();
+        Assert.True(first.VisibilityState);
+        // The second slot takes the first's pooled placeholder; the first then holds a new one.
+        var second = slot();
+        Assert.Same(held, second.GetComponentInChildren<IsShipVisible>());
+        first.GetComponentInChildren<IsShipVisible>().OnBecameInvisible();
+        held.OnBecameVisible();
+        Assert.True(second.VisibilityState);
+        Assert.False(first.VisibilityState);
+    }
 }

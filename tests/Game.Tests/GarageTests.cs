@@ -144,7 +144,7 @@ public class GarageTests : TestHost
         dataB.IAPId = "shipb";
         var gun = Child(scene.Assets.transform, "FrigateGun");
         gun.AddComponent<Gun>();
-        scene.Db.Guns.Add(new Database.Gun { ID = "Frigate", Prefab = gun });
+        scene.Db.Guns.Add(new Database.Gun { ID = "Gun", Prefab = gun });
         scene.Tank("ShipA", dataA, SlotType.MainGunsA1);
         scene.Db.Tanks.Add(new Database.Tank { ID = "Hulk" });
         scene.Tank("ShipB", dataB);
@@ -197,7 +197,7 @@ public class GarageTests : TestHost
         Assert.Equal("50", stats.BarValue.text);
         Assert.Equal(0.4f, stats.LevelSliderCurrent.fillAmount, 3);
         Assert.Equal(0.5f, stats.Captain.fillAmount, 3);
-        // The "Frigate_d2" data takes the "Frigate" gun, locked in its display pose.
+        // The slot takes its upgrade gun, locked in its display pose.
         Assert.True(shipA.Fireables[0].Guns.Single().LockRotation);
         stats.Button.OnPointerClick(null);
         Assert.True(upgrades.gameObject.activeSelf);
@@ -301,5 +301,36 @@ public class GarageTests : TestHost
         Assert.Equal(4, shipB.ShipStats.GetUpgrade(UpgradeSlotType.Armor).Level);
         Assert.Equal(1, changed);
         Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void WeaponLevelPicksTheGunSpeedHighlightsTheTracksAndAHulllessModelSpawns()
+    {
+        scene = new GarageScene();
+        foreach (var id in new[] { "Light", "Heavy" })
+            scene.Db.Guns.Add(new Database.Gun { ID = id, Prefab = Child<Gun>(scene.Assets.transform, id).gameObject });
+        scene.Db.Guns[1].Prefab.GetComponent<Gun>().RotationSpeed = 7;
+        var tank = scene.Tank("ShipA", GarageScene.Data("Light", "A", false, 0f, 1f), SlotType.MainGunsA1);
+        tank.GetComponent<ShipObject>().GunSlots[0].UpgradeGunNames = new List<string> { "Light", "Heavy" };
+        var track = Child<MeshRenderer>(tank.transform, "Track");
+        track.sharedMaterial = new Material(Shader.Find("Track"));
+        tank.GetComponentInChildren<ShipInfo>(true).Tracks = new Renderer[] { track };
+        GarageScene.SaveStats("ShipA", s => s.GetUpgrade(UpgradeSlotType.Weapon).Level = 5);
+        var ship = MakeUi<GaragePlayer>("Garage", g => g.selectedShader = Shader.Find("Selected"));
+        ship.SpawnShip("ShipA");
+        Assert.Equal(7, ship.Fireables[0].Guns.Single().RotationSpeed);
+
+        var info = ship.GetComponentInChildren<ShipInfo>();
+        Material hull = info.MeshRenderer.sharedMaterial, tracks = info.Tracks[0].sharedMaterial;
+        ship.CreateNewSet(UpgradeSlotType.Speed, 0, true);
+        Assert.Same(hull, info.MeshRenderer.sharedMaterial);
+        Assert.Equal("Selected", info.Tracks[0].sharedMaterial.shader.name);
+        ship.CreateNewSet(UpgradeSlotType.Speed, 0, false);
+        Assert.Same(tracks, info.Tracks[0].sharedMaterial);
+
+        var bare = Child(scene.Assets.transform, "Bare").AddComponent<ShipObject>();
+        bare.ShipData = GarageScene.Data("B", "B", false, 0f, 1f);
+        scene.Db.Tanks.Add(new Database.Tank { ID = "Bare", Prefab = bare.gameObject });
+        Assert.Equal("Bare", scene.Player("Bare").ShipID);
     }
 }

@@ -134,4 +134,14 @@ public class LanguageTests : TestHost
         Assert.Equal("English", LocalizationManager.CurrentLanguage);
         Assert.Empty(EngineLoop.Exceptions);
     }
+
+    [Fact]
+    public void TheRKeyLeavesTheSavesAlone()
+    {
+        Manager(Language.English);
+        PlayerPrefs.SetInt("Gold", 5);
+        Input.SetKey(KeyCode.R, true);
+        EngineLoop.Step(0.02f);
+        Assert.Equal(5, PlayerPrefs.GetInt("Gold"));
+    }
 }

@@ -203,4 +203,24 @@ public class MenusTests : TestHost
         Click(button);
         Assert.Equal(1, clicks);
     }
+
+    [Fact]
+    public void MeshGraphicBuildsItsTrianglesAndScrollToMaxReachesTheEnd()
+    {
+        var mesh = new Mesh { vertices = new[] { Vector3.zero, Vector3.up, Vector3.right, Vector3.one }, normals = new Vector3[4], uv = new Vector2[4] };
+        mesh.triangles = new[] { 0, 1, 2, 2, 1, 3 };
+        var graphic = MakeUi<MeshCanvasRender>(g => { g.mesh = mesh; g.hoi = 6; });
+        var vh = new VertexHelper();
+        // What the canvas runs on a rebuild.
+        typeof(MeshCanvasRender).GetMethod("OnPopulateMesh", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(graphic, new object[] { vh });
+        Assert.Equal(6, vh.currentIndexCount);
+
+        var scroll = MakeUi<ScrollRect>(s => s.horizontal = false);
+        scroll.ScrollToMax();
+        Assert.Equal(1f, scroll.verticalNormalizedPosition);
+        scroll.vertical = false;
+        scroll.horizontal = true;
+        scroll.ScrollToMax();
+        Assert.Equal(1f, scroll.horizontalNormalizedPosition);
+    }
 }

@@ -465,4 +465,17 @@ public class PlayerTests : PlayerScene
         float before = health.CurrentHealth;
         for (int i = 0; i < 50 && health.CurrentHealth == before; i++) EngineLoop.Step(Dt);
     }
+
+    [Fact]
+    public void GunUpgradeLevelPicksTheSlotsUpgradeGun()
+    {
+        Scene(enemy: false);
+        var heavy = Asset("Heavy");
+        heavy.AddComponent<Gun>().RotationSpeed = 7;
+        database.Guns.Add(new Database.Gun { ID = "Heavy", Prefab = heavy });
+        database.GetTank(ShipId).Prefab.GetComponent<ShipObject>().GunSlots[0].UpgradeGunNames.Add("Heavy");
+        GarageScene.SaveStats(ShipId, s => s.GetUpgrade(UpgradeSlotType.PrimairyGun).Level = 5);
+        player.SpawnShip(ShipId);
+        Assert.Equal(7, player.Fireables[0].Guns.Single().RotationSpeed);
+    }
 }

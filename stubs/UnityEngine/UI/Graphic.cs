@@ -33,9 +33,13 @@ namespace UnityEngine.UI
     public class VertexHelper
     {
         readonly List<UIVertex> vertices = new List<UIVertex>();
+        readonly List<int> indices = new List<int>();
 
-        public void Clear() { vertices.Clear(); }
+        public int currentIndexCount { get { return indices.Count; } }
+
+        public void Clear() { vertices.Clear(); indices.Clear(); }
         public void AddVert(UIVertex v) { vertices.Add(v); }
+        public void AddTriangle(int idx0, int idx1, int idx2) { indices.Add(idx0); indices.Add(idx1); indices.Add(idx2); }
     }
 
     [RequireComponent(typeof(RectTransform))]
