@@ -489,4 +489,17 @@ public class PlayerTests : PlayerScene
         input.PressFire();
         Assert.Equal(242f, enemyHealth.CurrentHealth, 3);
     }
+
+    [Fact]
+    public void GunUpgradeLevelPicksTheSlotsUpgradeGun()
+    {
+        Scene(enemy: false);
+        var heavy = Asset("Heavy");
+        heavy.AddComponent<Gun>().RotationSpeed = 7;
+        database.Guns.Add(new Database.Gun { ID = "Heavy", Prefab = heavy });
+        database.GetTank(ShipId).Prefab.GetComponent<ShipObject>().GunSlots[0].UpgradeGunNames.Add("Heavy");
+        GarageScene.SaveStats(ShipId, s => s.GetUpgrade(UpgradeSlotType.PrimairyGun).Level = 5);
+        player.SpawnShip(ShipId);
+        Assert.Equal(7, player.Fireables[0].Guns.Single().RotationSpeed);
+    }
 }
