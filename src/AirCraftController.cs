@@ -68,8 +68,9 @@ public class AirCraftController : MonoBehaviour
    
                 FromToFuture = Quaternion.FromToRotation(transform.forward, heading);
          
-            // Blends toward the target rotation by 0.1 of the way each step.
-            transform.rotation = Quaternion.Slerp(FromToFuture, transform.rotation, 0.1f);
+            // The target is the current rotation turned onto heading; each step goes 0.9 of the way
+            // there.
+            transform.rotation = Quaternion.Slerp(FromToFuture * transform.rotation, transform.rotation, 0.1f);
 
         }
     }
@@ -78,7 +79,7 @@ public class AirCraftController : MonoBehaviour
     {
         //banking clamping
         v = currentBanking <= BankingLimit ? currentBanking : BankingLimit;
-        v = currentBanking >= -BankingLimit ? currentBanking : -BankingLimit;
+        v = v >= -BankingLimit ? v : -BankingLimit;
     }
 
     private bool WithinTurnHeading()

@@ -30,6 +30,7 @@ public class AudioSequencePlayer : MonoBehaviour
     AudioSource source;
 
     int PlayIndex;
+    Coroutine timer;
 
     void Awake()
     {
@@ -69,17 +70,18 @@ public class AudioSequencePlayer : MonoBehaviour
 
         source.clip = data.Clip;
 
-        StopCoroutine(CheckTime());
+        if (timer != null)
+            StopCoroutine(timer);
 
         // A non-looping entry advances after the clip length, or after EndFrame if that is set.
         // For example, EndFrame 12 cuts a 30 s clip at 12 s.
         if (!data.Loop && data.EndFrame < 0.0f)
         {
-            StartCoroutine(CheckTime());
+            timer = StartCoroutine(CheckTime());
         }
         else if (!data.Loop)
         {
-            StartCoroutine(CheckTime(data.EndFrame));
+            timer = StartCoroutine(CheckTime(data.EndFrame));
         }
         else
         {
@@ -109,7 +111,9 @@ public class AudioSequencePlayer : MonoBehaviour
     {
         PlayIndex++;
 
-        Play();
+        // The sequence ends after the last entry.
+        if (PlayIndex < PlayList.Count)
+            Play();
     }
 
     void OnDisable()

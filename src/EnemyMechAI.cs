@@ -125,9 +125,8 @@ public class EnemyMechAI : Enemy
 				//animationspeed
 				Animator.SetFloat("AnimSpeed", 1);
 
-					// Vector3.Angle is never negative, so only the checks for values above 90 can
-					// ever be true.
-					float angle = Vector3.Angle(Navigator.transform.rotation * Vector3.forward, Navigator.desiredVelocity);
+					// Signed about the up axis: negative for a path to the left, positive to the right.
+					float angle = Vector3.SignedAngle(Navigator.transform.rotation * Vector3.forward, Navigator.desiredVelocity, Vector3.up);
 				float speedDir;
 				// Below a squared speed of 0.2 the legs play idle instead of walking forwards or
 				// backwards.
@@ -152,7 +151,7 @@ public class EnemyMechAI : Enemy
 				}
 				else if (angle > 90)
 				{
-					angle = Mathf.Repeat(angle - 180, -180);
+					angle = -Mathf.Repeat(180 - angle, 180);
 				}
 				_smoothLegs = Mathf.Lerp(_smoothLegs, angle, Time.deltaTime * 2);
 				// Only SpawnParent, the visual part, is turned; the agent's own rotation is left

@@ -145,8 +145,8 @@ public class EnemyTankAI : Enemy
 
     protected void OnCollisionBack(Collider collision, bool OnCollision)
     {
-        // Reversing ends as soon as the rear hits something.
-        if (!DriveBackwardsIfStuck || Layer.value == (Layer.value & (1 << collision.gameObject.layer))) return;
+        // Reversing ends as soon as the rear hits something not on a layer of the Layer mask.
+        if (!DriveBackwardsIfStuck || Layer.value == (Layer.value | (1 << collision.gameObject.layer))) return;
 
         if (OnCollision)
         {

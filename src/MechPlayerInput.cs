@@ -133,10 +133,10 @@ public class MechPlayerInput : MonoBehaviour{
 		EventManager.OnInputChanged -= EventManager_OnInputChanged;
         EventManager.OnBoost -= EventManager_OnBoost;
 
-        // This subscribes again rather than unsubscribing, so each disable leaves one more
-        // OnShipSpawned handler attached.
+        // Removed through a fresh lookup as well; removing a handler that is not attached does
+        // nothing.
         PlayerShip shipComponent = GetComponent<PlayerShip>();
-        shipComponent.OnShipSpawned += OnShipSpawned;
+        shipComponent.OnShipSpawned -= OnShipSpawned;
     }
 			
 

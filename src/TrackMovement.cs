@@ -98,10 +98,10 @@ public class TrackMovement : MonoBehaviour
                     float speed = ScrollSpeed * Time.deltaTime * delta;
                     // While turning left the inner left track runs slower by CompensationSpeed;
                     // example: 0.5 halves its scroll.
-                    leftOffset += speed * CompensationSpeed;
-                    rightOffset += speed;
-                    RotateWheels(LeftWheels, -1, speed * CompensationSpeed);
-                    RotateWheels(RightWheels, -1, speed);
+                    leftOffset -= speed * CompensationSpeed;
+                    rightOffset -= speed;
+                    RotateWheels(LeftWheels, 1, speed * CompensationSpeed);
+                    RotateWheels(RightWheels, 1, speed);
                 }
             }
             else if (controller.steerInput > 0) // right
@@ -140,10 +140,10 @@ public class TrackMovement : MonoBehaviour
         {
             float delta = Mathf.InverseLerp(0, controller.maxSpeedReverse, Mathf.Abs(controller.speed));
             float speed = ScrollSpeed * Time.deltaTime * delta;
-            leftOffset -= speed;
-            RotateWheels(LeftWheels, 1, speed);
-            rightOffset -= speed;
-            RotateWheels(RightWheels, 1, speed);
+            leftOffset += speed;
+            RotateWheels(LeftWheels, -1, speed);
+            rightOffset += speed;
+            RotateWheels(RightWheels, -1, speed);
         }
         
         LeftTrack.material.mainTextureOffset = new Vector2(leftOffset, 0);

@@ -81,8 +81,9 @@ public class VehicleAudioMech : MonoBehaviour
                     if (!engineStartAudio.isPlaying)
                         playClip = engineStartAudio;
 
-                    StartCoroutine (WaitForClip (engineStartAudio.clip.length));
-                    engineEndAudio.Stop ();
+                    StartCoroutine ("WaitForClip", engineStartAudio.clip.length);
+                    if (engineEndAudio != null)
+                        engineEndAudio.Stop ();
                     engineContinuousAudio.Stop ();
 
                     state = EngineState.On;

@@ -143,7 +143,7 @@ namespace UnityEngine
 
         internal static void StopCoroutine(MonoBehaviour owner, object routine)
         {
-            foreach (var r in routines) if (r.owner == owner && (ReferenceEquals(r.root, routine) || ReferenceEquals(r.handle, routine))) Finish(r);
+            foreach (var r in routines.ToArray()) if (r.owner == owner && (ReferenceEquals(r.root, routine) || ReferenceEquals(r.handle, routine))) Finish(r);
         }
 
         internal static void StopCoroutines(MonoBehaviour owner, string methodName)

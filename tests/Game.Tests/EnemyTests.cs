@@ -352,4 +352,88 @@ public class EnemyTests : TestHost
         Assert.Equal(route, (List<GameObject>)tree.GetVariable("RouteToTarget").GetValue());
         Assert.Empty(EngineLoop.Exceptions);
     }
+
+    [Fact]
+    public void TankIgnoresEveryLayerOfItsMaskAtTheRearAndNoneWithAnEmptyMask()
+    {
+        Scene(0, 1f);
+        var tank = SpawnedTank<EnemyTankAI>(AIType.Patrol, Vector3.zero, p => p.Layer = LayerMask.GetMask("Ally", "Player"));
+        tank.GetComponent<Rigidbody>().isKinematic = true;
+        var ahead = new Vector3(10, 0, 10);
+        var wall = new GameObject("Wall");
+        wall.AddComponent<BoxCollider>().size = new Vector3(4, 4, 2);
+        wall.transform.position = new Vector3(0, 0, 4);
+        Drive(tank, ahead);
+        Assert.True(tank.Drivebackwards);
+
+        var ally = new GameObject("Ally") { layer = LayerMask.NameToLayer("Ally") };
+        ally.AddComponent<BoxCollider>().size = new Vector3(4, 4, 2);
+        ally.transform.position = new Vector3(0, 0, -4);
+        Drive(tank, ahead);
+        Assert.True(tank.Drivebackwards);
+
+        tank.Layer = 0;
+        ally.transform.position = new Vector3(0, 0, -50);
+        Drive(tank, ahead);
+        ally.transform.position = new Vector3(0, 0, -4);
+        Drive(tank, ahead);
+        Assert.False(tank.Drivebackwards);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void TankTracksRunBackOnlyWhileReversing()
+    {
+        Scene(0, 1f);
+        var model = db.Tanks[0].Prefab;
+        var info = model.AddComponent<ShipInfo>();
+        info.MeshRenderer = model.AddComponent<MeshRenderer>();
+        info.Tracks = new[] { "Left", "Right" }.Select(n => (Renderer)Prefab(n, model.transform).AddComponent<MeshRenderer>()).ToArray();
+        foreach (var r in info.Tracks) r.sharedMaterial = new Material((Shader)null);
+        var tank = SpawnedTank<EnemyTankAI>(AIType.Patrol, Vector3.zero, p => p.gameObject.AddComponent<TrackMovement>());
+        tank.GetComponent<Rigidbody>().isKinematic = true;
+        var tracks = tank.GetComponentInChildren<ShipInfo>().Tracks;
+
+        // The change of each track's texture offset over a frame at the given path and speed.
+        Vector2 Scroll(Vector3 desired, float speed)
+        {
+            Drive(tank, desired, speed);
+            float left = tracks[0].material.mainTextureOffset.x, right = tracks[1].material.mainTextureOffset.x;
+            Drive(tank, desired, speed);
+            return new Vector2(tracks[0].material.mainTextureOffset.x - left, tracks[1].material.mainTextureOffset.x - right);
+        }
+        Vector2 straight = Scroll(new Vector3(0, 0, 10), 5), left = Scroll(new Vector3(-10, 0, 10), 5), back = Scroll(new Vector3(0, 0, -10), -5);
+        Assert.True(straight.x < 0 && straight.y < 0, "straight " + straight);
+        Assert.True(left.x < 0 && left.y < 0, "left " + left);
+        Assert.True(back.x > 0 && back.y > 0, "reversing " + back);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void MechTurnsItsLegsTowardItsPathAndFoldsAPathBehindToTheFront()
+    {
+        Scene(0, 1f);
+        var mech = Make<EnemyMechAI>("Mech", m =>
+        {
+            m.gameObject.AddComponent<EnemyHealth>();
+            m.TankType = TankType.DE_PanzerIV;
+            m.Navigator = m.gameObject.AddComponent<NavMeshAgent>();
+            m.Navigator.updateRotation = false;
+            m.SpawnParent = Child(m.transform, "Legs", typeof(Animator)).transform;
+        });
+
+        // The legs' yaw after walking toward the given side for a few seconds.
+        float Legs(Vector3 path)
+        {
+            mech.Navigator.SetDestination(mech.transform.position + path * 100);
+            EngineLoop.RunFor(5, Dt);
+            return Mathf.DeltaAngle(0, mech.SpawnParent.localEulerAngles.y);
+        }
+        Assert.InRange(Legs(new Vector3(-1, 0, 1)), -45.1f, -44f);
+        Assert.InRange(Legs(new Vector3(1, 0, 1)), 44f, 45.1f);
+        // Behind on the right: the legs turn 45 to the left and walk backwards.
+        Assert.InRange(Legs(new Vector3(1, 0, -1)), -45.1f, -44f);
+        Assert.True(mech.Animator.GetFloat("Movement") < -0.9f);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
 }

@@ -312,4 +312,27 @@ public class MissionTests : MissionSceneHost
         Assert.Equal(!loads, message.gameObject.activeSelf);
         Assert.Equal(loads ? 31 : 30, loader.CurrentMission);
     }
+
+    [Fact]
+    public void MusicPlaysItsListInOrderOnceTheGameStartsAndEndsAfterTheLastEntry()
+    {
+        var music = Make<AudioSequencePlayer>("Music", p =>
+        {
+            p.gameObject.AddComponent<AudioSource>();
+            p.PlayList = new List<AudioData>
+            {
+                new AudioData { Clip = AudioClip.Create("Intro", 44100, 1, 44100, false) },
+                new AudioData { Clip = AudioClip.Create("Theme", 441000, 1, 44100, false), EndFrame = 2 },
+            };
+        }).GetComponent<AudioSource>();
+        Make<LoadInScenes>();
+        EngineLoop.Step(0.1f);
+        Assert.Equal("Intro", music.clip.name);
+        EngineLoop.RunFor(1.2f, 0.1f);
+        Assert.Equal("Theme", music.clip.name);
+        Assert.True(music.isPlaying);
+        EngineLoop.RunFor(3f, 0.1f);
+        Assert.Equal("Theme", music.clip.name);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
 }

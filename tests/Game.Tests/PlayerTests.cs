@@ -453,6 +453,44 @@ public class PlayerTests : PlayerScene
         Assert.Empty(EngineLoop.Exceptions);
     }
 
+    [Fact]
+    public void DisabledMechInputIgnoresShipSpawnsAndTakesTheShipBackWhenEnabled()
+    {
+        mech = true;
+        Scene(enemy: false);
+        Camera.main.gameObject.AddComponent<GameCamera>().enabled = false;
+        var info = database.Tanks[0].Prefab.GetComponent<ShipInfo>();
+        info.HasSpecialRotationPoint = true;
+        info.ObjectRotationPoint = info.transform;
+        var mechInput = player.GetComponent<MechPlayerInput>();
+        mechInput.enabled = false;
+        mechInput.RotationOffset = Vector3.zero;
+        player.SpawnShip(ShipId);
+        Assert.Equal(Vector3.zero, mechInput.RotationOffset);
+        mechInput.enabled = true;
+        Assert.Equal(new Vector3(0, -90, -90), mechInput.RotationOffset);
+    }
+
+    [Fact]
+    public void MechEngineWithoutAnEndSoundStartsOnThrottleThenLoops()
+    {
+        Scene(enemy: false);
+        AudioSource Sound(Component owner, string name)
+        {
+            var source = Child(owner.transform, name, typeof(AudioSource)).GetComponent<AudioSource>();
+            source.clip = AudioClip.Create(name, 44100, 1, 44100, false);
+            return source;
+        }
+        var engine = Make<VehicleAudioMech>(a => { a.engineStartAudio = Sound(a, "Start"); a.engineContinuousAudio = Sound(a, "Run"); });
+        input.ToggleThrottle(true);
+        EngineLoop.RunFor(0.2f, Dt);
+        Assert.True(engine.engineStartAudio.isPlaying);
+        EngineLoop.RunFor(1, Dt);
+        Assert.True(engine.engineContinuousAudio.isPlaying);
+        Assert.False(engine.engineStartAudio.isPlaying);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
     // An enemy shell from the pool flies from 20 ahead into the player.
     void HitPlayer(float damage)
     {

@@ -419,4 +419,20 @@ public class SpecialPowersTests : PlayerScene
         EngineLoop.Step(Dt);
         Assert.Equal(400f, enemyHealth.CurrentHealth);
     }
+
+    [Fact]
+    public void AircraftKeepsItsHeadingAndTurnsFromIt()
+    {
+        var craft = Make<AirCraftController>(a => a.transform.eulerAngles = new Vector3(0, 90, 0));
+        EngineLoop.RunFor(1, Dt);
+        Assert.Equal(90f, craft.transform.eulerAngles.y, 1);
+        Assert.True(craft.transform.position.x > 10);
+        // Left: the heading turns 0.25 degrees a step and the aircraft follows it.
+        craft.TurnLeft();
+        EngineLoop.RunFor(1, Dt);
+        Assert.InRange(craft.transform.eulerAngles.y, 77f, 78f);
+        craft.TurnRight();
+        EngineLoop.RunFor(2, Dt);
+        Assert.InRange(craft.transform.eulerAngles.y, 102f, 103f);
+    }
 }
