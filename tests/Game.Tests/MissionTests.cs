@@ -380,4 +380,27 @@ public class MissionTests : MissionSceneHost
         Assert.False(ui.TimeSlider.enabled);
         Assert.False(ui.ObjectiveDescriptionText.enabled);
     }
+
+    [Fact]
+    public void MusicPlaysItsListInOrderOnceTheGameStartsAndEndsAfterTheLastEntry()
+    {
+        var music = Make<AudioSequencePlayer>("Music", p =>
+        {
+            p.gameObject.AddComponent<AudioSource>();
+            p.PlayList = new List<AudioData>
+            {
+                new AudioData { Clip = AudioClip.Create("Intro", 44100, 1, 44100, false) },
+                new AudioData { Clip = AudioClip.Create("Theme", 441000, 1, 44100, false), EndFrame = 2 },
+            };
+        }).GetComponent<AudioSource>();
+        Make<LoadInScenes>();
+        EngineLoop.Step(0.1f);
+        Assert.Equal("Intro", music.clip.name);
+        EngineLoop.RunFor(1.2f, 0.1f);
+        Assert.Equal("Theme", music.clip.name);
+        Assert.True(music.isPlaying);
+        EngineLoop.RunFor(3f, 0.1f);
+        Assert.Equal("Theme", music.clip.name);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
 }
