@@ -83,6 +83,11 @@ public class EndlessFinishUI : MissionFinishUI
     {
         Account account = WelbeVel.Singleton<Account>.Instance;
         account.OnChanged -= OnAccountChanged;
+
+        if(RepairVideo != null)
+        {
+            RepairVideo.onClick.RemoveListener(OnRepairClick);
+        }
     }
 
     protected void OnAccountChanged()
@@ -133,8 +138,9 @@ public class EndlessFinishUI : MissionFinishUI
                 // another.
                 SetBarStats(RepairBar, Speed * 4, _repairCost, 0, true, true);
 
-                // Example: 300 base + 75 bonus + 40 drops - 50 repair + 20 kills gives 385.
-                int finalSoft = totalSoft + softBonus + _itemDropsMoney - _repairCost + _unitsDestroyed;
+                // totalSoft already holds the kill rewards that the units bar shows. Example: 300
+                // base + 75 bonus + 40 drops - 50 repair gives 365.
+                int finalSoft = totalSoft + softBonus + _itemDropsMoney - _repairCost;
                 int finalHard = totalHard + hardBonus + _itemDropsGold;
                 SetBarStats(TotalBar, Speed * 5, finalSoft, finalHard, false, true);
             break;

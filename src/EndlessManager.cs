@@ -182,8 +182,9 @@ public class EndlessManager : MonoBehaviour
     private void EventManager_OnEmergencyRepairShip()
     {
         // Counts as the single revive. The wave restarts from a clean board with the wave number
-        // unchanged.
+        // unchanged; a boss wave, whose start already moved nextBossWave on, gets its boss again.
         EventManager.SpecialUsed(SpecialType.Repair, 1);
+        if (wave + BossSpawnInterval == nextBossWave) nextBossWave = wave;
 
         WelbeVel.Singleton<LoadInScenes>.Instance.ReloadAnimationScenes();
         ResetPlayer();
@@ -244,7 +245,12 @@ public class EndlessManager : MonoBehaviour
             return;
         }
 
-        StartCoroutine(SpawnEnemies());
+        // The spawn chain stops only at 5 alive, so only the kill that frees the fifth place
+        // starts it again.
+        if (enemyCounter == 4)
+        {
+            StartCoroutine(SpawnEnemies());
+        }
     }
 
     private void EventManager_OnRegisterPlayer(Transform item)
@@ -324,6 +330,8 @@ public class EndlessManager : MonoBehaviour
             }
         }
 
+        // A chain left from the board before (repair or next wave) must not run beside the new one.
+        StopAllCoroutines();
         StartCoroutine(SpawnEnemies());
 
         //Event
@@ -387,9 +395,9 @@ public class EndlessManager : MonoBehaviour
             }
         }
 
-        // The chain continues while fewer than 5 enemies are alive. Once it reaches 5, new spawns
-        // come from kill events.
-        if (enemyCounter < 5)
+        // The chain continues while fewer than 5 enemies are alive and some are left to spawn. Once
+        // it reaches 5, the kill that frees a place starts it again.
+        if (enemyCounter < 5 && timeline.Count > 0)
         {
             StartCoroutine(SpawnEnemies());
         }

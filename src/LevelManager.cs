@@ -123,7 +123,7 @@ public class LevelManager : MonoBehaviour
                 currentLevel = 29;
                 break;
             case 7:
-                currentLevel = 35;
+                currentLevel = 36;
                 break;
         }
     }
@@ -217,9 +217,9 @@ public class LevelManager : MonoBehaviour
             lastSpecialMissionCompleted = LoadInScenes.Instance.CurrentSpecialMission;
         }
 
-        // Increments when the current special mission is below the cap, whether or not it was the
-        // highest unlocked one.
-        if (LoadInScenes.Instance.CurrentSpecialMission < LevelManager.LastSpecialMissionIndex)
+        // Only clearing the highest unlocked special mission unlocks the next one, capped at
+        // LastSpecialMissionIndex.
+        if (LoadInScenes.Instance.CurrentSpecialMission == unlockedSpecialMissions && unlockedSpecialMissions < LevelManager.LastSpecialMissionIndex)
         {
             unlockedSpecialMissions++;
         }
@@ -227,14 +227,22 @@ public class LevelManager : MonoBehaviour
         Debug.Log("unlockedSpecialMissions" + unlockedSpecialMissions);
         SecurePlayerPrefs.SetInt("completedSpecialMission", unlockedSpecialMissions);
         PlayerPrefs.SetInt("CompletedSpecial" + LoadInScenes.Instance.CurrentSpecialMission + "Difficulty" + LoadInScenes.Instance.Difficulty, 1);
-        UnlockedDifficulty(LoadInScenes.Instance.CurrentSpecialMission, (DifficultyType)LoadInScenes.Instance.Difficulty);
+        // The next difficulty of this special mission alone; the list is padded with zeros so it can
+        // be indexed by mission number.
+        int special = LoadInScenes.Instance.CurrentSpecialMission;
+        while (_specialDifficultyUnlocked.Count <= special)
+        {
+            _specialDifficultyUnlocked.Add(0);
+        }
+        _specialDifficultyUnlocked[special] = Mathf.Max(_specialDifficultyUnlocked[special], LoadInScenes.Instance.Difficulty + 1);
+        PlayerPrefs.SetString("SpecialDifficultyUnlocked", _specialDifficultyUnlocked.XmlSerializeToString());
 
         PlayerPrefs.SetInt("AskToRate", PlayerPrefs.GetInt("AskToRate", 0) + 1);
 
     }
 
     /// <summary>
-    /// Sets every level of the current campaign to difficulty+1 (for example difficulty 1 gives 2),
+    /// Raises every level of the current campaign to difficulty+1 (for example difficulty 1 gives 2),
     /// but only at a campaign's final level unless forceUnlock is set. Both the check and the loop
     /// use the current mission and campaign, not the level argument.
     /// </summary>
@@ -259,7 +267,7 @@ public class LevelManager : MonoBehaviour
 
             if (campaignLevel[i] < _difficultyUnlocked.Count)
             {
-                _difficultyUnlocked[campaignLevel[i]] = (int)difficulty+1;
+                _difficultyUnlocked[campaignLevel[i]] = Mathf.Max(_difficultyUnlocked[campaignLevel[i]], (int)difficulty+1);
             }
             else
             {

@@ -380,6 +380,7 @@ public class MissionFinishUI : MonoBehaviour
 		case eFailType.Failed:
 			WelbeVel.Singleton<Account>.Instance.HardCurrency += GoldReward;
 			PulseEffect(CurrentCurrency, WelbeVel.Singleton<Account>.Instance.SoftCurrency, WelbeVel.Singleton<Account>.Instance.HardCurrency, 0.2f);
+			RewardVideo.Interactable = false;
 			break;
 		case eFailType.Complete:
 			// Re-snapshot the balance so the pulse starts from the amount the first payout left.
@@ -397,9 +398,13 @@ public class MissionFinishUI : MonoBehaviour
 				softReward = _specialMissionReward.SoftCurrencyReward;
 				hardReward = _specialMissionReward.HardCurrencyReward;
 			}
-			// Applies the same replay halving as the first payout, so the video never pays more
-			// than the base reward already paid.
-			if (LevelManager.IsLevelCompleted(-1, -1) && !LevelManager.Instance.DidJustComplete())
+			// Applies the same daily doubling or replay halving as the first payout, so the video
+			// pays the base reward already paid.
+			if (WelbeVel.Singleton<LoadInScenes>.Instance.isDailyMission)
+			{
+				softReward *= 2;
+			}
+			else if (LevelManager.IsLevelCompleted(-1, -1) && !LevelManager.Instance.DidJustComplete())
 			{
 				softReward /= 2;
 				hardReward = 0;

@@ -209,6 +209,11 @@ public class DailyMissionsTests : TestHost
 
         Assert.Equal(new[] { 800, 25, 1, 0 }, new[] { Account.Instance.SoftCurrency, Account.Instance.HardCurrency, Pref("dailyMission1Completed"), Pref("dailyMission2Completed") });
         Assert.Equal(new[] { false, false }, Shown(victory.ReplayBTN.gameObject, victory.nextBtn.gameObject));
+        // The video pays the daily reward once more, doubled and not halved.
+        Make<LevelManager>("Levels");
+        victory.RewardVideo = Make<WelbeVel.UI.UIButton>("Video");
+        victory.SendMessage("RewardVideoComplete");
+        Assert.Equal((1600, 50), (Account.Instance.SoftCurrency, Account.Instance.HardCurrency));
         var menu = DailyHost.Build(m05, m30);
         Assert.Equal(new[] { true, true, false, false }, Shown(menu.refreshText, menu.deactive1, menu.deactive2, menu.completedText));
         Assert.Empty(EngineLoop.Exceptions);

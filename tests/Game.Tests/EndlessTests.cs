@@ -311,7 +311,7 @@ public class EndlessTests : TestHost
         var total = EndlessManager.Instance.TotalWaveStats;
         Assert.Equal((5, 100, 325, 2, 40f), (total.Kills, total.KillRewards, total.WaveRewardsSoft, total.WaveRewardsHard, total.ItemDropsSoft));
         Assert.Equal("- 80", endOfEndless.RepairBar.CashText.text);
-        Assert.Equal(("+ 485", "+ 2"), (endOfEndless.TotalBar.CashText.text, endOfEndless.TotalBar.GoldText.text));
+        Assert.Equal(("+ 385", "+ 2"), (endOfEndless.TotalBar.CashText.text, endOfEndless.TotalBar.GoldText.text));
         Assert.Equal((soft, hard), (account.SoftCurrency, account.HardCurrency));
         Assert.Equal(5, Social.ReportedScores["endless"]);
         Assert.Empty(EngineLoop.Exceptions);
@@ -363,6 +363,35 @@ public class EndlessTests : TestHost
         Assert.False(repair.gameObject.activeSelf);
         events.WaveFailedAnimationFinished();
         Assert.True(endOfEndless.gameObject.activeSelf);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    // One spawn chain at a time: a kill below five alive starts no second one, none outlives its
+    // wave, so the next wave's first enemy comes 5 s after it starts. A repair screen shown twice
+    // reports one repair per click.
+    [Fact]
+    public void OneSpawnChainAtATimeAndOneRepairPerClick()
+    {
+        Essentials();
+        EndlessScene(new Vector3(0, 0, 100));
+        int repairs = 0;
+        EventManager.OnSpecialUsed += (type, n) => repairs += type == SpecialType.Repair ? n : 0;
+        EngineLoop.RunFor(5.5f, 0.1f);
+        Kill(Assert.Single(Alive()));
+        EngineLoop.RunFor(5.2f, 0.1f);
+        Assert.Single(Alive());
+        ClearWaveOne();
+        Click(nextWave);
+        EngineLoop.RunFor(4.8f, 0.1f);
+        Assert.Empty(Alive());
+        EngineLoop.RunFor(0.5f, 0.1f);
+        Assert.Single(Alive());
+
+        repair.gameObject.SetActive(true);
+        repair.gameObject.SetActive(false);
+        player.GetComponent<PlayerHealth>().TakeDamage(80);
+        Click(repair.RepairVideo);
+        Assert.Equal(1, repairs);
         Assert.Empty(EngineLoop.Exceptions);
     }
 }

@@ -312,4 +312,28 @@ public class MissionTests : MissionSceneHost
         Assert.Equal(!loads, message.gameObject.activeSelf);
         Assert.Equal(loads ? 31 : 30, loader.CurrentMission);
     }
+
+    // Campaign 1's last level won on hard, then on easy: all its levels keep hard's unlock.
+    // The seventh campaign opens on its first level.
+    [Fact]
+    public void AnEasyWinAfterAHardOneKeepsTheHigherUnlockAndCampaignSevenOpensOnLevel36()
+    {
+        BuildWorld(rewardMultiplier: 1f);
+        foreach (int difficulty in new[] { 2, 0 })
+        {
+            Time.timeScale = 1f;
+            EventManager.SetMission(3);
+            EventManager.SetDifficulty(difficulty);
+            var mission = AddMission<Mission>(MissionData(200, 10), 3, null, Objective(TimeLimit(1f, true)));
+            EngineLoop.RunFor(2f, 0.1f);
+            Object.Destroy(mission.gameObject);
+            EngineLoop.Step(0.1f);
+        }
+
+        Assert.Equal(2, completed);
+        Assert.Equal(new[] { 3, 3, 3 }, new[] { 1, 2, 3 }.Select(levels.GetDifficultyUnlocked));
+        EventManager.SetCampaign(6);
+        Assert.Equal(36, levels.CurrentLevel);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
 }

@@ -113,4 +113,22 @@ public class SpecialMissionTests : MissionSceneHost
         var reward = new SpecialMission.MissionData("", "", 2, null, null, null).GetDifficultyReward(3);
         Assert.Equal((0, 0), (reward.SoftCurrencyReward, reward.HardCurrencyReward));
     }
+
+    // Special mission 1 replayed on normal, with 3 unlocked and campaign 1's last level played
+    // before: nothing more unlocks, and only its own next difficulty opens, saved.
+    [Fact]
+    public void ReplayingAnEarlierSpecialMissionUnlocksNoMissionAndOnlyItsOwnDifficulty()
+    {
+        Play(1, Objective(TimeLimit(1f, true)));
+        SecurePlayerPrefs.SetInt("completedSpecialMission", 3);
+        EventManager.SetMission(3);
+        EventManager.SetSpecialMission(1);
+
+        EngineLoop.RunFor(2f, 0.1f);
+
+        Assert.Equal((1, 3), (specialCompleted, SecurePlayerPrefs.GetInt("completedSpecialMission")));
+        Assert.Equal((2, 0), (levels.GetSpecialDifficultyUnlocked(1), levels.GetDifficultyUnlocked(1)));
+        Assert.Contains("<int>2</int>", PlayerPrefs.GetString("SpecialDifficultyUnlocked"));
+        Assert.Empty(EngineLoop.Exceptions);
+    }
 }
