@@ -282,4 +282,19 @@ public class CustomizationTests : TestHost
         Assert.True(MakeUi<Account>("NextRun").ContainsCommandor(1));
         Assert.Empty(EngineLoop.Exceptions);
     }
+
+    [Fact]
+    public void FlagsAdRewardUnlocksAndEquipsTheHighlightedFlag()
+    {
+        for (int i = 0; i < 3; i++)
+            scene.Db.Flags.Add(new Database.Flag { ID = "F" + i, Icon = GarageScene.Sprite(), Texture = new Texture2D(1, 1) });
+        var ship = OneShip(GarageScene.Data("A", "A", false, 0f, 1f));
+        var ui = Shop<FlagsUI>(f => f.VideoAdButton = MakeUi<UIButton>("Video"));
+
+        Click(Slot(ui, 2).PreviewButton);
+        ui.VideoAdButton.onClick.Invoke();
+        Assert.Equal(new[] { "F2" }, Unlocked("UnlockedFlags"));
+        Assert.Equal("F2", ship.ShipStats.FlagId);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
 }

@@ -203,4 +203,50 @@ public class MenusTests : TestHost
         Click(button);
         Assert.Equal(1, clicks);
     }
+
+    [Fact]
+    public void DraggableSnapsToThePointerAndAReleaseAfterDisablingEndsTheDrag()
+    {
+        var drag = MakeUi<UIDraggable>("drag", d => d.SnapToCursor = true);
+        drag.transform.position = new Vector3(80, 90, 0);
+        var pointer = new PointerEventData { position = new Vector2(100, 100) };
+        drag.OnPointerDown(pointer);
+        pointer.position = new Vector2(300, 200);
+        EngineLoop.Step(0.02f);
+        Assert.Equal(new Vector3(300, 200, 0), drag.transform.position);
+
+        drag.Interactable = false;
+        drag.OnPointerUp(pointer);
+        EngineLoop.Step(0.02f);
+        pointer.position = new Vector2(500, 500);
+        EngineLoop.Step(0.02f);
+        Assert.False(drag.pointerDown);
+        Assert.Equal(new Vector3(300, 200, 0), drag.transform.position);
+    }
+
+    [Fact]
+    public void SliderTrackClickFiresOnValueChangedAtOnce()
+    {
+        var go = Inactive("slider");
+        var slider = go.AddComponent<UISlider>();
+        slider.maxValue = 5f;
+        var values = new List<float>();
+        slider.onValueChanged.AddListener(values.Add);
+        go.SetActive(true);
+
+        slider.OnPointerDown(new PointerEventData { position = new Vector2(2f, 0f) });
+        Assert.Equal(2.6f, Assert.Single(values), 3);
+    }
+
+    [Fact]
+    public void DroppableMovesATargetAcrossAPixelCanvasWithinASecond()
+    {
+        var drop = MakeUi<UIDroppable>("drop");
+        drop.transform.position = new Vector3(300, 0, 0);
+        var item = new GameObject("item", typeof(RectTransform)).transform;
+        drop.StartCoroutine(drop.MoveToPosition(item));
+        EngineLoop.RunFor(1f, 0.05f);
+        Assert.Equal(new Vector3(300, 0, 0), item.position);
+        Assert.Same(drop.transform, item.parent);
+    }
 }

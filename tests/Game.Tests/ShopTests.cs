@@ -217,4 +217,95 @@ public class ShopTests : TestHost
         Assert.Equal(3, SecurePlayerPrefs.GetInt("Missile"));
         Assert.True(pack.IsPurchased);
     }
+
+    // Save data of the "daily" offer as an earlier session left it.
+    static void SavedOffer(int index, DailyOfferData data)
+    {
+        SecurePlayerPrefs.SetInt("DailyOffer_Index_daily", index);
+        SecurePlayerPrefs.SetString("DailyOffer_OffersDataList_daily", new List<DailyOfferData> { data }.XmlSerializeToString());
+    }
+
+    static DailyOffer Daily(params DailyOfferInfo[] offers)
+    {
+        var daily = ScriptableObject.CreateInstance<DailyOffer>();
+        daily.ID = "daily";
+        daily.Offers = offers.ToList();
+        return daily;
+    }
+
+    [Fact]
+    public void OfferAddedAfterTheSaveLetsTheSavedOneRun()
+    {
+        var now = Today();
+        SavedOffer(-1, new DailyOfferData());
+        var daily = Daily(Offer(now.DayOfWeek, "ship_a"), Offer(now.DayOfWeek, "ship_b"));
+        Shop(Product<ShipProduct>("ship_a"), Product<ShipProduct>("ship_b"), daily);
+
+        Assert.True(daily.IsSpecialOffer);
+        Assert.Equal("ship_a", daily.GetProduct().ID);
+    }
+
+    [Fact]
+    public void OfferListingAProductTheShopNoLongerSellsShowsTheOtherOne()
+    {
+        var daily = Daily(Offer(Today().DayOfWeek, "ship_gone", "ship_a"));
+        Shop(Product<ShipProduct>("ship_a"), daily);
+
+        Assert.True(daily.IsSpecialOffer);
+        Assert.Equal("ship_a", daily.GetProduct().ID);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void LiveOfferOnAProductTheShopNoLongerSellsHidesItsBadge()
+    {
+        var now = Today();
+        SavedOffer(0, new DailyOfferData { CurrentProduct = 1, CountDownTime = now.AddHours(1).Ticks });
+        var daily = Daily(Offer(now.DayOfWeek, "ship_a", "ship_gone"));
+        Shop(Product<ShipProduct>("ship_a"), daily);
+        var button = Make<IAPButtonCurrentSpecialOffer>("Offer", b =>
+        {
+            b.ProductId = "daily";
+            b.ProductPurchaseState = IAPButton.ButtonState.DisableObject;
+            b.SpecialOfferGameObject = new GameObject("Badge");
+        });
+
+        Assert.True(daily.IsSpecialOffer);
+        Assert.False(button.SpecialOfferGameObject.activeSelf);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void OfferButtonsKeepTheirListenersAcrossReEnablesAndAnEndedOfferGivesTheProductBack()
+    {
+        var now = Today();
+        var end = now.AddSeconds(1.5);
+        SavedOffer(0, new DailyOfferData { CurrentProduct = 0, CountDownTime = end.Ticks, NextOfferDelay = now.AddHours(1).Ticks });
+        var daily = Daily(Offer(now.DayOfWeek, "ship_offer"));
+        ShipProduct own = Product<ShipProduct>("ship_a"), offer = Product<ShipProduct>("ship_offer");
+        own.ProductGroup = offer.ProductGroup = "ships";
+        var iap = Shop(own, offer, daily);
+        var current = Make<IAPButtonCurrentSpecialOffer>("Offer", b => { b.ProductId = "daily"; b.SpecialOfferGameObject = new GameObject("Badge"); });
+        var group = Make<IAPButtonSpecialOffer>("Group", b => b.ProductId = "ship_a");
+        Assert.Same(offer, group.IAPProduct);
+
+        var counts = new List<int>();
+        for (int i = 0; i < 3; i++)
+        {
+            current.gameObject.SetActive(false);
+            group.gameObject.SetActive(false);
+            current.gameObject.SetActive(true);
+            group.gameObject.SetActive(true);
+            counts.Add(iap.OnPurchase.GetListenerCount());
+        }
+        Assert.Equal(counts[1], counts[2]);
+        Assert.Equal(2, ((Delegate)GetField(daily, "onNewOffer")).GetInvocationList().Length);
+
+        while (DateTime.Now <= end)
+            Thread.Sleep(50);
+        EngineLoop.Step(0.02f);
+        Assert.False(daily.IsSpecialOffer);
+        Assert.Same(own, group.IAPProduct);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
 }

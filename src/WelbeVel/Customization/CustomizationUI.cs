@@ -78,9 +78,7 @@ namespace WelbeVel.Customization
             }
             if (VideoAdButton != null)
             {
-                // This adds a listener on each enable. Only SkinUI removes it in OnDisable, so in
-                // the other screens repeated enables stack listeners and one click unlocks several
-                // times.
+                // Added on each enable and removed in OnDisable, so listeners do not stack.
                 VideoAdButton.onClick.AddListener(OnClickVideoAd);
                 VideoAdButton.gameObject.SetActive(false);
             }
@@ -92,6 +90,10 @@ namespace WelbeVel.Customization
             {
                 // Leaving the screen drops any preview and reapplies the saved skin.
                 _garageMenu.CurrentItem.SetSkin(_garageMenu.CurrentItem.ShipStats.SkinId);
+            }
+            if (VideoAdButton != null)
+            {
+                VideoAdButton.onClick.RemoveListener(OnClickVideoAd);
             }
         }
 

@@ -141,6 +141,15 @@ namespace WelbeVel.Customization
             }
         }
 
+        /// <summary>
+        /// Ad reward: unlocks and equips the highlighted flag, not a ship skin.
+        /// </summary>
+        protected override void UnLockFreeItem()
+        {
+            UnlockItem(Singleton<Database>.Instance.Flags[GetIndex(_currentItemIndex)].ID);
+            OnEquipClick(_currentItemIndex);
+        }
+
         protected override int CalcMaxPages()
         {
             // The last page index, (count - 1) / slots. Example: 12 flags over 6 slots gives 1,

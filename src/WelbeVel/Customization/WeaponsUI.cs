@@ -90,14 +90,18 @@ namespace WelbeVel.Customization
         }
 
         /// <summary>
-        /// Does not call base.OnDisable. The skin restore is skipped and nothing else in this
-        /// class's OnDisable removes the video ad listener.
+        /// Does not call base.OnDisable. The skin restore is skipped, so the video ad listener is
+        /// removed here.
         /// </summary>
         protected override void OnDisable()
         {
             if (_garageMenu != null && _garageMenu.CurrentItem != null)
             {
                 _garageMenu.CurrentItem.SetSpecialGun(_garageMenu.CurrentItem.ShipStats.SpecialGunId);
+            }
+            if (VideoAdButton != null)
+            {
+                VideoAdButton.onClick.RemoveListener(OnClickVideoAd);
             }
         }
 
@@ -110,8 +114,8 @@ namespace WelbeVel.Customization
             _garagePlayer.ShipStats.SpecialGunId = specialGun.ID;
             _garagePlayer.Save();
             _garagePlayer.SetSpecialGun(specialGun.ID);
-            // UpdateItems below calls SetWeaponStats again for the equipped gun, which starts the
-            // fill tweens a second time.
+            // UpdateItems below calls SetWeaponStats again for the equipped gun, which kills the
+            // fill tweens started here and starts them again.
             SetWeaponStats(specialGun);
             UpdateItems(_currentPageIndex);
         }
@@ -143,6 +147,7 @@ namespace WelbeVel.Customization
 
         protected virtual void SetWeaponStats (SpecialGun gun)
         {
+            KillTweans();
             if (NameText != null)
             {
                 NameText.text = gun.Name;
@@ -183,6 +188,15 @@ namespace WelbeVel.Customization
                 UnlockItem(specialGun.ID);
                 OnEquipClick(index);
             }
+        }
+
+        /// <summary>
+        /// Ad reward: unlocks and equips the highlighted gun, not a ship skin.
+        /// </summary>
+        protected override void UnLockFreeItem()
+        {
+            UnlockItem(Singleton<Database>.Instance.SpecialGuns[GetIndex(_currentItemIndex)].ID);
+            OnEquipClick(_currentItemIndex);
         }
 
         protected override int CalcMaxPages()

@@ -40,7 +40,7 @@ namespace WelbeVel.Hud
 
         protected virtual void Awake()
         {
-            if (_instance != null)
+            if (_instance == null)
             {
                 _instance = this;
             }

@@ -148,7 +148,7 @@ namespace WelbeVel.UI
 
                     break;
             }
-            StartCoroutine(SetDraggedPosition(eventData));
+            StartCoroutine(SetDraggedPosition(eventData, SnapToCursor));
         }
 
         public override void OnPointerEnter(PointerEventData eventData)
@@ -167,11 +167,12 @@ namespace WelbeVel.UI
         }
         public override void OnPointerUp(PointerEventData eventData)
         {
+            // A release ends the drag even if the button turned non-interactable meanwhile.
+            pointerDown = false;
             if (!Interactable)
                 return;
                 
             base.OnPointerUp(eventData);
-            pointerDown = false;
         }
 
         public virtual IEnumerator SetDraggedPosition(PointerEventData eventData, bool p_snapToCursor = false)

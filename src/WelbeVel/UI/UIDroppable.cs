@@ -20,6 +20,8 @@ namespace WelbeVel.UI
         bool colliderStay;
 
         public UIDraggable curDragable;
+        // Units per second that MoveToPosition covers; pixels on a screen space canvas.
+        public float MoveSpeed = 1000f;
 
         protected override void Awake()
         {
@@ -80,7 +82,7 @@ namespace WelbeVel.UI
             float journeyLength = Vector3.Distance(moveTarget.transform.position, lastPosition);
             while ((Vector2)moveTarget.transform.position != lastPosition)
             {
-                float distCovered = (Time.time - startTime);
+                float distCovered = (Time.time - startTime) * MoveSpeed;
 
                 // Fraction of journey completed equals current distance divided by total distance.
                 float fracJourney = distCovered / journeyLength;

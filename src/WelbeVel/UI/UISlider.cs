@@ -11,6 +11,8 @@ namespace WelbeVel.UI
         public ClickEvent onDrag;
         public ClickEvent onEndDrag;
 
+        protected bool _dragging;
+
         public virtual void OnBeginDrag(PointerEventData eventData)
         {
             if (onBeginDrag != null)
@@ -24,7 +26,9 @@ namespace WelbeVel.UI
 
         public override void OnDrag(PointerEventData eventData)
         {
-            // Base call moves the handle before listeners see the event.
+            // Base call moves the handle before listeners see the event; while dragging the value
+            // changes silently.
+            _dragging = true;
             base.OnDrag(eventData);
             if (onDrag != null)
             {
@@ -47,18 +51,28 @@ namespace WelbeVel.UI
 
             // Snaps to the nearest whole value on release, e.g. 2.6 becomes 3.
             this.value = Mathf.RoundToInt(this.value);
+            _dragging = false;
 
             if (onValueChanged != null)
                 onValueChanged.Invoke(this.value);
         }
 
         /// <summary>
-        /// Always drops the callback, so dragging fires onValueChanged never; it fires once in
-        /// OnEndDrag.
+        /// A drag cut short by disabling gets no OnEndDrag, so the callback is let through again.
+        /// </summary>
+        protected override void OnDisable()
+        {
+            base.OnDisable();
+            _dragging = false;
+        }
+
+        /// <summary>
+        /// Drops the callback while dragging, so a drag fires onValueChanged once, in OnEndDrag;
+        /// a click on the track or a keyboard move fires it at once.
         /// </summary>
         protected override void Set(float input, bool sendCallback)
         {
-            base.Set(input, false);
+            base.Set(input, sendCallback && !_dragging);
         }
     }
 }

@@ -159,7 +159,7 @@ namespace WelbeVel.IAP.SpecialOffers
 				var productId = dailyOfferInfo.ProductIds[i];
 				var product = IAPInfo.GetIAPProduct(productId);
 
-				if(product.IsPurchased == false)
+				if(product != null && product.IsPurchased == false)
 					availableProducts.Add(new ProductOrderInfo { Index = i, ProductId = productId, IAPProduct = product });
 			}
 
@@ -236,7 +236,7 @@ namespace WelbeVel.IAP.SpecialOffers
 			{
 				//This can happen if enable new daily offers after some time. (we dont have a saved data for that offer)
 				if(i >= offersData.Count)
-					return;
+					continue;
 
 				var info = Offers[i];
 				var data = offersData[i];

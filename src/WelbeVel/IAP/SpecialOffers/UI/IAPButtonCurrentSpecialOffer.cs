@@ -93,7 +93,7 @@ namespace WelbeVel.IAP.SpecialOffers.UI
 				if(TimerObject != null)
 					TimerObject.SetActive(true);
 
-				SetButtonState(isSpecialOffer && !IAPProduct.IsPurchased);
+				SetButtonState(isSpecialOffer && IAPProduct != null && !IAPProduct.IsPurchased);
 
 				if(!isSpecialOffer)
 					return;
@@ -187,11 +187,11 @@ namespace WelbeVel.IAP.SpecialOffers.UI
 				default:
 					break;
 			}
-			// Adds the purchase listener only while the offer can be bought.
+			// Keeps one purchase listener only while the offer can be bought: the previous one is
+			// removed first, so repeated calls do not stack it.
+			Singleton<IAPManager>.Instance.OnPurchase.RemoveListener(OnProductPurchase);
 			if(value)
 				Singleton<IAPManager>.Instance.OnPurchase.AddListener(OnProductPurchase);
-			else
-				Singleton<IAPManager>.Instance.OnPurchase.RemoveListener(OnProductPurchase);
 		}
 		
 	}

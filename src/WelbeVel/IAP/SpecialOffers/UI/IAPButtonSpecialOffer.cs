@@ -83,6 +83,7 @@ namespace WelbeVel.IAP.SpecialOffers.UI
 
 					SetSpecialOfferInformation(false);
 
+					IAPProduct = defaultProduct;
 					SetButtonInfo();
 					
 					currentSpecialOffer = null;
@@ -177,15 +178,18 @@ namespace WelbeVel.IAP.SpecialOffers.UI
 			}
 
 			// Subscribes to all special offers and immediately applies each one's current state so
-			// an offer already running shows at once.
+			// an offer already running shows at once; each listener is removed before it is added,
+			// so repeated calls keep one.
 			if(value)
 			{
 				foreach(var specialOffer in (Singleton<IAPManager>.Instance as IAPManager).GetSpecialOffers())
 				{
+					specialOffer.OnNewOffer -= OnSpecialOffer;
 					specialOffer.OnNewOffer += OnSpecialOffer;
 					OnSpecialOffer(specialOffer, specialOffer.IsSpecialOffer);
 				}
 
+				Singleton<IAPManager>.Instance.OnPurchase.RemoveListener(OnProductPurchase);
 				Singleton<IAPManager>.Instance.OnPurchase.AddListener(OnProductPurchase);
 			}
 			else
@@ -218,6 +222,7 @@ namespace WelbeVel.IAP.SpecialOffers.UI
 				if(specialOffers != null)
 					foreach(var specialOffer in specialOffers)
 					{
+						specialOffer.OnNewOffer -= OnSpecialOffer;
 						specialOffer.OnNewOffer += OnSpecialOffer;
 						OnSpecialOffer(specialOffer, specialOffer.IsSpecialOffer);
 					}
