@@ -166,7 +166,7 @@ public class MissionDescriptions : MonoBehaviour
 				EventManager_SetMission(29);
 				break;
 			case 7:
-				EventManager_SetMission(35);
+				EventManager_SetMission(36);
 				break;
 		}
 	}

@@ -423,8 +423,12 @@ public class MissionTests : MissionSceneHost
 
         Assert.Equal(2, completed);
         Assert.Equal(new[] { 3, 3, 3 }, new[] { 1, 2, 3 }.Select(levels.GetDifficultyUnlocked));
+        BuildMenu();
+        menu.episodeTitlesData.AddRange(new[] { "Four", "Five", "Six", "Seven" });
+        while (Database.Instance.Missions.Count < 36) Database.Instance.Missions.Add(ScriptableObject.CreateInstance<MissionDataObject>());
         EventManager.SetCampaign(6);
         Assert.Equal(36, levels.CurrentLevel);
+        Assert.Equal("Mission 36", menu.DescriptionComponents.missionNumber.text);
         Assert.Empty(EngineLoop.Exceptions);
     }
 }
