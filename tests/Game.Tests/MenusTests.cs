@@ -164,6 +164,10 @@ public class MenusTests : TestHost
         slider.OnEndDrag(new PointerEventData());
         Assert.Equal(3f, slider.value);
         Assert.Equal(new[] { 3f }, values);
+
+        // A click on the track, with no drag, reports the new value at once.
+        slider.OnPointerDown(new PointerEventData { position = new Vector2(2f, 0f) });
+        Assert.Equal(new[] { 3f, 2.6f }, values.Select(v => (float)System.Math.Round(v, 3)));
     }
 
     [Fact]
@@ -242,20 +246,6 @@ public class MenusTests : TestHost
         EngineLoop.Step(0.02f);
         Assert.False(drag.pointerDown);
         Assert.Equal(new Vector3(300, 200, 0), drag.transform.position);
-    }
-
-    [Fact]
-    public void SliderTrackClickFiresOnValueChangedAtOnce()
-    {
-        var go = Inactive("slider");
-        var slider = go.AddComponent<UISlider>();
-        slider.maxValue = 5f;
-        var values = new List<float>();
-        slider.onValueChanged.AddListener(values.Add);
-        go.SetActive(true);
-
-        slider.OnPointerDown(new PointerEventData { position = new Vector2(2f, 0f) });
-        Assert.Equal(2.6f, Assert.Single(values), 3);
     }
 
     [Fact]
