@@ -50,12 +50,12 @@ namespace WelbeVel.UI
 
             for (int i = 0; i < Menus.Length; i++)
             {
-                RectTransform button = Menus[i];
-                if (button == null)
+                RectTransform menu = Menus[i];
+                if (menu == null)
                     continue;
 
-                button.gameObject.SetActive(i == SelectedIndex);
-                MenuUtilitys.InterfaceFunctionCall(button, (i == SelectedIndex) ? MenuState.Show : MenuState.Hide);
+                menu.gameObject.SetActive(i == SelectedIndex);
+                MenuUtilitys.InterfaceFunctionCall(menu, (i == SelectedIndex) ? MenuState.Show : MenuState.Hide);
             }
 
             if (index >= 0 && index < Menus.Length)
@@ -83,9 +83,9 @@ namespace WelbeVel.UI
 
         public virtual void SetPageText(int index, PageExpressionInfo[] pageExpressionInfo)
         {
-            foreach (var item in pageExpressionInfo)
+            foreach (var info in pageExpressionInfo)
             {
-                SetPageText(index, item);
+                SetPageText(index, info);
             }
         }
     }
