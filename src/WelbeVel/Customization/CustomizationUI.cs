@@ -122,7 +122,7 @@ namespace WelbeVel.Customization
             }
             if (PreviewButton != null)
             {
-                PreviewButton.onClick.AddListener(OnPreviewClick);
+                PreviewButton.onClick.AddListener(OnPreviousClick);
             }
             // A slot whose prefab lacks SkinItem stays null in ListItems. Later code indexes
             // ListItems without a null check, so the prefab must carry SkinItem.
@@ -196,9 +196,9 @@ namespace WelbeVel.Customization
         /// Same conversion, but for an explicit page. UpdateItems uses this while rendering a page
         /// passed in as an argument.
         /// </summary>
-        protected virtual int GetIndex(int index, int currentIndex)
+        protected virtual int GetIndex(int index, int pageIndex)
         {
-            return index + ListItems.Length * currentIndex;
+            return index + ListItems.Length * pageIndex;
         }
 
         /// <summary>
@@ -271,7 +271,7 @@ namespace WelbeVel.Customization
             NextButton.Interactable = (_currentPageIndex < maxPages);
         }
 
-        protected virtual void OnPreviewClick()
+        protected virtual void OnPreviousClick()
         {
             if (_currentPageIndex - 1 >= 0)
             {
