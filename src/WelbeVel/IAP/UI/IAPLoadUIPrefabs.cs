@@ -53,22 +53,22 @@ namespace WelbeVel.IAP.UI {
 				SpawnParent = transform;
 			}
 
-			var tmp = new Type[Types.Length];
+			var filterTypes = new Type[Types.Length];
 			for( var i = 0; i < Types.Length; i++ ) {
-				tmp[i] = Type.GetType( Types[i] );
+				filterTypes[i] = Type.GetType( Types[i] );
 			}
 
-			var p = Singleton<IAPManager>.Instance.GetAllProducts();
+			var allProducts = Singleton<IAPManager>.Instance.GetAllProducts();
 			var defaultProducts 	= new List<DefaultProduct>();
-			foreach( var e in p ) {
-				var product = e as DefaultProduct;
+			foreach( var iapProduct in allProducts ) {
+				var product = iapProduct as DefaultProduct;
 				if( product != null && product.ShowUI == true ) {
 					// An empty filter admits every DefaultProduct with ShowUI set; a non-empty one
 					// requires an exact runtime type match, not a subclass.
 					if( Types.Length == 0 ) {
 						defaultProducts.Add( product );
 					}
-					else if( tmp.Contains( e.GetType() ) == true ) {
+					else if( filterTypes.Contains( iapProduct.GetType() ) == true ) {
 						defaultProducts.Add( product );
 					}
 				}
@@ -87,8 +87,8 @@ namespace WelbeVel.IAP.UI {
 				
 			}
 
-			foreach( var p1 in defaultProducts ) {
-				CreateIAPButton( p1 );
+			foreach( var defaultProduct in defaultProducts ) {
+				CreateIAPButton( defaultProduct );
 			}
 
 		}
