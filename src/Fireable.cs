@@ -111,7 +111,7 @@ public class Fireable : MonoBehaviour {
 		if(psd.UseGlowingAmmo)
 		{
 			GlowingProjectile = true;
-			ProjectileType = global::ProjectileType.GlowingFlankCannon;
+			ProjectileType = ProjectileType.GlowingFlankCannon;
 
 			// The glow colour is copied from the first skinned renderer whose name contains
 			// "mech".
@@ -246,7 +246,7 @@ public class Fireable : MonoBehaviour {
 	protected virtual GameObject SpawnProjectile()
 	{
 		// The caller overwrites this spawn position with the fire position.
-		var go = (GameObject)Instantiate(shell, transform.position + (Vector3.up * 10), Quaternion.identity);
+		var go = Instantiate(shell, transform.position + (Vector3.up * 10), Quaternion.identity);
 		SetLayer(go);
 		return go;
 	}

@@ -40,10 +40,9 @@ public class Player : PlayerShip
 
 	protected override void InitializeShip(ShipObject obj)
 	{
-		ShipDataObject data = obj.ShipData;
 		// Cast before the base init runs, so PlayerShipData is set for anything that uses it
 		// during that init.
-		PlayerShipData = (PlayerShipData)data;
+		PlayerShipData = (PlayerShipData)obj.ShipData;
 
 		base.InitializeShip(obj);
 

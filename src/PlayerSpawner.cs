@@ -24,11 +24,11 @@ public class PlayerSpawner : MonoBehaviour
         playerSpawned = true;
         // Created under the spawner so the turret can be placed relative to it, then unparented
         // once registered.
-        GameObject playerGo = (GameObject)Instantiate(PlayerPrefab, transform.position, transform.rotation, transform);
+        GameObject playerGo = Instantiate(PlayerPrefab, transform.position, transform.rotation, transform);
         if (TurretPrefab != null)
         {
             // The turret is raised 2.5 units and parented to the ship so it moves with it.
-            GameObject turretGo = (GameObject)Instantiate(TurretPrefab, new Vector3(transform.position.x, transform.position.y + 2.5f, transform.position.z), transform.rotation, playerGo.transform);
+            GameObject turretGo = Instantiate(TurretPrefab, new Vector3(transform.position.x, transform.position.y + 2.5f, transform.position.z), transform.rotation, playerGo.transform);
             turretGo.SetActive(true);
         }
 

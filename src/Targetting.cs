@@ -75,9 +75,7 @@ public class Targetting : MonoBehaviour
     // Use this for initialization
     void Start() 
 	{
-        Vector3 previousTransform = transform.localPosition;
-        bool auto = Account.Instance.AutoAim;
-        Toggle(auto);
+        Toggle(Account.Instance.AutoAim);
 		mainCam = Camera.main;
 		aim = AimCrosshair.GetComponent<Image>();
 
