@@ -247,8 +247,6 @@ public class Targetting : MonoBehaviour
                     TargetHealth.position = (ZoomDistance != 0)? new Vector3(targetPosition.x, targetPosition.y + targetHealthOffset + ((DistanceMultiplier)*mult*ZoomDistance))
                                                                 : new Vector3(targetPosition.x, targetPosition.y + targetHealthOffset + (DistanceMultiplier * 10));
 
-                    // Integer health fields would divide to 0 or 1 here, since this is a plain
-                    // division.
                     HealthBar.fillAmount = curHealth.CurrentHealth / curHealth.StartHealth;
                     PreviousAimCrosshairPos = new Vector3(targetPosition.x, targetPosition.y + (DistanceMultiplier * 3), 0);
                 }
