@@ -22,7 +22,7 @@ public class FlamethrowerCollision : MonoBehaviour {
 	private FlameImpactEffect[]			impactEffects;
 	private int							currentImpactEffect;
 	private ParticleSystem				collisionParticles;
-	private float						emmissionRate;
+	private float						emissionInterval;
 
 	private float						damageStartTime;
 	private Health						collisionHealth;
@@ -53,7 +53,7 @@ public class FlamethrowerCollision : MonoBehaviour {
 		currentImpactEffect = 0;
 		// Seconds between particles. Example: 20 per second gives 0.05, and damage continues only
 		// that long after the latest hit.
-		emmissionRate = 1.0f / collisionParticles.emission.rate.constant;
+		emissionInterval = 1.0f / collisionParticles.emission.rate.constant;
 
 		int eventSize = collisionParticles.GetSafeCollisionEventSize();
 		if (collisionEvents.Count < eventSize)
@@ -90,7 +90,7 @@ public class FlamethrowerCollision : MonoBehaviour {
 
 	private void Update()
 	{
-		if (collisionHealth == null || (Time.time - damageStartTime) > emmissionRate) return;
+		if (collisionHealth == null || (Time.time - damageStartTime) > emissionInterval) return;
 		// Damage is a per-second rate scaled by frame time.
 		collisionHealth.Damage(damage * Time.deltaTime);
 	}

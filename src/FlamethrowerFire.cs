@@ -26,12 +26,12 @@ public class FlamethrowerFire : MonoBehaviour
 		List<ParticleSystem> f_effects = new List<ParticleSystem>();
 		for (int i = 0; i < gun.FirePositions.Length; i++)
 		{
-			GameObject tmp = (GameObject)Instantiate(Singleton<Database>.Instance.GetProjectile(ProjectileType.Flamethrower).Shell, gun.FirePositions[i].position, gun.FirePositions[i].rotation, gun.FirePositions[i]);
-			flamethrowerInstances[i] = tmp;
-			ParticleSystem[] f = tmp.GetComponentsInChildren<ParticleSystem>();
-			for (int p = 0; p < f.Length; p++)
+			GameObject flame = Instantiate(Singleton<Database>.Instance.GetProjectile(ProjectileType.Flamethrower).Shell, gun.FirePositions[i].position, gun.FirePositions[i].rotation, gun.FirePositions[i]);
+			flamethrowerInstances[i] = flame;
+			ParticleSystem[] particles = flame.GetComponentsInChildren<ParticleSystem>();
+			for (int p = 0; p < particles.Length; p++)
 			{
-				f_effects.Add(f[p]);
+				f_effects.Add(particles[p]);
 			}
 		}
 		flamethrowerEffects = f_effects.ToArray();

@@ -23,22 +23,22 @@ public class GUIInputController : MonoBehaviour
     /// </summary>
     public Transform TurnOffByName(string name)
     {
-        Transform transform = TransformDeepChildExtension.FindDeepChild(this.transform, name);
-        if (transform != null)
+        Transform child = TransformDeepChildExtension.FindDeepChild(transform, name);
+        if (child != null)
         {
-            transform.gameObject.SetActive(false);
-            return transform;
+            child.gameObject.SetActive(false);
+            return child;
         }
         return null;
     }
 
     public Transform TurnOnByName(string name)
     {
-        Transform transform = TransformDeepChildExtension.FindDeepChild(this.transform, name);
-        if (transform != null)
+        Transform child = TransformDeepChildExtension.FindDeepChild(transform, name);
+        if (child != null)
         {
-            transform.gameObject.SetActive(true);
-            return transform;
+            child.gameObject.SetActive(true);
+            return child;
         }
         return null;
     }

@@ -169,11 +169,11 @@ public class MechPlayerInput : MonoBehaviour{
 		}
 	}
 
-	private void SpecialMechRotation (Transform item, Transform item2)
+	private void SpecialMechRotation (Transform rotationPoint, Transform fullBody)
 	{
 		SpecialRotation = true;
-		FullBodyRotation = item2;
-		RotationPoint = item;
+		FullBodyRotation = fullBody;
+		RotationPoint = rotationPoint;
 		// Fixed offset in degrees added on top of the camera yaw difference for the rotation
 		// point.
 		RotationOffset = new Vector3 (0f, -90f, -90f);

@@ -22,16 +22,16 @@ public class PickupManager : MonoBehaviour
 	void EventManager_OnDropPickup(Vector3 position)
 	{
 		// Integer Range excludes 100, giving 0–99. Values up to 23 give a drop chance of 24 %.
-		int number = Random.Range (0,100);
+		int roll = Random.Range (0,100);
 
-		if (number <= 23) 
+		if (roll <= 23) 
 		{
 			SelectPickup();
 			getPickup = (int)pickup;
 			Database.Pickup dataItem = Singleton<Database>.Instance.GetPickup ((PickupType)getPickup);
 			// Instantiated under this transform and then unparented, so the pickup stays in the
 			// world and does not follow the manager.
-			GameObject pickupInstance = Instantiate (dataItem.Prefab, transform) as GameObject;
+			GameObject pickupInstance = Instantiate (dataItem.Prefab, transform);
 			pickupInstance.transform.parent = null;
             pickupInstance.transform.position = position;
 			Pickup pickupComp = pickupInstance.GetComponent<Pickup> ();
@@ -42,21 +42,21 @@ public class PickupManager : MonoBehaviour
     {
         // Gives 1–23: Repair, Airstrike and Flamethrower each 3/23, Gold 3/23, and Cash 11/23.
         // Once the gold cap is reached, the Gold share turns into Cash.
-        int num = Random.Range(1, 24);
+        int roll = Random.Range(1, 24);
 
-        if (num <= 3)
+        if (roll <= 3)
         {
             pickup = PickupType.Repair;
         }
-        else if (num <= 6)
+        else if (roll <= 6)
         {
             pickup = PickupType.Airstrike;
         }
-        else if (num <= 9)
+        else if (roll <= 9)
         {
             pickup = PickupType.Flamethrower;
         }
-        else if (num <= 12)
+        else if (roll <= 12)
         {
             // goldCounter only ever rises here, so the cap counts for the whole life of this
             // component.
@@ -71,7 +71,7 @@ public class PickupManager : MonoBehaviour
 			}
 
         }
-        else if (num <= 23)
+        else if (roll <= 23)
         {
             pickup = PickupType.Cash;
         }

@@ -113,7 +113,7 @@ public class RCCCamera : MonoBehaviour
 
     public void ForceSnap()
     {
-        if (!(bool)playerCar)
+        if (!playerCar)
         {
             return;
         }
@@ -128,8 +128,8 @@ public class RCCCamera : MonoBehaviour
         transform.position = playerCar.position;
         // Places the camera distance behind the ship's heading, then height above it.
         transform.position -= currentRotation * Vector3.forward * distance;
-        float num = playerCar.position.y + height;
-        transform.position = new Vector3(transform.position.x, num, transform.position.z);
+        float cameraHeight = playerCar.position.y + height;
+        transform.position = new Vector3(transform.position.x, cameraHeight, transform.position.z);
         transform.LookAt(new Vector3(playerCar.position.x, playerCar.position.y + heightOffset, playerCar.position.z));
         transform.eulerAngles = new Vector3(transform.eulerAngles.x, transform.eulerAngles.y, 0f);
     }
@@ -149,17 +149,17 @@ public class RCCCamera : MonoBehaviour
         float wantedRotationAngle = yaw;
         float wantedHeight = playerCar.position.y + height;
         float currentRotationAngle = transform.eulerAngles.y;
-        float currentHeight2 = transform.position.y;
+        float cameraHeight = transform.position.y;
         if (useSmoothRotation)
             rotationDamping = Mathf.Lerp(0f, 3f, playerRigid.velocity.magnitude * 3f / 40f);
         currentRotationAngle = Mathf.LerpAngle(currentRotationAngle, wantedRotationAngle, rotationDamping * Time.deltaTime);
-        currentHeight2 = wantedHeight;
+        cameraHeight = wantedHeight;
         Quaternion currentRotation = Quaternion.Euler(0f, currentRotationAngle, 0f);
 
         transform.position = playerCar.position;
         transform.rotation = currentRotation * Quaternion.Euler(RotationOffset) * Quaternion.Euler(CurrentMovementRotation);
 
-        transform.position = new Vector3(transform.position.x, currentHeight2, transform.position.z);
+        transform.position = new Vector3(transform.position.x, cameraHeight, transform.position.z);
 
         SetCameraNormalPosition(currentRotation);
     }
@@ -178,19 +178,19 @@ public class RCCCamera : MonoBehaviour
         float wantedRotationAngle = targetRotation.eulerAngles.y - (lastYaw - yaw);
         float wantedHeight = playerCar.position.y + height;
         float currentRotationAngle = transform.eulerAngles.y;
-        float currentHeight2 = transform.position.y;
+        float cameraHeight = transform.position.y;
         if (useSmoothRotation)
             rotationDamping = Mathf.Lerp(0f, 3f, playerRigid.velocity.magnitude * 3f / 40f);
         // Divides by ZoomDistance; a zero ZoomDistance makes this divide by zero.
         currentRotationAngle = Mathf.LerpAngle(currentRotationAngle, wantedRotationAngle, rotationDamping * Time.deltaTime / (ZoomDistance / 1.5f));
 
-        currentHeight2 = wantedHeight;
+        cameraHeight = wantedHeight;
         Quaternion currentRotation = Quaternion.Euler(0f, currentRotationAngle, 0f);
 
         transform.position = playerCar.position;
         transform.rotation = currentRotation * Quaternion.Euler(RotationOffset) * Quaternion.Euler(CurrentMovementRotation);
 
-        transform.position = new Vector3(transform.position.x, currentHeight2, transform.position.z);
+        transform.position = new Vector3(transform.position.x, cameraHeight, transform.position.z);
 
         SetCameraNormalPosition(currentRotation);
     }

@@ -62,11 +62,11 @@ public class SpecialFireable : Fireable
 
                 // Vertical component is dropped so the targets stay at the ship's height; a camera
                 // looking straight down gives nearly zero spread ahead.
-                Vector3 calcVec = Camera.main.transform.forward;
+                Vector3 cameraForward = Camera.main.transform.forward;
 
-                OnFireCommand(transform.position + (new Vector3(calcVec.x, 0, calcVec.z) * distanceInFrontOfShip + cam.right*spreadWidth), null, true);
-                OnFireCommand(transform.position + new Vector3(calcVec.x, 0, calcVec.z) * distanceInFrontOfShip, null, true);
-                OnFireCommand(transform.position + new Vector3(calcVec.x, 0, calcVec.z) * distanceInFrontOfShip - cam.right * spreadWidth, null, true);
+                OnFireCommand(transform.position + (new Vector3(cameraForward.x, 0, cameraForward.z) * distanceInFrontOfShip + cam.right*spreadWidth), null, true);
+                OnFireCommand(transform.position + new Vector3(cameraForward.x, 0, cameraForward.z) * distanceInFrontOfShip, null, true);
+                OnFireCommand(transform.position + new Vector3(cameraForward.x, 0, cameraForward.z) * distanceInFrontOfShip - cam.right * spreadWidth, null, true);
                 break;
             case SpecialType.Missile:
                 // The missile is fired at the ship's own position with the other flag set to
