@@ -75,9 +75,7 @@ public class Targetting : MonoBehaviour
     // Use this for initialization
     void Start() 
 	{
-        Vector3 previousTransform = transform.localPosition;
-        bool auto = Account.Instance.AutoAim;
-        Toggle(auto);
+        Toggle(Account.Instance.AutoAim);
 		mainCam = Camera.main;
 		aim = AimCrosshair.GetComponent<Image>();
 
@@ -249,8 +247,6 @@ public class Targetting : MonoBehaviour
                     TargetHealth.position = (ZoomDistance != 0)? new Vector3(targetPosition.x, targetPosition.y + targetHealthOffset + ((DistanceMultiplier)*mult*ZoomDistance))
                                                                 : new Vector3(targetPosition.x, targetPosition.y + targetHealthOffset + (DistanceMultiplier * 10));
 
-                    // Integer health fields would divide to 0 or 1 here, since this is a plain
-                    // division.
                     HealthBar.fillAmount = curHealth.CurrentHealth / curHealth.StartHealth;
                     PreviousAimCrosshairPos = new Vector3(targetPosition.x, targetPosition.y + (DistanceMultiplier * 3), 0);
                 }
