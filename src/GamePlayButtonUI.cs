@@ -34,9 +34,8 @@ public class GamePlayButtonUI : MonoBehaviour
 				{
 					int currentMission = LoadInScenes.Instance.CurrentMission;
 					
-					// 39 is treated as the last regular mission, so the button finishes the
-					// difficulty instead.
-					if(currentMission == 39)
+					// The last regular mission finishes the difficulty instead.
+					if(currentMission == LevelManager.LastLevelIndex)
 					{
 						Type = ButtonType.CompletedDifficulty;
 					}
@@ -45,8 +44,8 @@ public class GamePlayButtonUI : MonoBehaviour
 				{
 					int specialMission = LoadInScenes.Instance.CurrentSpecialMission;
 					
-					// The special mission after index 4 counts as the end of the difficulty.
-					if(specialMission+1 == 5)
+					// The special mission before the last one counts as the end of the difficulty.
+					if(specialMission+1 == LevelManager.LastSpecialMissionIndex)
 					{
 						Type = ButtonType.CompletedDifficulty;
 					}
@@ -80,16 +79,16 @@ public class GamePlayButtonUI : MonoBehaviour
 				
 			case ButtonType.LoadMenu:
 				
-				Text buttonText2 = GetComponentInChildren<Text>();
+				Text abortButtonText = GetComponentInChildren<Text>();
 				
 				if(VariableState)
 					if (EndlessManager.Instance != null)
 					{
-						buttonText2.text = I2.Loc.ScriptLocalization.Get("Pause Screen/Abort Endless Button");
+						abortButtonText.text = I2.Loc.ScriptLocalization.Get("Pause Screen/Abort Endless Button");
 					}
 					else
 					{
-						buttonText2.text = I2.Loc.ScriptLocalization.Get("Pause Screen/Abort Mission Button");
+						abortButtonText.text = I2.Loc.ScriptLocalization.Get("Pause Screen/Abort Mission Button");
 					}
 				
 			break;
@@ -105,7 +104,7 @@ public class GamePlayButtonUI : MonoBehaviour
 				if(LoadInScenes.Instance.isSpecialMission)
 				{
 					int specialMission = LoadInScenes.Instance.CurrentSpecialMission;
-					if(specialMission < 5)
+					if(specialMission < LevelManager.LastSpecialMissionIndex)
 					{
 						EventManager.LoadNextSpecialMission();
 					}
@@ -114,12 +113,12 @@ public class GamePlayButtonUI : MonoBehaviour
 				{
 					int currentMission = LoadInScenes.Instance.CurrentMission;
 				
-					// From mission 28 on, only ship indices 7 to 10 may continue; any other ship
-					// gets a message instead.
+					// From mission 28 on, only the mechs may continue; any other ship gets a message
+					// instead.
 					if(currentMission >= 28)
 					{
 						int shipId = Account.Instance.CurrentShipIndex;
-						if (shipId == 7 || shipId == 8 || shipId == 9 || shipId == 10)
+						if (shipId == (int)TankType.US_MechWalker || shipId == (int)TankType.UK_MechStrider || shipId == (int)TankType.DE_MechPanzer || shipId == (int)TankType.JP_MechTitan)
 						{
 							EventManager.LoadNextMission();
 						}
