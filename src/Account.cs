@@ -241,31 +241,31 @@ public class Account : Singleton<Account> {
 
     public Dictionary<SpecialType, int> SpecialPowerAmounts = new Dictionary<SpecialType, int>();
 
-    private void EventManager_OnRequestSpecialAmount(System.Action<SpecialType, int> item)
+    private void EventManager_OnRequestSpecialAmount(System.Action<SpecialType, int> cb)
     {
         // Assumes SpecialType values run 0..N-1 with no gaps and that Load has already filled the
         // dictionary; a missing key throws.
         for (int i = 0; i < System.Enum.GetValues(typeof(SpecialType)).Length; i++)
         {
-            item((SpecialType)i, SpecialPowerAmounts[(SpecialType)i]);
+            cb((SpecialType)i, SpecialPowerAmounts[(SpecialType)i]);
         }
     }
 
-    private void EventManager_OnSpecialClicked(SpecialType item, int amount)
+    private void EventManager_OnSpecialClicked(SpecialType special, int amount)
     {
         // This ship and special combination uses the ability without spending any charges.
-        if(item == SpecialType.Flamethrower && Database.Instance.Tanks[CurrentShipIndex].ID == "UK_Crocodile")
+        if(special == SpecialType.Flamethrower && Database.Instance.Tanks[CurrentShipIndex].ID == "UK_Crocodile")
         {
-            EventManager.SpecialUsed(item, amount);
+            EventManager.SpecialUsed(special, amount);
             return;
         }
 
-        if (amount > 0 && SpecialPowerAmounts[item] > 0)
+        if (amount > 0 && SpecialPowerAmounts[special] > 0)
         {
             // Never drops below 0: 1 charge with amount 3 leaves 0, yet the full amount is
             // reported as used.
-            SpecialPowerAmounts[item] = System.Math.Max(SpecialPowerAmounts[item]-amount, 0);
-            EventManager.SpecialUsed(item, amount);
+            SpecialPowerAmounts[special] = System.Math.Max(SpecialPowerAmounts[special]-amount, 0);
+            EventManager.SpecialUsed(special, amount);
             AccountChanged();
         }
     }
@@ -279,9 +279,9 @@ public class Account : Singleton<Account> {
     /// Writes the field directly, skipping the property setter, so no immediate key write and no
     /// OnChanged; Save persists it.
     /// </summary>
-    private void EventManager_OnMovementControlsChanged(int item)
+    private void EventManager_OnMovementControlsChanged(int controls)
     {
-		_movementControls = (ThrottleType)item;
+		_movementControls = (ThrottleType)controls;
         Save();
     }
 
@@ -290,9 +290,9 @@ public class Account : Singleton<Account> {
         cb((int)RotateControls);
     }
 
-    private void EventManager_OnRotateControlSetupChanged(int item)
+    private void EventManager_OnRotateControlSetupChanged(int controls)
     {
-		RotateControls = (ControlType)item;
+		RotateControls = (ControlType)controls;
         Save();
     }
 

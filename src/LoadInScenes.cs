@@ -145,10 +145,10 @@ public class LoadInScenes : Singleton<LoadInScenes>
 
     #region Mission context
 
-    private void EventManager_OnSetMission(int item)
+    private void EventManager_OnSetMission(int mission)
     {
-        _currentMission = item;
-        _currentCampaign = GetCampaign(item);
+        _currentMission = mission;
+        _currentCampaign = GetCampaign(mission);
         isSpecialMission = false;
         isDailyMission = false;
     }
@@ -156,21 +156,21 @@ public class LoadInScenes : Singleton<LoadInScenes>
     /// <summary>
     /// The campaign comes as an index from 0.
     /// </summary>
-    private void EventManager_OnSetCampaign(int item)
+    private void EventManager_OnSetCampaign(int campaignIndex)
     {
-        _currentCampaign = item + 1;
+        _currentCampaign = campaignIndex + 1;
     }
 
-    private void EventManager_OnSetSpecialMission(int item)
+    private void EventManager_OnSetSpecialMission(int specialMission)
     {
-        _currentSpecialMission = item;
+        _currentSpecialMission = specialMission;
         isSpecialMission = true;
         isDailyMission = false;
     }
 
-    private void EventManager_OnSetDifficulty(int item)
+    private void EventManager_OnSetDifficulty(int difficulty)
     {
-        _difficulty = Mathf.Clamp(item, 0, 2);
+        _difficulty = Mathf.Clamp(difficulty, 0, 2);
     }
 
     /// <summary>
