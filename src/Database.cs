@@ -166,80 +166,80 @@ public class Database : WelbeVel.Singleton<Database>
 
     #region Init
 
-    private void InitGun(Database.Gun obj)
+    private void InitGun(Database.Gun gun)
     {
         // Each Init loads only when no asset is assigned and a path is set, so assets placed in
         // the inspector take precedence and the load happens once per entry.
-        if (obj != null && !obj.Prefab && !string.IsNullOrEmpty(obj.Path))
+        if (gun != null && !gun.Prefab && !string.IsNullOrEmpty(gun.Path))
         {
-            obj.Prefab = WelbeVel.Utility.UtilityFunctions.GetAsset<GameObject>(obj.Path);
+            gun.Prefab = WelbeVel.Utility.UtilityFunctions.GetAsset<GameObject>(gun.Path);
         }
     }
 
     /// <summary>
     /// Not reached by any lookup method in this class.
     /// </summary>
-    private void InitShip(Database.Ship obj)
+    private void InitShip(Database.Ship ship)
     {
-        if (!obj.Prefab && !string.IsNullOrEmpty(obj.Path))
+        if (!ship.Prefab && !string.IsNullOrEmpty(ship.Path))
         {
-            obj.Prefab = WelbeVel.Utility.UtilityFunctions.GetAsset<GameObject>(obj.Path);
+            ship.Prefab = WelbeVel.Utility.UtilityFunctions.GetAsset<GameObject>(ship.Path);
         }
-        if (!obj.PlaceHolder && !string.IsNullOrEmpty(obj.PlaceholderPath))
+        if (!ship.PlaceHolder && !string.IsNullOrEmpty(ship.PlaceholderPath))
         {
-            obj.PlaceHolder = WelbeVel.Utility.UtilityFunctions.GetAsset<GameObject>(obj.PlaceholderPath);
+            ship.PlaceHolder = WelbeVel.Utility.UtilityFunctions.GetAsset<GameObject>(ship.PlaceholderPath);
         }
     }
 
-    private void InitTank(Database.Tank obj)
+    private void InitTank(Database.Tank tank)
     {
-        if (obj != null && !obj.Prefab && !string.IsNullOrEmpty(obj.Path))
+        if (tank != null && !tank.Prefab && !string.IsNullOrEmpty(tank.Path))
         {
-            obj.Prefab = WelbeVel.Utility.UtilityFunctions.GetAsset<GameObject>(obj.Path);
+            tank.Prefab = WelbeVel.Utility.UtilityFunctions.GetAsset<GameObject>(tank.Path);
         }
     }
 
-    private void InitEnemy(Database.Enemy obj)
+    private void InitEnemy(Database.Enemy enemy)
     {
-        if (obj != null && !obj.Prefab && !string.IsNullOrEmpty(obj.Path))
+        if (enemy != null && !enemy.Prefab && !string.IsNullOrEmpty(enemy.Path))
         {
-            obj.Prefab = WelbeVel.Utility.UtilityFunctions.GetAsset<GameObject>(obj.Path);
+            enemy.Prefab = WelbeVel.Utility.UtilityFunctions.GetAsset<GameObject>(enemy.Path);
         }
     }
 
-    private void InitProjectile(Database.Projectile obj)
+    private void InitProjectile(Database.Projectile projectile)
     {
-        if (obj != null && !obj.Shell && !string.IsNullOrEmpty(obj.Path))
+        if (projectile != null && !projectile.Shell && !string.IsNullOrEmpty(projectile.Path))
         {
-            obj.Shell = WelbeVel.Utility.UtilityFunctions.GetAsset<GameObject>(obj.Path);
+            projectile.Shell = WelbeVel.Utility.UtilityFunctions.GetAsset<GameObject>(projectile.Path);
         }
-        if (obj != null && !obj.HitEffect && !string.IsNullOrEmpty(obj.HitEffectPath))
+        if (projectile != null && !projectile.HitEffect && !string.IsNullOrEmpty(projectile.HitEffectPath))
         {
-            obj.HitEffect = WelbeVel.Utility.UtilityFunctions.GetAsset<GameObject>(obj.HitEffectPath);
-        }
-    }
-
-    private void InitPickup(Database.Pickup obj)
-    {
-        if (obj != null && !obj.Prefab && !string.IsNullOrEmpty(obj.Path))
-        {
-            obj.Prefab = WelbeVel.Utility.UtilityFunctions.GetAsset<GameObject>(obj.Path);
+            projectile.HitEffect = WelbeVel.Utility.UtilityFunctions.GetAsset<GameObject>(projectile.HitEffectPath);
         }
     }
 
-    public void InitFlag(Database.Flag obj)
+    private void InitPickup(Database.Pickup pickup)
     {
-        if (obj != null)
+        if (pickup != null && !pickup.Prefab && !string.IsNullOrEmpty(pickup.Path))
         {
-            if (!obj.Icon && !string.IsNullOrEmpty(obj.Path))
+            pickup.Prefab = WelbeVel.Utility.UtilityFunctions.GetAsset<GameObject>(pickup.Path);
+        }
+    }
+
+    public void InitFlag(Database.Flag flag)
+    {
+        if (flag != null)
+        {
+            if (!flag.Icon && !string.IsNullOrEmpty(flag.Path))
             {
                 // Sprites are loaded by passing the path both as the asset path and as the second
                 // argument.
-                obj.Icon = WelbeVel.Utility.UtilityFunctions.GetAsset<Sprite>(obj.Path, obj.Path);
+                flag.Icon = WelbeVel.Utility.UtilityFunctions.GetAsset<Sprite>(flag.Path, flag.Path);
             }
-            if (!obj.Texture && !string.IsNullOrEmpty(obj.Path2))
+            if (!flag.Texture && !string.IsNullOrEmpty(flag.Path2))
             {
-                obj.Texture = WelbeVel.Utility.UtilityFunctions.GetAsset<Texture>(obj.Path2);
+                flag.Texture = WelbeVel.Utility.UtilityFunctions.GetAsset<Texture>(flag.Path2);
             }
         }
     }
@@ -256,11 +256,11 @@ public class Database : WelbeVel.Singleton<Database>
         }
     }
 
-    private void InitDialogueCharacter(Database.DialogueCharacter obj)
+    private void InitDialogueCharacter(Database.DialogueCharacter character)
     {
-        if (obj != null && !obj.Sprite && !string.IsNullOrEmpty(obj.Path))
+        if (character != null && !character.Sprite && !string.IsNullOrEmpty(character.Path))
         {
-            obj.Sprite = WelbeVel.Utility.UtilityFunctions.GetAsset<Sprite>(obj.Path, obj.Path);
+            character.Sprite = WelbeVel.Utility.UtilityFunctions.GetAsset<Sprite>(character.Path, character.Path);
         }
     }
 
