@@ -17,7 +17,7 @@ public class AlphaButtonClickMask : MonoBehaviour, ICanvasRaycastFilter
         _image = GetComponent<Image>();
 
         Texture2D tex = _image.sprite.texture;
-        bool done = false;
+        bool unreadable = false;
 
         if (tex != null)
         {
@@ -30,15 +30,15 @@ public class AlphaButtonClickMask : MonoBehaviour, ICanvasRaycastFilter
             catch (UnityException e)
             {
                 Debug.LogError(e.Message);
-                done = true;
+                unreadable = true;
             }
         }
         else
         {
-            done = true;
+            unreadable = true;
         }
 
-        if (done)
+        if (unreadable)
             Debug.LogError("This script need an Image with a readbale Texture2D to work.");
     }
 

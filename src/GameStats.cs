@@ -19,9 +19,9 @@ public class GameStats : MonoBehaviour
 		get
 		{
 			if(player == null) return 0;
-				Health h = player.GetComponent<Health>();
+				Health health = player.GetComponent<Health>();
 			// Damage taken is start health minus current health, rounded; 100 - 37.6 gives 62.
-			if(h != null) return Mathf.RoundToInt(h.StartHealth - h.CurrentHealth);
+			if(health != null) return Mathf.RoundToInt(health.StartHealth - health.CurrentHealth);
 			return 0;
 		}
 	}

@@ -178,16 +178,16 @@ public class GaragePlayer : CharacterShip
         // Each gun is replaced in place, so the Guns list keeps its length and order.
         for (int i = 0; i < fireables.Guns.Count; i++)
         {
-            Gun gArg = fireables.Guns[i];
+            Gun oldGun = fireables.Guns[i];
             GameObject gun = GameObject.Instantiate(GetGunForSlot(fireables.SlotType, fireables.Controllable, level));
-            Gun g = gun.GetComponent<Gun>();
+            Gun newGun = gun.GetComponent<Gun>();
             gun.transform.parent = fireables.transform;
-            gun.transform.position = gArg.transform.position;
-            gun.transform.rotation = gArg.transform.rotation;
+            gun.transform.position = oldGun.transform.position;
+            gun.transform.rotation = oldGun.transform.rotation;
             // delete the old one
-            Destroy(gArg.gameObject);
+            Destroy(oldGun.gameObject);
             // change reference
-            fireables.Guns[i] = g;
+            fireables.Guns[i] = newGun;
             // Replacement guns are locked like the ones set up in SpawnShip.
             fireables.Guns[i].LockRotation = true;
         }

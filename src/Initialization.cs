@@ -77,9 +77,9 @@ public class Initialization : MonoBehaviour {
         if (StartGooglePlayGames)
         {
             // Authentication runs alongside loading, and onAuthenticate fires only on success.
-            Social.localUser.Authenticate((bool b) =>
+            Social.localUser.Authenticate((bool success) =>
             {
-                if (b == true)
+                if (success == true)
                 {
                     this.onAuthenticate.Invoke();
                 }

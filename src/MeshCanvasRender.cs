@@ -42,15 +42,15 @@ public class MeshCanvasRender : Graphic {
 		var quadVertexIndices = new List<UIVertex> (triangles.Length);
 		// Walks the first hoi triangle indices, so hoi must not exceed triangles.Length.
 		for (int i = 0; i < hoi; i++) {
-			UIVertex item;
-			item = new UIVertex ();
+			UIVertex vertex;
+			vertex = new UIVertex ();
 			var index = triangles [i];
 			// Centres the mesh on its bounds so it sits around the RectTransform pivot, then
 			// scales by lol.
-			item.position = (verticies [index] - mesh.bounds.center) * lol;
-			item.uv0 = uv [index];
-			item.normal = normals [index];
-			vh.AddVert (item);
+			vertex.position = (verticies [index] - mesh.bounds.center) * lol;
+			vertex.uv0 = uv [index];
+			vertex.normal = normals [index];
+			vh.AddVert (vertex);
 			// Every third vertex closes a triangle of the three just added.
 			if (i % 3 == 2) {
 				vh.AddTriangle (i - 2, i - 1, i);

@@ -21,9 +21,9 @@ public class ShopCamera : MonoBehaviour
             _tweenOffset.Kill(false);
         }
         // Tweens the orbit distance from its current value so switching settings doesn't jump.
-        _tweenOffset = DOVirtual.Float(currentOffset, cameraSetting.Offset, cameraSetting.DurationOffset, (float a) =>
+        _tweenOffset = DOVirtual.Float(currentOffset, cameraSetting.Offset, cameraSetting.DurationOffset, (float offset) =>
         {
-            currentOffset = a;
+            currentOffset = offset;
         }).SetEase(cameraSetting.Ease);
     }
 
