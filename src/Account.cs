@@ -336,10 +336,10 @@ public class Account : Singleton<Account> {
     {
 		// Set first so the property getters used below do not call Load again.
 		_loaded = true;
-        RotateControls = (ControlType)PlayerPrefs.GetInt("RotateControls", 1);
+        RotateControls = (ControlType)PlayerPrefs.GetInt("RotateControls", (int)ControlType.Touch);
         AutoAim = PlayerPrefs.GetInt("AutoAim", 1) == 1 ? true : false;
         RotateSensitivity = PlayerPrefs.GetFloat("RotateSensitivity", 0.5f);
-		MovementControls = (ThrottleType)PlayerPrefs.GetInt("MovementControls", 1);
+		MovementControls = (ThrottleType)PlayerPrefs.GetInt("MovementControls", (int)ThrottleType.Neutral);
         _hardCurrency = SecurePlayerPrefs.GetInt("HardCurrency", 0);
         _softCurrency = SecurePlayerPrefs.GetInt("SoftCurrency", 0);
         _currentShipIndex = SecurePlayerPrefs.GetInt("CurrentShipIndex", 0);
