@@ -63,11 +63,11 @@ public class FeedBackObject : PoolableItem
 	/// <summary>
 	/// This needs rectTransform from Awake. The curve control point is picked once here.
 	/// </summary>
-	public void init(Vector3 posToMoveTo, FeedBackInfo.FeedBackType currencyData, int speed, ulong amount, int curveOffsetX, int curveOffsetY)
+	public void init(Vector3 posToMoveTo, FeedBackInfo.FeedBackType currencyType, int speed, ulong amount, int curveOffsetX, int curveOffsetY)
 	{
 		_move = true;
 		_endPosition = posToMoveTo;
-		_currencyType = currencyData;
+		_currencyType = currencyType;
 		_speed = speed;
 		_amount = amount;
 		_tempStartPosition = transform.position;

@@ -48,11 +48,11 @@ public class GoldMineManager : MonoBehaviour {
 		setGameobjectState(tabReward,true);
 	}
 
-	private void setGameobjectState(GameObject obj, bool state)
+	private void setGameobjectState(GameObject tab, bool state)
 	{
 		// An unassigned tab is skipped instead of throwing.
-		if(obj != null)
-			obj.SetActive(state);
+		if(tab != null)
+			tab.SetActive(state);
 	}
 	#endregion
 }
