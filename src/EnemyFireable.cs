@@ -114,18 +114,18 @@ public class EnemyFireable : Fireable
             return projectedPosition;
         }
 
-        Vector3 playerVel = player.transform.forward;
+        Vector3 playerForward = player.transform.forward;
         float distance = Vector3.Distance(player.transform.position, transform.position);
 
         // With shots assumed to travel at 150 units per second, a target 300 units away gives time
         // 2, so the aim point is 3 units along the player's forward direction.
-        float shipSpeed = 150f;
+        float shellSpeed = 150f;
 
-        float time = distance / shipSpeed;
+        float time = distance / shellSpeed;
 
         // The player's forward vector has unit length, so the lead depends on distance and not on
         // the player's actual speed.
-        projectedPosition = player.transform.position + time * 1.5f * playerVel;
+        projectedPosition = player.transform.position + time * 1.5f * playerForward;
         return projectedPosition;
     }
 

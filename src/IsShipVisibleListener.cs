@@ -7,7 +7,7 @@ using UnityEngine;
 public class IsShipVisibleListener : MonoBehaviour {
 
     private Transform Currentship;
-    private IsShipVisible curShip;
+    private IsShipVisible shipVisibility;
 	private GameObject shipPrefab;
     private GameObject placeholderPrefab;
 	private bool isAlive = true;
@@ -26,9 +26,9 @@ public class IsShipVisibleListener : MonoBehaviour {
     }
 
     void OnDisable() {
-        if (curShip != null) {
-            curShip.BecameInVisible -= IsInvisible;
-            curShip.BecameVisible -= IsVisible;
+        if (shipVisibility != null) {
+            shipVisibility.BecameInVisible -= IsInvisible;
+            shipVisibility.BecameVisible -= IsVisible;
         }
     }
 
@@ -43,19 +43,19 @@ public class IsShipVisibleListener : MonoBehaviour {
     /// </summary>
     void ResetShip() {
 
-		if (curShip == null) {
+		if (shipVisibility == null) {
 			return;
 		}
-        curShip.BecameInVisible -= IsInvisible;
-        curShip.BecameVisible -= IsVisible;
+        shipVisibility.BecameInVisible -= IsInvisible;
+        shipVisibility.BecameVisible -= IsVisible;
 	}
 
     void ToggleVisibility () {
 		// Unity's overloaded equality makes this true for a destroyed component, so handlers are
 		// detached and no new ship is spawned.
 		if (this == null) {
-			curShip.BecameInVisible -= IsInvisible;
-			curShip.BecameVisible -= IsVisible;
+			shipVisibility.BecameInVisible -= IsInvisible;
+			shipVisibility.BecameVisible -= IsVisible;
 			return;
 		}
         // The previous object goes back to the pool before its replacement is requested.
@@ -78,9 +78,9 @@ public class IsShipVisibleListener : MonoBehaviour {
             ship.transform.localEulerAngles = Vector3.zero;
             Currentship = ship.transform;
 
-            curShip = ship.GetComponentInChildren<IsShipVisible>();
+            shipVisibility = ship.GetComponentInChildren<IsShipVisible>();
             // Without an IsShipVisible child nothing is subscribed, so this slot stops swapping.
-            if (curShip == null) {
+            if (shipVisibility == null) {
                 return;
             }
 
@@ -90,9 +90,9 @@ public class IsShipVisibleListener : MonoBehaviour {
 
             // A visible ship waits to become invisible and a placeholder waits to become visible.
             if (VisibilityState) {
-                curShip.BecameInVisible += IsInvisible;
+                shipVisibility.BecameInVisible += IsInvisible;
             } else {
-                curShip.BecameVisible += IsVisible;
+                shipVisibility.BecameVisible += IsVisible;
             }
         }
     }

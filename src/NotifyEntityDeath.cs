@@ -10,19 +10,19 @@ public class NotifyEntityDeath : MonoBehaviour
     /// </summary>
     private void OnEnable()
     {
-        Health component = GetComponent<Health>();
-        if (component != null)
+        Health health = GetComponent<Health>();
+        if (health != null)
         {
-            component.OnDeath += Notify;
+            health.OnDeath += Notify;
         }
     }
 
     private void OnDisable()
     {
-        Health component = GetComponent<Health>();
-        if (component != null)
+        Health health = GetComponent<Health>();
+        if (health != null)
         {
-            component.OnDeath -= Notify;
+            health.OnDeath -= Notify;
         }
     }
 

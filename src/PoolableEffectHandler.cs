@@ -96,18 +96,18 @@ public class PoolableEffectHandler : EffectHandlerBase
             }
         }
 
-        Container container_ = new Container();
-        container_.PoolableItem = _pool.Pop(true);
-        container_.PoolableItem.OnReady += Effect_OnReady;
+        Container newContainer = new Container();
+        newContainer.PoolableItem = _pool.Pop(true);
+        newContainer.PoolableItem.OnReady += Effect_OnReady;
 
-        container_.Effect = container_.PoolableItem.GameObject.GetComponent<IEffect>();
-        if (container_.Effect != null)
+        newContainer.Effect = newContainer.PoolableItem.GameObject.GetComponent<IEffect>();
+        if (newContainer.Effect != null)
         {
-            container_.Effect.Transform.position = position;
-            container_.Effect.Transform.rotation = rotation;
-            container_.Effect.Play();
+            newContainer.Effect.Transform.position = position;
+            newContainer.Effect.Transform.rotation = rotation;
+            newContainer.Effect.Play();
         }
-        _queue.Enqueue(container_);
+        _queue.Enqueue(newContainer);
     }
 
     public override void Pause()

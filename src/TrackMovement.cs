@@ -78,11 +78,11 @@ public class TrackMovement : MonoBehaviour
         {
             // Under 0.2 speed a steer counts as an on-the-spot turn, with the tracks running in
             // opposite directions.
-            bool zero = Mathf.Abs(controller.speed) < .2f;
+            bool onSpotTurn = Mathf.Abs(controller.speed) < .2f;
 
             if (controller.steerInput < 0) // left
             {
-                if (zero)
+                if (onSpotTurn)
                 {
                     float speed = ScrollSpeed * Time.deltaTime * OnSpotTurnSpeed;
                     leftOffset += speed;
@@ -106,7 +106,7 @@ public class TrackMovement : MonoBehaviour
             }
             else if (controller.steerInput > 0) // right
             {
-                if (zero)
+                if (onSpotTurn)
                 {
                     float speed = ScrollSpeed * Time.deltaTime * OnSpotTurnSpeed;
                     leftOffset -= speed;
