@@ -13,6 +13,6 @@ public class AllyShip : Enemy
 
     protected override void SetShipLayer(GameObject go)
     {
-        UtilityFunctions.SetLayerRecursively(go, LayerMask.NameToLayer("Ally"), -1);
+        UtilityFunctions.SetLayerRecursively(go, LayerMask.NameToLayer("Ally"));
     }
 }

@@ -31,9 +31,7 @@ public class Enemy : CharacterShip
     /// </summary>
     protected override AudioClip[] SetSoundForSlot(SlotType slot)
     {
-        AudioClip[] _clips = WelbeVel.Singleton<Database>.Instance.GetProjectile(GetProjectileForSlot(slot)).ProjectileData.FireSounds;
-
-        return _clips;
+        return WelbeVel.Singleton<Database>.Instance.GetProjectile(GetProjectileForSlot(slot)).ProjectileData.FireSounds;
     }
 
     /// <summary>

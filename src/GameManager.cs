@@ -104,7 +104,7 @@ public class GameManager : MonoBehaviour
         }
         // The whole list is reassigned after each change so the global variable the behaviour
         // trees read stays current.
-        GlobalVariables.Instance.SetVariable("Targets", (SharedVariable)(SharedGameObjectList)enemyTargetsList);
+        GlobalVariables.Instance.SetVariable("Targets", (SharedGameObjectList)enemyTargetsList);
     }
 
     private void EventManager_OnRegisterEnemy(Transform item)
@@ -121,7 +121,7 @@ public class GameManager : MonoBehaviour
         {
             enemysList.Add(item.gameObject);
         }
-        GlobalVariables.Instance.SetVariable("Enemy", (SharedVariable)(SharedGameObjectList)enemysList);
+        GlobalVariables.Instance.SetVariable("Enemy", (SharedGameObjectList)enemysList);
     }
 
     void EventManager_OnEnemyKilled(Transform item)
@@ -137,13 +137,13 @@ public class GameManager : MonoBehaviour
         {
             navAgentList.Add(item.gameObject);
         }
-        GlobalVariables.Instance.SetVariable("Agents", (SharedVariable)(SharedGameObjectList)navAgentList);
+        GlobalVariables.Instance.SetVariable("Agents", (SharedGameObjectList)navAgentList);
     }
     private void EventManager_OnAgentKilled(Transform item)
     {
         // Removes by root object, so this only matches agents that were registered by their root.
         navAgentList.Remove(item.root.gameObject);
-        GlobalVariables.Instance.SetVariable("Agents", (SharedVariable)(SharedGameObjectList)navAgentList);
+        GlobalVariables.Instance.SetVariable("Agents", (SharedGameObjectList)navAgentList);
     }
 
 }

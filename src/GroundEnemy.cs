@@ -33,8 +33,7 @@ public class GroundEnemy : CharacterShip
 
     protected override void InitializeShip(ShipObject obj)
     {
-        var data = obj.EnemyData;
-        shipData = data as EnemyShipData;
+        shipData = obj.EnemyData as EnemyShipData;
         playerData = obj.ShipData as PlayerShipData;
 
         // Without EnemyShipData, speed and health keep their existing values and the difficulty

@@ -25,6 +25,6 @@ public class MoveInDirection : MonoBehaviour, IDirectionMover
         // Direction decays in proportion to the time step, about 2% per 0.02 s step. Gravity is
         // added to the step but not accumulated, so it gives a constant drop speed.
         Direction -= Direction * 0.98f * Time.deltaTime;
-        base.transform.position += (Direction + Gravity) * Time.deltaTime;
+        transform.position += (Direction + Gravity) * Time.deltaTime;
     }
 }
