@@ -100,10 +100,10 @@ public class AudioSequencePlayer : MonoBehaviour
         Next();
     }
 
-    IEnumerator CheckTime(float l)
+    IEnumerator CheckTime(float seconds)
     {
         source.loop = false;
-        yield return new WaitForSecondsRealtime(l);
+        yield return new WaitForSecondsRealtime(seconds);
         Next();
     }
 

@@ -127,13 +127,13 @@ public class EnemyTankAI : Enemy
         VehicleController.throttleInput = throttleInput;
     }
 
-    protected void OnCollisionFront(Collider collision, bool OnCollision)
+    protected void OnCollisionFront(Collider collision, bool entered)
     {
         // Layers in the Layer mask and trigger colliders never start reversing. Leaving a contact
         // ends reversing after DriveBackwardsTime.
         if (!DriveBackwardsIfStuck || Layer.value == (Layer.value | (1 << collision.gameObject.layer)) || collision.isTrigger) return;
 
-        if (OnCollision)
+        if (entered)
         {
             StartDrivingBack();
         }
@@ -143,12 +143,12 @@ public class EnemyTankAI : Enemy
         }
     }
 
-    protected void OnCollisionBack(Collider collision, bool OnCollision)
+    protected void OnCollisionBack(Collider collision, bool entered)
     {
         // Reversing ends as soon as the rear hits something not on a layer of the Layer mask.
         if (!DriveBackwardsIfStuck || Layer.value == (Layer.value | (1 << collision.gameObject.layer))) return;
 
-        if (OnCollision)
+        if (entered)
         {
             ResetDrivingBack();
         }

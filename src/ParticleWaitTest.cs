@@ -17,7 +17,7 @@ public class ParticleWaitTest : MonoBehaviour
 		var particlesPool = PoolManager.Pools[particlesPoolName];
 		
 		var prefab = particleSystemPrefab;
-		var prefabXform = particleSystemPrefab.transform.position;
+		var prefabPosition = particleSystemPrefab.transform.position;
 		var prefabRot = particleSystemPrefab.transform.rotation;
 		
 		while (true)
@@ -26,7 +26,7 @@ public class ParticleWaitTest : MonoBehaviour
 			yield return new WaitForSeconds(spawnInterval);
 			
 			// Spawn one and wait until it has finished emitting all of its particles
-			var emitter = particlesPool.Spawn(prefab, prefabXform, prefabRot);
+			var emitter = particlesPool.Spawn(prefab, prefabPosition, prefabRot);
 
 			// Polls every 3 s until the emitter has no live particles left.
 			while (emitter.IsAlive())
@@ -36,14 +36,14 @@ public class ParticleWaitTest : MonoBehaviour
 			
 			// Spawn another and despawn immediately, but delayed to show that the 
 			// particles are OK, even if the instance was gone when they were emitted.
-			var inst = particlesPool.Spawn(prefab, prefabXform, prefabRot);
+			var inst = particlesPool.Spawn(prefab, prefabPosition, prefabRot);
 			// Despawns 2 s later rather than at once, so the particles can be seen continuing
 			// after the instance is returned.
 			particlesPool.Despawn(inst.transform, 2f);
 			
 			// Wait and then spawn again to show everything is OK
 			yield return new WaitForSeconds(2f);
-			particlesPool.Spawn(prefab, prefabXform, prefabRot);
+			particlesPool.Spawn(prefab, prefabPosition, prefabRot);
 		}
 	}
 }

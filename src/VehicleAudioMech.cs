@@ -105,9 +105,9 @@ public class VehicleAudioMech : MonoBehaviour
                 playClip.Play ();
         }
 
-        private IEnumerator WaitForClip (float l)
+        private IEnumerator WaitForClip (float seconds)
         {
-            yield return new WaitForSeconds (l);
+            yield return new WaitForSeconds (seconds);
             if (!engineContinuousAudio.isPlaying && state == EngineState.On)
             {
                 engineStartAudio.Stop ();
