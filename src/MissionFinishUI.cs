@@ -108,7 +108,7 @@ public class MissionFinishUI : MonoBehaviour
 
 	protected void Awake()
 	{
-		if ((UnityEngine.Object)RewardVideo != (UnityEngine.Object)null)
+		if (RewardVideo != null)
 		{
 			RewardVideo.onClick.AddListener(OnClick);
 		}
@@ -116,22 +116,22 @@ public class MissionFinishUI : MonoBehaviour
 
 	public void ShowMissionFinishScreen(Mission.MissionData missionData)
 	{
-		if ((UnityEngine.Object)RewardVideo != (UnityEngine.Object)null)
+		if (RewardVideo != null)
 		{
 			RewardVideo.Interactable = true;
 		}
 		_missionData = missionData;
-		if ((UnityEngine.Object)CurrentEpisodeText != (UnityEngine.Object)null)
+		if (CurrentEpisodeText != null)
 		{
 			CurrentEpisodeText.text = WelbeVel.Singleton<LoadInScenes>.Instance.CurrentCampaign.ToString();
 		}
-		if ((UnityEngine.Object)CurrentMissionText != (UnityEngine.Object)null)
+		if (CurrentMissionText != null)
 		{
 			CurrentMissionText.text = WelbeVel.Singleton<LoadInScenes>.Instance.CurrentMission.ToString();
 		}
 		// Difficulty indexes Difficultys directly, so the array needs one entry per difficulty
 		// level the scene loader can report, or this throws.
-		int difficulty = ((!((UnityEngine.Object)WelbeVel.Singleton<LoadInScenes>.Instance != (UnityEngine.Object)null)) ? 0 : WelbeVel.Singleton<LoadInScenes>.Instance.Difficulty);
+		int difficulty = (WelbeVel.Singleton<LoadInScenes>.Instance != null) ? WelbeVel.Singleton<LoadInScenes>.Instance.Difficulty : 0;
 		// An empty LocalisedID falls back to the raw Difficulty string instead of looking up a
 		// localisation key.
 		DifficultyText.text = (string.IsNullOrEmpty(Difficultys[difficulty].LocalisedID) ? Difficultys[difficulty].Difficulty : I2.Loc.ScriptLocalization.Get(Difficultys[difficulty].LocalisedID));
@@ -150,20 +150,20 @@ public class MissionFinishUI : MonoBehaviour
 
 	public void ShowSpecialMissionFinishScreen(SpecialMission.MissionData missionData)
 	{
-		if ((UnityEngine.Object)RewardVideo != (UnityEngine.Object)null)
+		if (RewardVideo != null)
 		{
 			RewardVideo.Interactable = true;
 		}
 		_specialMissionData = missionData;
-		if ((UnityEngine.Object)CurrentEpisodeText != (UnityEngine.Object)null)
+		if (CurrentEpisodeText != null)
 		{
 			CurrentEpisodeText.text = WelbeVel.Singleton<LoadInScenes>.Instance.CurrentCampaign.ToString();
 		}
-		if ((UnityEngine.Object)CurrentMissionText != (UnityEngine.Object)null)
+		if (CurrentMissionText != null)
 		{
 			CurrentMissionText.text = WelbeVel.Singleton<LoadInScenes>.Instance.CurrentSpecialMission.ToString();
 		}
-		int difficulty = ((!((UnityEngine.Object)WelbeVel.Singleton<LoadInScenes>.Instance != (UnityEngine.Object)null)) ? 0 : WelbeVel.Singleton<LoadInScenes>.Instance.Difficulty);
+		int difficulty = (WelbeVel.Singleton<LoadInScenes>.Instance != null) ? WelbeVel.Singleton<LoadInScenes>.Instance.Difficulty : 0;
 		DifficultyText.text = (string.IsNullOrEmpty(Difficultys[difficulty].LocalisedID) ? Difficultys[difficulty].Difficulty : I2.Loc.ScriptLocalization.Get(Difficultys[difficulty].LocalisedID));
 		DifficultyText.color = Difficultys[difficulty].Color;
 		_unitsDestroyed = GameStats.Instance.UnitsDestroyed;
@@ -247,8 +247,8 @@ public class MissionFinishUI : MonoBehaviour
 			PlayerShipData tankData = WelbeVel.Singleton<Database>.Instance.GetTankData(WelbeVel.Singleton<Account>.Instance.CurrentShipIndex);
 			// Only the extra above the base reward is counted as the ship bonus. Example: reward
 			// 200 with multiplier 1.5 gives a bonus of 100; the cast truncates toward zero.
-			softBonus = (int)((float)softReward * tankData.RewardMultiplier - (float)softReward);
-			hardBonus = (int)((float)hardReward * tankData.RewardMultiplier - (float)hardReward);
+			softBonus = (int)(softReward * tankData.RewardMultiplier - softReward);
+			hardBonus = (int)(hardReward * tankData.RewardMultiplier - hardReward);
 			// Each bar starts one Speed step after the previous one, so the rows count up in
 			// sequence and the total comes last.
 			SetBarStats(MissionRewardBar, 0f, softReward, hardReward);
@@ -279,33 +279,33 @@ public class MissionFinishUI : MonoBehaviour
 
 	protected void SetBarStats(StatsBar statsBar, float delay, float cash = 0f, float gold = 0f, bool invert = false, bool fade = true)
 	{
-		if ((UnityEngine.Object)statsBar.CashText != (UnityEngine.Object)null)
+		if (statsBar.CashText != null)
 		{
 			// Tweens from the bar's current count, so a second call animates onward from the shown
 			// value rather than from zero.
-			Tween tween = DOVirtual.Float(statsBar.CurrentCashCount, cash, Speed, delegate(float a)
+			Tween cashTween = DOVirtual.Float(statsBar.CurrentCashCount, cash, Speed, delegate(float a)
 			{
 				statsBar.CurrentCashCount = a;
 				// invert only changes the sign shown; the value tweened is still positive.
 				statsBar.CashText.text = (invert ? "- " : "+ ") + Mathf.Round(a);
 			});
 			// Tracked so KillAllTweens can stop it; the CanvasGroup fade below is not tracked.
-			_tweenPool.Add(tween);
-			tween.SetUpdate(true);
-			tween.SetDelay(delay);
+			_tweenPool.Add(cashTween);
+			cashTween.SetUpdate(true);
+			cashTween.SetDelay(delay);
 		}
-		if ((UnityEngine.Object)statsBar.GoldText != (UnityEngine.Object)null)
+		if (statsBar.GoldText != null)
 		{
-			Tween tween2 = DOVirtual.Float(statsBar.CurrentGoldCount, gold, Speed, delegate(float a)
+			Tween goldTween = DOVirtual.Float(statsBar.CurrentGoldCount, gold, Speed, delegate(float a)
 			{
 				statsBar.CurrentGoldCount = a;
 				statsBar.GoldText.text = "+ " + Mathf.Round(a);
 			});
-			tween2.SetUpdate(true);
-			tween2.SetDelay(delay);
-			_tweenPool.Add(tween2);
+			goldTween.SetUpdate(true);
+			goldTween.SetDelay(delay);
+			_tweenPool.Add(goldTween);
 		}
-		if ((UnityEngine.Object)statsBar.CanvasGroup != (UnityEngine.Object)null && fade)
+		if (statsBar.CanvasGroup != null && fade)
 		{
 			statsBar.CanvasGroup.alpha = 0f;
 			statsBar.CanvasGroup.DOFade(1f, 0.5f).SetDelay(delay).SetUpdate(true);
@@ -316,39 +316,39 @@ public class MissionFinishUI : MonoBehaviour
 	{
 		// Skips the pulse when the balance did not change. The comparison is between an int and
 		// the float snapshot.
-		if ((UnityEngine.Object)CurrentCurrency.CashObject != (UnityEngine.Object)null && newCashCurrency != CurrentCurrency.CurrentCashCount)
+		if (CurrentCurrency.CashObject != null && newCashCurrency != CurrentCurrency.CurrentCashCount)
 		{
-			if ((UnityEngine.Object)CurrentCurrency.CashText != (UnityEngine.Object)null)
+			if (CurrentCurrency.CashText != null)
 			{
 				CurrentCurrency.CashText.text = CurrentCurrency.CurrentCashCount.ToString();
 			}
 			// The new balance is written only when the punch starts, so after the delay the number
 			// switches at the moment the icon pulses.
-			Tween tween = CurrentCurrency.CashObject.DOPunchScale(new Vector3(0.4f, 0.4f, 0.4f), 0.6f, 5).SetDelay(delay).SetUpdate(true)
+			Tween cashTween = CurrentCurrency.CashObject.DOPunchScale(new Vector3(0.4f, 0.4f, 0.4f), 0.6f, 5).SetDelay(delay).SetUpdate(true)
 				.OnStart(delegate
 				{
-					if ((UnityEngine.Object)CurrentCurrency.CashText != (UnityEngine.Object)null)
+					if (CurrentCurrency.CashText != null)
 					{
 						CurrentCurrency.CashText.text = newCashCurrency.ToString();
 					}
 				});
-			_tweenPool.Add(tween);
+			_tweenPool.Add(cashTween);
 		}
-		if ((UnityEngine.Object)CurrentCurrency.GoldObject != (UnityEngine.Object)null && newGoldCurrency != CurrentCurrency.CurrentGoldCount)
+		if (CurrentCurrency.GoldObject != null && newGoldCurrency != CurrentCurrency.CurrentGoldCount)
 		{
-			if ((UnityEngine.Object)CurrentCurrency.GoldText != (UnityEngine.Object)null)
+			if (CurrentCurrency.GoldText != null)
 			{
 				CurrentCurrency.GoldText.text = CurrentCurrency.CurrentGoldCount.ToString();
 			}
-			Tween tween2 = CurrentCurrency.GoldObject.DOPunchScale(new Vector3(0.4f, 0.4f, 0.4f), 0.6f, 5).SetDelay(delay).SetUpdate(true)
+			Tween goldTween = CurrentCurrency.GoldObject.DOPunchScale(new Vector3(0.4f, 0.4f, 0.4f), 0.6f, 5).SetDelay(delay).SetUpdate(true)
 				.OnStart(delegate
 				{
-					if ((UnityEngine.Object)CurrentCurrency.GoldText != (UnityEngine.Object)null)
+					if (CurrentCurrency.GoldText != null)
 					{
 						CurrentCurrency.GoldText.text = newGoldCurrency.ToString();
 					}
 				});
-			_tweenPool.Add(tween2);
+			_tweenPool.Add(goldTween);
 		}
 	}
 
@@ -359,11 +359,11 @@ public class MissionFinishUI : MonoBehaviour
 
 	public void KillAllTweens()
 	{
-		foreach (Tween item in _tweenPool)
+		foreach (Tween tween in _tweenPool)
 		{
-			if (item != null)
+			if (tween != null)
 			{
-				item.Kill();
+				tween.Kill();
 			}
 		}
 		_tweenPool.Clear();

@@ -55,7 +55,7 @@ public class MissionObjective
             {
                 case ConditionType.DestroyTargets:
                     // The cast truncates, so 3 targets at 1.25 becomes 3.
-                    objectiveConditions[i] = new DestroyTargetsCondition(ObjectiveConditionData[i].Destructibles, (uint)((float)ObjectiveConditionData[i].RequiredTargets * difficultyTargetMultiplier), ObjectiveConditionData[i].UseSeperateRequiredTargets, ObjectiveConditionData[i].GroupRequiredTargets);
+                    objectiveConditions[i] = new DestroyTargetsCondition(ObjectiveConditionData[i].Destructibles, (uint)(ObjectiveConditionData[i].RequiredTargets * difficultyTargetMultiplier), ObjectiveConditionData[i].UseSeperateRequiredTargets, ObjectiveConditionData[i].GroupRequiredTargets);
                     break;
                 case ConditionType.ReachDestination:
                     objectiveConditions[i] = new ReachDestinationCondition(ObjectiveConditionData[i].Destination);

@@ -181,8 +181,8 @@ public class SpawnerObjective : MonoBehaviour
         int index = GetEnemySpawnIndex();
         if(index != -1)
         {
-            EnemySpawnType potEnemy = EnemySpawns[index];
-            SpawnEnemy(potEnemy.EnemyTankType, potEnemy.aiType, Mathf.RoundToInt(potEnemy.SpawnWeight));
+            EnemySpawnType spawnType = EnemySpawns[index];
+            SpawnEnemy(spawnType.EnemyTankType, spawnType.aiType, spawnType.SpawnWeight);
         }
 
         StartCoroutine(SpawnTimer(enemySpawnRate));
@@ -194,12 +194,12 @@ public class SpawnerObjective : MonoBehaviour
     /// </summary>
     private int GetEnemySpawnIndex()
     {
-        float f = MaxWeight - currentWeight;
+        float remainingWeight = MaxWeight - currentWeight;
 
         List<int> spawnChances = new List<int>(0);
         for (int i = 0; i < EnemySpawns.Length; i++)
         {           
-            if (EnemySpawns[i].SpawnWeight <= f)
+            if (EnemySpawns[i].SpawnWeight <= remainingWeight)
             {
                 spawnChances.Add(i);
             }
@@ -343,12 +343,12 @@ public class SpawnerObjective : MonoBehaviour
     {
         //check for enemy tracked within this spawner
         int index = 0;
-        bool finded = false;
-        while (!finded && index < spawnedEnemyData.Count)
+        bool found = false;
+        while (!found && index < spawnedEnemyData.Count)
         {
             if (spawnedEnemyData[index].EnemyTransform == enemy)
             {
-                finded = true;
+                found = true;
             }
             else
             {
@@ -356,7 +356,7 @@ public class SpawnerObjective : MonoBehaviour
             }
         }
 
-        if(!finded)
+        if(!found)
         {
             return;
         }
