@@ -10,11 +10,11 @@ public class ConvoyUI : MonoBehaviour
 {
     public GameObject ConvoySliderObj;
     public Image ConvoySlider;
-    protected List<Health> _enemysHealth = new List<Health>();
+    protected List<Health> _convoyHealth = new List<Health>();
 
     protected void OnEnable()
     {        
-        EventManager.OnRegisterAlly += RegisterEnemy;
+        EventManager.OnRegisterAlly += RegisterConvoyShip;
         if (ConvoySliderObj != null)
         {
             ConvoySliderObj.SetActive(false);
@@ -23,24 +23,24 @@ public class ConvoyUI : MonoBehaviour
 
     protected void OnDisable()
     {
-        EventManager.OnRegisterAlly -= RegisterEnemy;
+        EventManager.OnRegisterAlly -= RegisterConvoyShip;
     }
 
     protected void OnDestroy()
     {
-        foreach (Health health in _enemysHealth)
+        foreach (Health health in _convoyHealth)
         {
-            health.OnHit -= OnEnemyHit;
+            health.OnHit -= OnConvoyHit;
         }
     }
 
-    protected void RegisterEnemy(Transform trans)
+    protected void RegisterConvoyShip(Transform trans)
     {
         Health health = trans.GetComponent<Health>();
         if (health != null)
         {
-            _enemysHealth.Add(health);
-            health.OnHit += OnEnemyHit;
+            _convoyHealth.Add(health);
+            health.OnHit += OnConvoyHit;
             if (ConvoySliderObj != null)
             {
                 ConvoySliderObj.SetActive(true);
@@ -48,13 +48,13 @@ public class ConvoyUI : MonoBehaviour
         }
     }
 
-    protected void OnEnemyHit()
+    protected void OnConvoyHit()
     {
-        float enemyHealth = 0;
+        float convoyHealth = 0;
         int total = 0;
-        for (int i = 0; i < _enemysHealth.Count; i++)
+        for (int i = 0; i < _convoyHealth.Count; i++)
         {
-            Health health = _enemysHealth[i];
+            Health health = _convoyHealth[i];
             // Destroyed Health components compare equal to null under Unity's overloaded ==, so
             // they drop out of both the sum and the count.
             if (health != null)
@@ -62,10 +62,10 @@ public class ConvoyUI : MonoBehaviour
                 total++;
                 // Each ship adds CurrentHealth / StartHealth, so every ship weighs the same
                 // however large its StartHealth is.
-                enemyHealth += health.CurrentHealth / health.StartHealth;
+                convoyHealth += health.CurrentHealth / health.StartHealth;
             }
         }
 
-        ConvoySlider.fillAmount = enemyHealth / total;
+        ConvoySlider.fillAmount = convoyHealth / total;
     }
 }

@@ -31,14 +31,14 @@ public class MissionObjectiveUI : MonoBehaviour
     {
         // Handlers are removed again in OnDestroy, so the static events keep no reference to this
         // object after it is destroyed.
-        MissionEvents.OnNewObjectiveBegin += MissionEvents_OnObjectiveComplete;
+        MissionEvents.OnNewObjectiveBegin += MissionEvents_OnNewObjectiveBegin;
         EventManager.OnRegisterPlayer += OnRegisterPlayer;
         EventManager.OnWaveStart += EventManager_OnWaveStart;
     }
 
     protected void OnDestroy()
     {
-        MissionEvents.OnNewObjectiveBegin -= MissionEvents_OnObjectiveComplete;
+        MissionEvents.OnNewObjectiveBegin -= MissionEvents_OnNewObjectiveBegin;
         EventManager.OnRegisterPlayer -= OnRegisterPlayer;
         EventManager.OnWaveStart -= EventManager_OnWaveStart;
     }
@@ -78,10 +78,10 @@ public class MissionObjectiveUI : MonoBehaviour
         }
         else
         {
-            GameObject gameObject = Object.Instantiate(ObjectiveTextPrefab, base.transform);
-            gameObject.transform.position = Vector3.zero;
-            gameObject.transform.localScale = Vector3.one;
-            text = gameObject.GetComponent<Text>();
+            GameObject textObject = Object.Instantiate(ObjectiveTextPrefab, base.transform);
+            textObject.transform.position = Vector3.zero;
+            textObject.transform.localScale = Vector3.one;
+            text = textObject.GetComponent<Text>();
             _objective.Add(text);
         }
         return text;
@@ -93,17 +93,17 @@ public class MissionObjectiveUI : MonoBehaviour
     /// </summary>
     protected void TurnOffAllTextField()
     {
-        foreach (Text item in _objective)
+        foreach (Text textField in _objective)
         {
-            if (item != null)
+            if (textField != null)
             {
-                item.gameObject.SetActive(false);
+                textField.gameObject.SetActive(false);
             }
         }
         _textIndex = 0;
     }
 
-    private void MissionEvents_OnObjectiveComplete()
+    private void MissionEvents_OnNewObjectiveBegin()
     {
         OnObjectiveBegin();
     }
@@ -125,14 +125,14 @@ public class MissionObjectiveUI : MonoBehaviour
         }
 
         TurnOffAllTextField();
-        List<ObjectiveConditionData> list;
+        List<ObjectiveConditionData> conditionData;
         if (_mission != null)
         {
-            list = _mission.CurrentMissionObjective.ObjectiveConditionData;
+            conditionData = _mission.CurrentMissionObjective.ObjectiveConditionData;
         }
         else
         {
-            list = _specialMission.CurrentMissionObjective.ObjectiveConditionData;
+            conditionData = _specialMission.CurrentMissionObjective.ObjectiveConditionData;
         }
         if (ObjectiveText != null)
         {
@@ -149,7 +149,7 @@ public class MissionObjectiveUI : MonoBehaviour
         // Entries must sit at the same position as their condition, because conditions report
         // updates by that index.
         objectives.Clear();
-        for (int i = 0; i < list.Count; i++)
+        for (int i = 0; i < conditionData.Count; i++)
         {
             Objective objective = new Objective();
             objective.texts = new List<Text>();
@@ -219,19 +219,19 @@ public class MissionObjectiveUI : MonoBehaviour
             MissionDestructibles missionDestructibles = destroyTargetsCondition.destructibles[i];
             Text textField = GetTextField();
             // An empty description falls back to a generic label.
-            string text = ((!(missionDestructibles.Description == string.Empty)) ? (missionDestructibles.Description + ": ") : "Destroy the targets: ");
-            uint num = destroyTargetsCondition.requiredTargets;
+            string text = ((missionDestructibles.Description != string.Empty) ? (missionDestructibles.Description + ": ") : "Destroy the targets: ");
+            uint required = destroyTargetsCondition.requiredTargets;
             // A per-group requirement is used only when the flag is set and that group has an
             // entry; otherwise the shared requirement applies.
             if (destroyTargetsCondition.useSeperateRequiredTargets && i < destroyTargetsCondition.groupRequiredTargets.Length)
             {
-                num = destroyTargetsCondition.groupRequiredTargets[i];
+                required = destroyTargetsCondition.groupRequiredTargets[i];
             }
-            uint num2 = (destroyTargetsCondition.useSeperateRequiredTargets ? destroyTargetsCondition.groupDestroyedTargets[i] : destroyTargetsCondition.destroyedTargets);
+            uint destroyed = (destroyTargetsCondition.useSeperateRequiredTargets ? destroyTargetsCondition.groupDestroyedTargets[i] : destroyTargetsCondition.destroyedTargets);
             // Orange until the count reaches the requirement, then green; the shown count is
             // capped, so 7 destroyed of 5 reads 5/5.
-            string text2 = ((num2 < num) ? "<color=orange>" : "<color=green>");
-            textField.text = text + text2 + Mathf.Min(num2, num) + "/" + num + "</color>";
+            string color = ((destroyed < required) ? "<color=orange>" : "<color=green>");
+            textField.text = text + color + Mathf.Min(destroyed, required) + "/" + required + "</color>";
         }
     }
 
@@ -288,8 +288,7 @@ public class MissionObjectiveUI : MonoBehaviour
             {
                 text = ScriptLocalization.Get("Objectives/Protect Targets Objective");
             }
-            string text2 = text;
-            textField.text = text2 + " <color=orange>" + protectTargetsCondition.aliveTargets + "/" + protectTargetsCondition.requiredAliveTargets + "</color>";
+            textField.text = text + " <color=orange>" + protectTargetsCondition.aliveTargets + "/" + protectTargetsCondition.requiredAliveTargets + "</color>";
         }
     }
 

@@ -26,13 +26,13 @@ public class MissionTimeSliderUI : MonoBehaviour
     private void OnEnable()
     {
         EventManager.OnSetObjectiveTimeLimit += SetObjectiveTimeLimit;
-        EventManager.OnHideObjectiveTimeLimit += OnHideObjectiveTimeLmit;
+        EventManager.OnHideObjectiveTimeLimit += OnHideObjectiveTimeLimit;
     }
 
     private void OnDisable()
     {
         EventManager.OnSetObjectiveTimeLimit -= SetObjectiveTimeLimit;
-        EventManager.OnHideObjectiveTimeLimit -= OnHideObjectiveTimeLmit;
+        EventManager.OnHideObjectiveTimeLimit -= OnHideObjectiveTimeLimit;
     }
 
     private void Awake()
@@ -52,16 +52,16 @@ public class MissionTimeSliderUI : MonoBehaviour
         {
             // Remaining seconds; the fill is clamped to 0..1, so a limit of 60 with 15 elapsed
             // gives 45 and a fill of 0.75.
-            float num = timeLimit - (Time.time - startTime);
-            TimeSlider.fillAmount = Mathf.Clamp01(num / timeLimit);
+            float remainingTime = timeLimit - (Time.time - startTime);
+            TimeSlider.fillAmount = Mathf.Clamp01(remainingTime / timeLimit);
             objectiveStringBuilder = new StringBuilder(objectiveDescription, 30);
             objectiveStringBuilder.Append(" - ");
             // The int cast truncates, so 4.9 seconds shows "4s".
-            objectiveStringBuilder.Append((int)num);
+            objectiveStringBuilder.Append((int)remainingTime);
             objectiveStringBuilder.Append("s");
             ObjectiveDescriptionText.text = objectiveStringBuilder.ToString();
             // Hides itself once time runs out, which also stops these updates.
-            if (num <= 0f)
+            if (remainingTime <= 0f)
             {
                 SetActive(false);
             }
@@ -78,7 +78,7 @@ public class MissionTimeSliderUI : MonoBehaviour
         SetActive(true);
     }
 
-    private void OnHideObjectiveTimeLmit()
+    private void OnHideObjectiveTimeLimit()
     {
         SetActive(false);
     }
