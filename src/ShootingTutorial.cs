@@ -12,14 +12,14 @@ public class ShootingTutorial : UIPageSequence
     int targetCount;
     bool isMovingScreen;
     float screenTimer;
-    int torpedoCount = 1;
+    int flamethrowerCount = 1;
     int repairCount = 1;
     int airCount = 1;
-    bool torpedoWasEmpty;
-    bool repairWasEmtpy;
-    bool airWasEmtpy;
+    bool flamethrowerWasEmpty;
+    bool repairWasEmpty;
+    bool airWasEmpty;
 
-    int pickupTorpedo;
+    int pickupFlamethrower;
     int pickupAir;
     int pickupRepair;
 
@@ -91,22 +91,22 @@ public class ShootingTutorial : UIPageSequence
 
         // An empty flamethrower count is lent as 1 and flagged, so the restore gives back 0 plus
         // pickups. Otherwise the real count is remembered.
-        int currentTorpedoCount = Account.Instance.SpecialPowerAmounts[SpecialType.Flamethrower];
-        if (currentTorpedoCount <= 0)
+        int currentFlamethrowerCount = Account.Instance.SpecialPowerAmounts[SpecialType.Flamethrower];
+        if (currentFlamethrowerCount <= 0)
         {
             Account.Instance.SpecialPowerAmounts[SpecialType.Flamethrower] = 1;
-            torpedoWasEmpty = true;
+            flamethrowerWasEmpty = true;
         }
         else
         {
-            torpedoCount = Account.Instance.SpecialPowerAmounts[SpecialType.Flamethrower];
+            flamethrowerCount = Account.Instance.SpecialPowerAmounts[SpecialType.Flamethrower];
         }
 
-        int currentHealthCount = Account.Instance.SpecialPowerAmounts[SpecialType.Repair];
-        if (currentHealthCount <= 0)
+        int currentRepairCount = Account.Instance.SpecialPowerAmounts[SpecialType.Repair];
+        if (currentRepairCount <= 0)
         {
             Account.Instance.SpecialPowerAmounts[SpecialType.Repair] = 1;
-            repairWasEmtpy = true;
+            repairWasEmpty = true;
         }
         else
         {
@@ -117,7 +117,7 @@ public class ShootingTutorial : UIPageSequence
         if (currentAirCount <= 0)
         {
             Account.Instance.SpecialPowerAmounts[SpecialType.Airstrike] = 1;
-            airWasEmtpy = true;
+            airWasEmpty = true;
         }
         else
         {
@@ -133,12 +133,12 @@ public class ShootingTutorial : UIPageSequence
     /// <summary>
     /// Counts pickups per type so they survive the restore.
     /// </summary>
-    private void OnPickUp(PickupType arg1, float arg2)
+    private void OnPickUp(PickupType type, float amount)
     {
-        switch (arg1)
+        switch (type)
         {
             case PickupType.Flamethrower:
-                pickupTorpedo += 1;
+                pickupFlamethrower += 1;
                 break;
             case PickupType.Airstrike:             
                 pickupAir += 1;             
@@ -148,7 +148,7 @@ public class ShootingTutorial : UIPageSequence
                 pickupRepair += 1;
                 break;
         }
-        Debug.Log(arg1);
+        Debug.Log(type);
     }
 
     /// <summary>
@@ -163,7 +163,7 @@ public class ShootingTutorial : UIPageSequence
         EventManager.OnTargetChanged += OnTargetChanged;
     }
 
-    void OnTargetChanged(Transform transform)
+    void OnTargetChanged(Transform newTarget)
     {
         Next();
         Debug.Log("Targeted something!");
@@ -171,7 +171,7 @@ public class ShootingTutorial : UIPageSequence
         EventManager.OnEnemyKilled += OnEnemyKilled;
     }
 
-    void OnEnemyKilled(Transform transform)
+    void OnEnemyKilled(Transform enemy)
     {
         targetCount++;
         Debug.Log("Enemy Killed, total: " + targetCount);
@@ -179,14 +179,14 @@ public class ShootingTutorial : UIPageSequence
         if (targetCount >= 1)
         {
             Next();
-            ShowPoweRups();
+            ShowPowerUps();
             EventManager.OnEnemyKilled -= OnEnemyKilled;
             targetCount = 0;
             Debug.Log("All targets killed");
         }
     }
 
-    void ShowPoweRups()
+    void ShowPowerUps()
     {
         targetCount = 0;
         GUIInputController.Instance.TurnOnByName("NewControls/Power-Ups");
@@ -200,9 +200,9 @@ public class ShootingTutorial : UIPageSequence
         EventManager.OnTargetChanged += OnCheckTarget;
     }
 
-    void OnCheckTarget(Transform transform)
+    void OnCheckTarget(Transform newTarget)
     {
-       target = transform;
+       target = newTarget;
     }
 
     void ResetCount(SpecialType type, int amount)
@@ -210,7 +210,7 @@ public class ShootingTutorial : UIPageSequence
        switch (type)
         {
             case SpecialType.Flamethrower:
-                Account.Instance.SpecialPowerAmounts[SpecialType.Flamethrower] = torpedoCount + pickupTorpedo;
+                Account.Instance.SpecialPowerAmounts[SpecialType.Flamethrower] = flamethrowerCount + pickupFlamethrower;
                 break;
             case SpecialType.Repair:
                 Account.Instance.SpecialPowerAmounts[SpecialType.Repair] = repairCount + pickupRepair;
@@ -221,7 +221,7 @@ public class ShootingTutorial : UIPageSequence
         }
     }
 
-    void OnSpecial(SpecialType item1, int item2)
+    void OnSpecial(SpecialType type, int amount)
     {
         targetCount++;
         Next();       
@@ -298,11 +298,11 @@ public class ShootingTutorial : UIPageSequence
 
         // Lent counts are dropped and pickups kept. For example, airstrikes that started empty
         // with 2 picked up end at 2.
-        Account.Instance.SpecialPowerAmounts[SpecialType.Airstrike] = ((!airWasEmtpy) ? airCount : 0) + pickupAir;
+        Account.Instance.SpecialPowerAmounts[SpecialType.Airstrike] = ((!airWasEmpty) ? airCount : 0) + pickupAir;
 
-        Account.Instance.SpecialPowerAmounts[SpecialType.Flamethrower] = ((!torpedoWasEmpty) ? torpedoCount : 0) + pickupTorpedo;
+        Account.Instance.SpecialPowerAmounts[SpecialType.Flamethrower] = ((!flamethrowerWasEmpty) ? flamethrowerCount : 0) + pickupFlamethrower;
 
-        Account.Instance.SpecialPowerAmounts[SpecialType.Repair] = ((!repairWasEmtpy) ? repairCount : 0) + pickupRepair;
+        Account.Instance.SpecialPowerAmounts[SpecialType.Repair] = ((!repairWasEmpty) ? repairCount : 0) + pickupRepair;
 
         Account.Instance.IgnoreSave = false;
 
@@ -316,11 +316,11 @@ public class ShootingTutorial : UIPageSequence
     {
         if (!initialized)
             return;
-        Account.Instance.SpecialPowerAmounts[SpecialType.Airstrike] = ((!airWasEmtpy) ? airCount : 0) + pickupAir;
+        Account.Instance.SpecialPowerAmounts[SpecialType.Airstrike] = ((!airWasEmpty) ? airCount : 0) + pickupAir;
 
-        Account.Instance.SpecialPowerAmounts[SpecialType.Flamethrower] = ((!torpedoWasEmpty) ? torpedoCount : 0) + pickupTorpedo;
+        Account.Instance.SpecialPowerAmounts[SpecialType.Flamethrower] = ((!flamethrowerWasEmpty) ? flamethrowerCount : 0) + pickupFlamethrower;
 
-        Account.Instance.SpecialPowerAmounts[SpecialType.Repair] = ((!repairWasEmtpy) ? repairCount : 0) + pickupRepair;
+        Account.Instance.SpecialPowerAmounts[SpecialType.Repair] = ((!repairWasEmpty) ? repairCount : 0) + pickupRepair;
 
         Account.Instance.IgnoreSave = false;
     }

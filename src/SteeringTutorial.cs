@@ -9,7 +9,7 @@ using WelbeVel;
 public class SteeringTutorial : UIPageSequence {
     private Player player;
     private CharacterController characterController;
-    private TouchPanel tp;
+    private TouchPanel touchPanel;
     private float DistanceChecker;
     private float tempDist;
     public GameObject Target;
@@ -35,9 +35,9 @@ public class SteeringTutorial : UIPageSequence {
             GUIInputController.Instance.TurnOffByName("NewControls/Boost");
             GUIInputController.Instance.TurnOffByName("NewControls/Zoom");
 
-            Transform t = GUIInputController.Instance.transform.Find("NewControls/TouchScreen");
-            if (t != null)
-                tp = t.GetComponent<TouchPanel>();
+            Transform touchScreen = GUIInputController.Instance.transform.Find("NewControls/TouchScreen");
+            if (touchScreen != null)
+                touchPanel = touchScreen.GetComponent<TouchPanel>();
         }
         Target.SetActive(false);
     }
@@ -94,9 +94,9 @@ public class SteeringTutorial : UIPageSequence {
         }
     }
 
-    void OnTilt(float v)
+    void OnTilt(float tilt)
     {
-        IsMovingScreen = Mathf.Abs(v) > 0;
+        IsMovingScreen = Mathf.Abs(tilt) > 0;
     }
 
     void ShowRadar()
