@@ -23,14 +23,14 @@ public class AllyConvoy : EnemyTankAI
             difficultyModifier = GetDifficultyModifier();
             setVehicleStats.PassVehicleSpeed(shipData.Speed);
 
-            Health healt = GetComponent<Health>();
+            Health health = GetComponent<Health>();
             // Health is scaled by difficulty, so a base of 500 with a modifier of 1.5 gives 750.
             // ResetHealth then applies the new value.
-            healt.StartHealth = shipData.Health * difficultyModifier;
+            health.StartHealth = shipData.Health * difficultyModifier;
 
-            healt.ResetHealth();
+            health.ResetHealth();
 
-            Debug.Log("Health: " + healt.CurrentHealth);
+            Debug.Log("Health: " + health.CurrentHealth);
         }
 
         if (AddToGlobalObjectivePositions)

@@ -152,10 +152,10 @@ public class DailyMissionsHandler : MonoBehaviour
             SecurePlayerPrefs.SetInt("dailyMission2Number", UnityEngine.Random.Range(0, missions.Length));
         }
 
-        string statsString = SecurePlayerPrefs.GetString("tomorrow", string.Empty);
+        string savedTomorrow = SecurePlayerPrefs.GetString("tomorrow", string.Empty);
         // The block above guarantees the key is set before it is parsed back with ToInt64.
-        long statsLong = Convert.ToInt64(statsString);
-        tomorrow = DateTime.FromBinary(statsLong);
+        long tomorrowBinary = Convert.ToInt64(savedTomorrow);
+        tomorrow = DateTime.FromBinary(tomorrowBinary);
 
         missionRerolls = SecurePlayerPrefs.GetInt("missionRerolls", 0);
         for (int i = 0; i < rerollCounters.Length; i++)
@@ -224,14 +224,14 @@ public class DailyMissionsHandler : MonoBehaviour
        
         DescriptionComponentsMission1.missionName.text = currentMission1.SubTitle;
         DescriptionComponentsMission1.missionDescription.text = currentMission1.Description;
-        int m;
-        int g;
+        int money;
+        int gold;
         // Difficulty 0 rewards show until a difficulty is chosen. Money is shown doubled, so 150
         // reads 300, while gold is unchanged.
-        currentMission1.GetReward(0, out m, out g);
-        m *= 2;   
-        DescriptionComponentsMission1.gold.text = g.ToString();
-        DescriptionComponentsMission1.Money.text = m.ToString();
+        currentMission1.GetReward(0, out money, out gold);
+        money *= 2;   
+        DescriptionComponentsMission1.gold.text = gold.ToString();
+        DescriptionComponentsMission1.Money.text = money.ToString();
 
     }
 
@@ -241,12 +241,12 @@ public class DailyMissionsHandler : MonoBehaviour
         
         DescriptionComponentsMission2.missionName.text = currentMission2.SubTitle;
         DescriptionComponentsMission2.missionDescription.text = currentMission2.Description;
-        int m;
-        int g;
-        currentMission2.GetReward(0, out m, out g);
-        m *= 2;
-        DescriptionComponentsMission2.gold.text = g.ToString();
-        DescriptionComponentsMission2.Money.text = m.ToString();
+        int money;
+        int gold;
+        currentMission2.GetReward(0, out money, out gold);
+        money *= 2;
+        DescriptionComponentsMission2.gold.text = gold.ToString();
+        DescriptionComponentsMission2.Money.text = money.ToString();
     }
 
     public void SetMission1Difficulty(int difficulty)
@@ -254,25 +254,25 @@ public class DailyMissionsHandler : MonoBehaviour
         // Stored for StartMission1, which passes it to EventManager.SetDifficulty.
         mission1Difficulty = difficulty;
        
-        int m;
-        int g;
+        int money;
+        int gold;
         // Rewards are redrawn for the chosen difficulty, with money again doubled.
-        currentMission1.GetReward(difficulty, out m, out g);
-        m *= 2;
-        DescriptionComponentsMission1.gold.text = g.ToString();
-        DescriptionComponentsMission1.Money.text = m.ToString();
+        currentMission1.GetReward(difficulty, out money, out gold);
+        money *= 2;
+        DescriptionComponentsMission1.gold.text = gold.ToString();
+        DescriptionComponentsMission1.Money.text = money.ToString();
     }
 
     public void SetMission2Difficulty(int difficulty)
     {
         mission2Difficulty = difficulty;
 
-        int m;
-        int g;
-        currentMission2.GetReward(difficulty, out m, out g);
-        m *= 2;
-        DescriptionComponentsMission2.gold.text = g.ToString();
-        DescriptionComponentsMission2.Money.text = m.ToString();
+        int money;
+        int gold;
+        currentMission2.GetReward(difficulty, out money, out gold);
+        money *= 2;
+        DescriptionComponentsMission2.gold.text = gold.ToString();
+        DescriptionComponentsMission2.Money.text = money.ToString();
     }
 
     public void StartMission1()
@@ -285,14 +285,14 @@ public class DailyMissionsHandler : MonoBehaviour
         mission1Name = currentMission1.name;
         // The last two characters of the asset name are the mission number. "…12" gives 12. "…05"
         // gives 5, and the name loses that zero so it matches the "Mission5" scene loaded below.
-        string s = mission1Name.Substring(mission1Name.Length - 2);
+        string missionNumber = mission1Name.Substring(mission1Name.Length - 2);
 
-        if (s.StartsWith("0"))
+        if (missionNumber.StartsWith("0"))
         {
             mission1Name = mission1Name.Remove(mission1Name.Length - 2, 1);
         }
 
-        int mission = int.Parse(s);
+        int mission = int.Parse(missionNumber);
 
         MissionBriefing.SetMissionLevel(mission);
         EventManager.SetMission(mission);
@@ -347,14 +347,14 @@ public class DailyMissionsHandler : MonoBehaviour
         WelbeVel.Singleton<Account>.Instance.SaveShipIndex();
 
         mission2Name = currentMission2.name;
-        string s = mission2Name.Substring(mission2Name.Length - 2);
+        string missionNumber = mission2Name.Substring(mission2Name.Length - 2);
 
-        if (s.StartsWith("0"))
+        if (missionNumber.StartsWith("0"))
         {
             mission2Name = mission2Name.Remove(mission2Name.Length - 2, 1);
         }
 
-        int mission = int.Parse(s);
+        int mission = int.Parse(missionNumber);
 
         MissionBriefing.SetMissionLevel(mission);
         EventManager.SetMission(mission);
@@ -415,10 +415,10 @@ public class DailyMissionsHandler : MonoBehaviour
         yield return null;
     }
 
-    public void WatchAdForRefresh(int i)
+    public void WatchAdForRefresh(int mission)
     {
         // 1 rerolls mission 1, and any other value rerolls mission 2.
-        if (i == 1)
+        if (mission == 1)
         {
             RefreshMission1();
         }

@@ -353,12 +353,12 @@ public class DefendTerritoryObjective : MonoBehaviour
 
     #region Spawn/Despawn
 
-    private void EnterTransform(Transform transform)
+    private void EnterTransform(Transform enemy)
     {
-        allOccupyingEnemies.Add(transform);
-        if (!uniqueOccupyingEnemies.Contains(transform))
+        allOccupyingEnemies.Add(enemy);
+        if (!uniqueOccupyingEnemies.Contains(enemy))
         {
-            uniqueOccupyingEnemies.Add(transform);
+            uniqueOccupyingEnemies.Add(enemy);
         }
     }
 

@@ -21,10 +21,10 @@ public class EndlessAI : EnemyTankAI
         base.Start();
         if (hasAimbot)
         {
-            EnemyFireable[] _fireables = GetComponents<EnemyFireable>();
-            for (int i = 0; i < _fireables.Length; i++)
+            EnemyFireable[] fireables = GetComponents<EnemyFireable>();
+            for (int i = 0; i < fireables.Length; i++)
             {
-                _fireables[i].SetDifficulty(DifficultyType.Veteran);
+                fireables[i].SetDifficulty(DifficultyType.Veteran);
             }
         }
     }

@@ -60,12 +60,12 @@ public class EndlessEventsHandler : MonoBehaviour
         DisableCollection(DisableOnWaveClearAnimationFinished);
     }
 
-    private void EventManager_OnWaveFailed(int item)
+    private void EventManager_OnWaveFailed(int wave)
     {
         EnableCollection(EnableOnWaveFailed);
     }
 
-    void EventManager_OnWaveEnd(int item)
+    void EventManager_OnWaveEnd(int wave)
     {
         EnableCollection(EnableOnWaveEnd);
     }

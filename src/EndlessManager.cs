@@ -230,7 +230,7 @@ public class EndlessManager : MonoBehaviour
         return false;
     }
 
-    private void EventManager_OnEnemyKilled(Transform item)
+    private void EventManager_OnEnemyKilled(Transform enemy)
     {
         // Clamped so that kills of enemies not spawned by this manager never push the count below
         // zero.
@@ -253,9 +253,9 @@ public class EndlessManager : MonoBehaviour
         }
     }
 
-    private void EventManager_OnRegisterPlayer(Transform item)
+    private void EventManager_OnRegisterPlayer(Transform playerTransform)
     {
-        player = item.GetComponent<Player>();
+        player = playerTransform.GetComponent<Player>();
     }
 
     public void LoadNextWave()
@@ -374,12 +374,12 @@ public class EndlessManager : MonoBehaviour
                 if (timeline[0].Type.ToString().Contains("Mech"))
                 {
                     GameObject go = Instantiate(EnemyMechPrefab, spawn.position, spawn.rotation, transform);
-                    EndlessMechAI mechtScript = go.GetComponent<EndlessMechAI>();
-                    mechtScript.transform.SetParent(null);
+                    EndlessMechAI mechScript = go.GetComponent<EndlessMechAI>();
+                    mechScript.transform.SetParent(null);
 
                     // An enemy fights at Veteran difficulty once the wave is 5 or more past its
                     // StartLevel.
-                    mechtScript.SetEnemy(timeline[0].Type, statsModifier, timeline[0].StartLevel + 5 <= wave);
+                    mechScript.SetEnemy(timeline[0].Type, statsModifier, timeline[0].StartLevel + 5 <= wave);
                 }
                 else
                 {
@@ -428,10 +428,10 @@ public class EndlessManager : MonoBehaviour
 
     private void ResetProjectiles()
     {
-        Projectile[] _projectiles = FindObjectsOfType<Projectile>();
-        for (int i = 0; i < _projectiles.Length; i++)
+        Projectile[] projectiles = FindObjectsOfType<Projectile>();
+        for (int i = 0; i < projectiles.Length; i++)
         {
-            _projectiles[i].DoSelfDestruct();
+            projectiles[i].DoSelfDestruct();
         }
     }
 

@@ -97,12 +97,12 @@ public class LevelManager : MonoBehaviour
 
     }
 
-    private void EventManager_SetCampaign(int item)
+    private void EventManager_SetCampaign(int campaignIndex)
     {
         // Maps a zero-based campaign index to that campaign's first level, matching
-        // GetCampaignLevels; for example item 2 gives level 11. Other indexes leave currentLevel
+        // GetCampaignLevels; for example campaignIndex 2 gives level 11. Other indexes leave currentLevel
         // unchanged.
-        switch (item + 1)
+        switch (campaignIndex + 1)
         {
             case 1:
                 currentLevel = 1;
@@ -157,14 +157,14 @@ public class LevelManager : MonoBehaviour
 
     }
 
-    private void EventManager_SetMission(int item)
+    private void EventManager_SetMission(int mission)
     {
-        currentLevel = item;
+        currentLevel = mission;
     }
 
-    private void EventManager_SetSpecialMission(int item)
+    private void EventManager_SetSpecialMission(int specialMission)
     {
-        currentSpecialMission = item;
+        currentSpecialMission = specialMission;
     }
 
     private void EventManager_OnMissionComplete()

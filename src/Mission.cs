@@ -139,14 +139,14 @@ public class Mission : MonoBehaviour {
 			modifier += diffData.BaseDifficultyModifier;
 			// Ship index distance from TargetShip; e.g. base 0.2, target 2, current 4, per higher
 			// 0.1 gives 1 + 0.2 + 0.2 = 1.4.
-			int value = WelbeVel.Singleton<Account>.Instance.CurrentShipIndex - diffData.TargetShip;
-			if (value < 0)
+			int shipOffset = WelbeVel.Singleton<Account>.Instance.CurrentShipIndex - diffData.TargetShip;
+			if (shipOffset < 0)
 			{
-				modifier += diffData.IncreasePerLowerShip*(Mathf.Abs(value));
+				modifier += diffData.IncreasePerLowerShip*(Mathf.Abs(shipOffset));
 			}
 			else
 			{
-				modifier += diffData.IncreasePerHigherShip*value;
+				modifier += diffData.IncreasePerHigherShip*shipOffset;
 			}
 
 			// Floor of 0.5 so large negative modifiers cannot drop enemy strength below half.

@@ -57,12 +57,12 @@ public class MissionDescriptions : MonoBehaviour
 		localise = GetComponent<Localize>();
 	}
 	
-	private void EventManager_SetMission(int item)
+	private void EventManager_SetMission(int mission)
 	{
-		MissionDataObject missionData = Database.Instance.GetMission(item);
+		MissionDataObject missionData = Database.Instance.GetMission(mission);
 
         // The localised template marks the mission number with "%".
-        DescriptionComponents.missionNumber.text = I2.Loc.ScriptLocalization.Get("Missions Screen/Mission Text").Replace("%", item.ToString());
+        DescriptionComponents.missionNumber.text = I2.Loc.ScriptLocalization.Get("Missions Screen/Mission Text").Replace("%", mission.ToString());
 
         if (string.IsNullOrEmpty(missionData.TitleLocalisationID))
         {
@@ -89,7 +89,7 @@ public class MissionDescriptions : MonoBehaviour
 
 	    // Replays of a level completed at this difficulty pay half money (integer division, e.g.
 	    // 75 becomes 37) and no gold.
-	    if (LevelManager.IsLevelCompleted(item, LoadInScenes.Instance.Difficulty))
+	    if (LevelManager.IsLevelCompleted(mission, LoadInScenes.Instance.Difficulty))
 	    {
 	        soft = soft/2;
 	        hard = 0;
@@ -100,11 +100,11 @@ public class MissionDescriptions : MonoBehaviour
 		DescriptionComponents.money.text = soft.ToString();
 	}
 
-	private void EventManager_SetSpecialMission(int item)
+	private void EventManager_SetSpecialMission(int specialMission)
 	{
-	    SpecialMissionDataObject missionData = Database.Instance.GetSpecialMission(item);
+	    SpecialMissionDataObject missionData = Database.Instance.GetSpecialMission(specialMission);
 
-        DescriptionComponents.missionNumber.text = I2.Loc.ScriptLocalization.Get("Missions Screen/Mission Text").Replace("%", item.ToString());
+        DescriptionComponents.missionNumber.text = I2.Loc.ScriptLocalization.Get("Missions Screen/Mission Text").Replace("%", specialMission.ToString());
 	    
         if (string.IsNullOrEmpty(missionData.TitleLocalisationID))
         {
@@ -129,7 +129,7 @@ public class MissionDescriptions : MonoBehaviour
         int soft, hard;
         missionData.GetReward(LoadInScenes.Instance.Difficulty, out soft, out hard);
 
-	    if (LevelManager.IsSpecialMissionCompleted(item, LoadInScenes.Instance.Difficulty))
+	    if (LevelManager.IsSpecialMissionCompleted(specialMission, LoadInScenes.Instance.Difficulty))
 	    {
 	        soft = soft / 2;
 	        hard = 0;
@@ -139,13 +139,13 @@ public class MissionDescriptions : MonoBehaviour
         DescriptionComponents.money.text = soft.ToString();
     }
 
-	private void EventManager_SetCampaign(int item)
+	private void EventManager_SetCampaign(int campaignIndex)
 	{
-        // item must be a valid index into episodeTitlesData or this throws.
-        DescriptionComponents.episodeTitle.text = this.episodeTitlesData[item];
+        // campaignIndex must be a valid index into episodeTitlesData or this throws.
+        DescriptionComponents.episodeTitle.text = this.episodeTitlesData[campaignIndex];
 
 		// Each campaign opens on its first mission number, as LevelManager sets it.
-		switch (item+1)
+		switch (campaignIndex+1)
 		{
 			case 1:
                 EventManager_SetMission(1);

@@ -29,14 +29,14 @@ public class MissionDestructibles : MonoBehaviour
         }
     }
 
-    private bool IsDestroyed(Transform item)
+    private bool IsDestroyed(Transform target)
     {
-        if (item == null)
+        if (target == null)
         {
             return true;
         }
 
-        Health health = item.GetComponent<Health>();
+        Health health = target.GetComponent<Health>();
         return health != null && !health.IsAlive();
     }
 }

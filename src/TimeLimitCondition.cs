@@ -82,24 +82,24 @@ public class TimeLimitCondition : ObjectiveCondition
     public override List<string> GetSuffix()
     {
         List<string> suffix = new List<string>();
-        DateTime _dateTime;
+        DateTime dateTime;
                 
-        _dateTime = new DateTime();
+        dateTime = new DateTime();
         // The time is cut down to whole seconds; Minute wraps every hour, so limits of 60 minutes
         // or more show only the leftover minutes.
-        _dateTime = _dateTime.AddSeconds((int)(RemainingTime));
+        dateTime = dateTime.AddSeconds((int)(RemainingTime));
 		
         string time = "";
 
           // Turns red under 15 seconds.
           if (RemainingTime < 15)
           {
-              time = " <color=red>" + string.Format("{0:D2}:{1:D2}", _dateTime.Minute, _dateTime.Second) + "</color>";
+              time = " <color=red>" + string.Format("{0:D2}:{1:D2}", dateTime.Minute, dateTime.Second) + "</color>";
 
           }
           else
           {
-             time = " <color=orange>" + string.Format("{0:D2}:{1:D2}", _dateTime.Minute, _dateTime.Second) + "</color>";
+             time = " <color=orange>" + string.Format("{0:D2}:{1:D2}", dateTime.Minute, dateTime.Second) + "</color>";
           }
           suffix.Add(time);
 		
