@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// J15: a killed enemy drops a pickup (PickupManager), the player's ship collects it (Pickup), the
+// A killed enemy drops a pickup (PickupManager), the player's ship collects it (Pickup), the
 // message shows the gain (PickupMessage) and GameStats totals the battle.
 public class PickupTests : PlayerScene
 {

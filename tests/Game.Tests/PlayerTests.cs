@@ -8,7 +8,7 @@ using WelbeVel.Audio;
 using WelbeVel.Serialize;
 using Xunit;
 
-// A level scene with the player's ship, shared by the player (J13) and special power (J16) tests.
+// A level scene with the player's ship, shared by the player and special power tests.
 public abstract class PlayerScene : TestHost
 {
     protected const float Dt = 0.02f;
@@ -237,7 +237,7 @@ public abstract class PlayerScene : TestHost
     }
 }
 
-// J13: the player ship spawned by PlayerSpawner, driven by InputManager, aiming with Targetting,
+// The player ship spawned by PlayerSpawner, driven by InputManager, aiming with Targetting,
 // firing PlayerFireable shells from the pool, taking damage and dying.
 public class PlayerTests : PlayerScene
 {

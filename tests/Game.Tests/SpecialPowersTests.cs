@@ -9,7 +9,7 @@ using WelbeVel.Serialize;
 using WelbeVel.UI;
 using Xunit;
 
-// J16: power buttons spend a charge and fire an airstrike, the flamethrower, torpedoes or a repair.
+// Power buttons spend a charge and fire an airstrike, the flamethrower, torpedoes or a repair.
 public class SpecialPowersTests : PlayerScene
 {
     AirstrikeSpawner airstrike;
