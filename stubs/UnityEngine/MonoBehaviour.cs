@@ -85,12 +85,12 @@ namespace UnityEngine
         internal static MethodInfo FindMethod(Type type, string name, int argCount = 0)
         {
             var key = (type, name + "/" + argCount);
-            if (messageCache.TryGetValue((type, key.Item2), out var cached)) return cached;
+            if (messageCache.TryGetValue(key, out var cached)) return cached;
             MethodInfo found = null;
             for (Type t = type; t != null && t != typeof(MonoBehaviour) && found == null; t = t.BaseType)
                 foreach (var m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     if (m.Name == name && m.GetParameters().Length == argCount && !m.IsGenericMethodDefinition) { found = m; break; }
-            messageCache[(type, key.Item2)] = found;
+            messageCache[key] = found;
             return found;
         }
 

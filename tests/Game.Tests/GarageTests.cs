@@ -65,15 +65,15 @@ public class GarageScene
     public GameObject Tank(string id, PlayerShipData data, params SlotType[] guns)
     {
         var root = Child(Assets.transform, id);
-        var obj = root.AddComponent<ShipObject>();
-        obj.ShipData = data;
+        var shipObject = root.AddComponent<ShipObject>();
+        shipObject.ShipData = data;
         var hull = Child(root.transform, "Hull");
         var info = hull.AddComponent<ShipInfo>();
         info.MeshRenderer = hull.AddComponent<MeshRenderer>();
         info.MeshRenderer.sharedMaterial = new Material(Shader.Find("Hull"));
         foreach (var slot in guns)
         {
-            obj.GunSlots.Add(new GunSlot { SlotType = slot, Controllable = true, UpgradeGunNames = { "Gun" } });
+            shipObject.GunSlots.Add(new GunSlot { SlotType = slot, Controllable = true, UpgradeGunNames = { "Gun" } });
             Child(root.transform, slot.ToString());
         }
         if (FlagPrefab != null)
