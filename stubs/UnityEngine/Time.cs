@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Time, Debug and Application: a clock advanced by EngineLoop, logging to the console.
+// Stand-in for UnityEngine.Time, LogType and Debug: a clock advanced by EngineLoop, logging to the console.
 using System;
 
 namespace UnityEngine
