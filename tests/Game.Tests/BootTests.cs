@@ -13,7 +13,7 @@ public class BootTests : TestHost
         init.onAuthenticate.AddListener(() => authenticated++);
 
         float logoEnd = -1f;
-        for (int i = 0; i < 40 && SceneManager.GetActiveScene().buildIndex != 1; i++)
+        for (int i = 0; i < 40 && SceneManager.GetActiveScene().buildIndex != Initialization.DEFAULT_SCENE_INDEX; i++)
         {
             float before = slider.value;
             EngineLoop.Step(0.1f);
@@ -23,7 +23,7 @@ public class BootTests : TestHost
         }
 
         Assert.Equal(0.6f, logoEnd, 2);
-        Assert.Equal(1, SceneManager.GetActiveScene().buildIndex);
+        Assert.Equal(Initialization.DEFAULT_SCENE_INDEX, SceneManager.GetActiveScene().buildIndex);
         Assert.Equal(1f, slider.value);
         Assert.Equal(1, authenticated);
         Assert.True(init == null);
@@ -39,7 +39,7 @@ public class BootTests : TestHost
         init.onAuthenticate.AddListener(() => authenticated++);
         EngineLoop.Run(20, 0.1f);
         Assert.Equal(0, authenticated);
-        Assert.Equal(1, SceneManager.GetActiveScene().buildIndex);
+        Assert.Equal(Initialization.DEFAULT_SCENE_INDEX, SceneManager.GetActiveScene().buildIndex);
     }
 
     [Fact]
