@@ -24,12 +24,12 @@ public class MoveGun : MonoBehaviour
     {
         if (Input.GetKey(KeyCode.W) && curRotation > -5f)
         {
-            base.transform.Rotate(new Vector3(speed * Time.deltaTime, 0f, 0f));
+            transform.Rotate(new Vector3(speed * Time.deltaTime, 0f, 0f));
             curRotation -= speed * Time.deltaTime;
         }
         if (Input.GetKey(KeyCode.S) && curRotation < 45f)
         {
-            base.transform.Rotate(new Vector3((0f - speed) * Time.deltaTime, 0f, 0f));
+            transform.Rotate(new Vector3(-speed * Time.deltaTime, 0f, 0f));
             curRotation += speed * Time.deltaTime;
         }
     }

@@ -21,11 +21,11 @@ public class MoveTurret : MonoBehaviour
     {
         if (Input.GetKey(KeyCode.D))
         {
-            base.transform.Rotate(new Vector3(0f, speed * Time.deltaTime, 0f));
+            transform.Rotate(new Vector3(0f, speed * Time.deltaTime, 0f));
         }
         if (Input.GetKey(KeyCode.A))
         {
-            base.transform.Rotate(new Vector3(0f, (0f - speed) * Time.deltaTime, 0f));
+            transform.Rotate(new Vector3(0f, -speed * Time.deltaTime, 0f));
         }
     }
 
