@@ -10,7 +10,7 @@ public class ObjectRotator : MonoBehaviour
 
     private void Awake()
     {
-        myTransform = base.transform;
+        myTransform = transform;
     }
 
     /// <summary>
