@@ -78,7 +78,7 @@ public class MissionObjectiveUI : MonoBehaviour
         }
         else
         {
-            GameObject textObject = Object.Instantiate(ObjectiveTextPrefab, base.transform);
+            GameObject textObject = Object.Instantiate(ObjectiveTextPrefab, transform);
             textObject.transform.position = Vector3.zero;
             textObject.transform.localScale = Vector3.one;
             text = textObject.GetComponent<Text>();
